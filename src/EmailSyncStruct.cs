@@ -1,3 +1,5 @@
+using WSOffice;
+
 namespace PrineVio
 {
     public struct EmailSyncStruct
