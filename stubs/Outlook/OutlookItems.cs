@@ -258,9 +258,30 @@ namespace Microsoft.Office.Interop.Outlook
 		public string OtherAddressCountry { get { return S("OtherAddressCountry"); } set { Set("OtherAddressCountry", value); } }
 		public OlMailingAddress SelectedMailingAddress { get { return (OlMailingAddress)I("SelectedMailingAddress"); } set { Set("SelectedMailingAddress", (int)value); } }
 
-		/// <summary>The address block: street, then city, state and postal code, then country.</summary>
-		public string BusinessAddress { get { return Block(BusinessAddressPostOfficeBox, BusinessAddressStreet, BusinessAddressCity, BusinessAddressState, BusinessAddressPostalCode, BusinessAddressCountry); } }
-		public string HomeAddress { get { return Block(HomeAddressPostOfficeBox, HomeAddressStreet, HomeAddressCity, HomeAddressState, HomeAddressPostalCode, HomeAddressCountry); } }
+		/// <summary>
+		/// The address block: street, then city, state and postal code, then country. Setting it
+		/// replaces the parts: the first line is the street, the second the city, a third the country.
+		/// </summary>
+		public string BusinessAddress
+		{
+			get { return Block(BusinessAddressPostOfficeBox, BusinessAddressStreet, BusinessAddressCity, BusinessAddressState, BusinessAddressPostalCode, BusinessAddressCountry); }
+			set { SetBlock("Business", value); }
+		}
+		public string HomeAddress
+		{
+			get { return Block(HomeAddressPostOfficeBox, HomeAddressStreet, HomeAddressCity, HomeAddressState, HomeAddressPostalCode, HomeAddressCountry); }
+			set { SetBlock("Home", value); }
+		}
+
+		private void SetBlock(string kind, string value)
+		{
+			foreach (string part in new string[] { "PostOfficeBox", "Street", "City", "State", "PostalCode", "Country" })
+				Fields.Remove(kind + "Address" + part);
+			string[] lines = (value ?? "").Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+			if (lines.Length > 0) Set(kind + "AddressStreet", lines[0]);
+			if (lines.Length > 1) Set(kind + "AddressCity", lines[1]);
+			if (lines.Length > 2) Set(kind + "AddressCountry", lines[lines.Length - 1]);
+		}
 
 		private static string Block(string box, string street, string city, string state, string zip, string country)
 		{
