@@ -72,24 +72,26 @@ namespace WSOffice
 			return Convert.ToInt32(SqlHelper.ExecuteScalar(connectionString, CommandType.Text, sql));
 		}
 
-		/// <summary>The next id from the database's id counter.</summary>
-		public static int GetNewDBEntityID(string connectionString)
+		/// <summary>The next id from the database's counter of that name ("ID", "REPLIC_ID").</summary>
+		public static int GetNewDBEntityID(string connectionString, string counter)
 		{
 			using (SqlConnection cn = new SqlConnection(connectionString))
 			{
 				cn.Open();
-				new SqlCommand("UPDATE IDCOUNTER SET LASTID = LASTID + 1", cn).ExecuteNonQuery();
-				return Convert.ToInt32(new SqlCommand("SELECT LASTID FROM IDCOUNTER", cn).ExecuteScalar());
+				SqlCommand cmd = new SqlCommand("UPDATE IDCOUNTER SET LASTID = LASTID + 1 WHERE NAME = @Name", cn);
+				cmd.Parameters.AddWithValue("@Name", counter);
+				cmd.ExecuteNonQuery();
+				cmd.CommandText = "SELECT LASTID FROM IDCOUNTER WHERE NAME = @Name";
+				return Convert.ToInt32(cmd.ExecuteScalar());
 			}
 		}
 
 		/// <summary>Splits "A,B, C" into its column names.</summary>
-		public static string[] SplitSqlColumnNames(string columns)
+		public static void SplitSqlColumnNames(string columns, ref string[] names)
 		{
-			string[] names = columns.Split(',');
+			names = columns.Split(',');
 			for (int i = 0; i < names.Length; i++)
 				names[i] = names[i].Trim();
-			return names;
 		}
 
 		/// <summary>Adds "column=@column" to the SET list in sb and the value as the command's parameter @column.</summary>

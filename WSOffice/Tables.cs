@@ -9,9 +9,14 @@ namespace WSOffice
 			public string WSRID;
 			public string EntityType;
 			public string EmailAddress;
-			public string EmailType;
+			public int EmailType;
 			public string Description;
-			public string ReplicID;
+			public int ReplicID;
+		}
+
+		public static void ClearEmailDBTableStruct(ref DBTableStruct dbts)
+		{
+			dbts = new DBTableStruct();
 		}
 	}
 
@@ -23,12 +28,12 @@ namespace WSOffice
 			public int ID;
 			public string WSRID;
 			public string EntityType;
-			public string NumberType;
+			public int NumberType;
 			public string PhoneNumber;
 			public string AreaCode;
 			public string LocalNumber;
 			public string Description;
-			public string ReplicID;
+			public int ReplicID;
 			public int CIFieldIndex;
 		}
 

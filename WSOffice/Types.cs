@@ -17,15 +17,15 @@ namespace WSOffice
 		public static string TableName(WSTableID id) { return names[(int)id]; }
 	}
 
-	/// <summary>The Persons categories, numbered 1 to 6.</summary>
+	/// <summary>The Persons categories, numbered 1 to 6; 0 is the database's default category.</summary>
 	public class WSCategories
 	{
-		private static readonly string[] labels = { "Applicant", "Contact", "Client", "Employee", "Vendor", "Other" };
+		private static readonly string[] labels = { "<Use WS Default>", "Applicant", "Contact", "Client", "Employee", "Vendor", "Other" };
 
 		/// <summary>The category's label; null for an unknown number.</summary>
 		public static string ToString(int category)
 		{
-			return category >= 1 && category <= labels.Length ? labels[category - 1] : null;
+			return category >= 0 && category < labels.Length ? labels[category] : null;
 		}
 
 		/// <summary>The label's number; -1 for an unknown label.</summary>
@@ -33,7 +33,7 @@ namespace WSOffice
 		{
 			for (int i = 0; i < labels.Length; i++)
 				if (string.Equals(labels[i], label, StringComparison.OrdinalIgnoreCase))
-					return i + 1;
+					return i;
 			return -1;
 		}
 	}

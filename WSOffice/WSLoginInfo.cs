@@ -9,11 +9,11 @@ namespace WSOffice
 	/// <summary>
 	/// A login to the main program's database: server, database, user name and password. The
 	/// session's login is held once made, so later callers reuse it. The server (address,port) and
-	/// database are settings under HKCU\Software\WinSearch\Login, shown in the login dialog.
+	/// database are settings under HKCU\Software\Fabrikam Labs\WinSearch\Login, shown in the login dialog.
 	/// </summary>
 	public class WSLoginInfo : ICloneable
 	{
-		public const string RegistryKey = @"Software\WinSearch\Login";
+		public const string RegistryKey = @"Software\Fabrikam Labs\WinSearch\Login";
 		private static WSLoginInfo session;
 
 		public string Server;

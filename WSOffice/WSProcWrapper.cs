@@ -68,10 +68,10 @@ namespace WSOffice
 			MessageBox.Show(text, title, MessageBoxButtons.OK, MessageBoxIcon.Information);
 		}
 
-		/// <summary>The main program's directory from HKCU\Software\WinSearch (value WnsrchDir), at most capacity characters.</summary>
+		/// <summary>The main program's directory from HKCU\Software\Fabrikam Labs\WinSearch (value WnsrchDir), at most capacity characters.</summary>
 		public static int GetWnsrchDirFromRegistry(StringBuilder path, int capacity)
 		{
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\WinSearch");
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Fabrikam Labs\WinSearch");
 			string dir = key == null ? null : key.GetValue("WnsrchDir") as string;
 			path.Length = 0;
 			if (dir != null && dir.Length < capacity)

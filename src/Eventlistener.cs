@@ -15,6 +15,27 @@ namespace PrineVio
 
     private Shutdown shutdownHandlerDelegate;
 
+    public EventListener(Outlook.Application application, Shutdown shutdownHandler)
+    {
+      this.application = application;
+      this.shutdownHandlerDelegate = shutdownHandler;
+      explorers = application.Explorers;
+      inspectors = application.Inspectors;
+      eventSinks = new ArrayList();
+
+      // Hook the Close event of each open explorer and inspector.
+      foreach (Outlook.Explorer explorer in explorers)
+      {
+        ((Outlook.ExplorerEvents_10_Event)explorer).Close += new Outlook.ExplorerEvents_10_CloseEventHandler(Explorer_Close);
+        eventSinks.Add(explorer);
+      }
+      foreach (Outlook.Inspector inspector in inspectors)
+      {
+        ((Outlook.InspectorEvents_10_Event)inspector).Close += new Outlook.InspectorEvents_10_CloseEventHandler(Inspector_Close);
+        eventSinks.Add(inspector);
+      }
+    }
+
     public void Explorer_Close()
     {
       // Outlook still counts the explorer being closed, so one explorer and no inspectors means

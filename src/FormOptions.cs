@@ -1219,7 +1219,7 @@ namespace PrineVio
 					cmbConflictsContacts.Enabled = false;
 				}
 
-				WSOffice.SqlData.PopLOVComboBox(this.cmbApptActCode, "ACTCODES", "VAL");
+				SqlData.PopLOVComboBox(this.cmbApptActCode, "ACTCODES", "VAL");
 				// If the stored code is not in the list, FindStringExact returns -1 and nothing is
 				// selected. The save at 1292 then writes the combo's empty text.
 				int actcode = this.cmbApptActCode.FindStringExact(WSSettings.GetStringValue("OLDFLTAPPTACTCODE"));
@@ -1457,7 +1457,7 @@ namespace PrineVio
 			// nothing is selected (see 1501).
 			string path = lbMonitoredFolders.SelectedItem.ToString();
 			int index = this.GetCreateDataDefaultsIndexForFolder(path);
-			if (index > 0)
+			if (index >= 0)
 			{
 				_tempFolderDataDefaults[index] = null;
 			}
@@ -1546,7 +1546,7 @@ namespace PrineVio
 					{
 						cbAutoProcessFolder.Enabled = true;
 						int index = this.GetCreateDataDefaultsIndexForFolder(path);
-						if (index > 0)
+						if (index >= 0)
 						{
 							cbAutoProcessFolder.Checked = _tempFolderDataDefaults[index].AutoProcess;
 						}

@@ -1,5 +1,7 @@
 // Does Outlook's part for the add-in: OutlookHost.exe --store FILE [--version N]
+// Opens the store, loads the add-in PrineVio.Connect as Outlook does, and runs the explorer.
 using System;
+using Extensibility;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace OutlookHost
@@ -25,7 +27,13 @@ namespace OutlookHost
 			}
 			System.Windows.Forms.Application.EnableVisualStyles();
 			Outlook.Application app = new Outlook.Application(store, version);
+			IDTExtensibility2 addin = (IDTExtensibility2)Activator.CreateInstance(Type.GetType("PrineVio.Connect, PrineVio", true));
+			Array custom = new object[0];
+			addin.OnConnection(app, ext_ConnectMode.ext_cm_Startup, addin, ref custom);
+			addin.OnStartupComplete(ref custom);
 			app.ActiveExplorer().Display();
+			addin.OnBeginShutdown(ref custom);
+			addin.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
 			app.Quit();
 			return 0;
 		}

@@ -71,10 +71,17 @@ namespace Microsoft.Office.Interop.Outlook
 	public class NameSpace
 	{
 		private Application app;
-		internal NameSpace(Application app) { this.app = app; }
+		private Folders stores;
+		internal NameSpace(Application app)
+		{
+			this.app = app;
+			stores = new Folders(null);
+			stores.list.Add(app.Store.Root);
+		}
 		public string Type { get { return "MAPI"; } }
 		public Application Application { get { return app; } }
-		public Folders Folders { get { return app.Store.Root.Folders; } }
+		/// <summary>The top of each store: here the one store's "Personal Folders".</summary>
+		public Folders Folders { get { return stores; } }
 		public MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType) { return app.Store.GetDefaultFolder(FolderType); }
 		public void Logon(object Profile = null, object Password = null, object ShowDialog = null, object NewSession = null) {}
 

@@ -1,5 +1,5 @@
-// Stand-in for Outlook (the Office command bars, namespace Microsoft.Office.Core, and the add-in
-// interface of namespace Extensibility): buttons keep their caption and raise Click when executed.
+// Stand-in for Outlook (the Office command bars, namespace Microsoft.Office.Core): buttons keep
+// their caption and raise Click when executed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -147,20 +147,5 @@ namespace Microsoft.Office.Core
 	{
 		internal CommandBarPopup(CommandBars owner) { Controls = new CommandBarControls(owner); }
 		public CommandBarControls Controls { get; private set; }
-	}
-}
-
-namespace Extensibility
-{
-	public enum ext_ConnectMode { ext_cm_AfterStartup = 0, ext_cm_Startup = 1, ext_cm_External = 2, ext_cm_CommandLine = 3 }
-	public enum ext_DisconnectMode { ext_dm_HostShutdown = 0, ext_dm_UserClosed = 1 }
-
-	public interface IDTExtensibility2
-	{
-		void OnConnection(object Application, ext_ConnectMode ConnectMode, object AddInInst, ref Array custom);
-		void OnDisconnection(ext_DisconnectMode RemoveMode, ref Array custom);
-		void OnAddInsUpdate(ref Array custom);
-		void OnStartupComplete(ref Array custom);
-		void OnBeginShutdown(ref Array custom);
 	}
 }

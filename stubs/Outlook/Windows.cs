@@ -309,9 +309,9 @@ namespace Microsoft.Office.Interop.Outlook
 				f.Controls.Add(buttons);
 				f.AcceptButton = ok;
 				f.CancelButton = cancel;
-				if (f.ShowDialog() != DialogResult.OK || tree.SelectedNode == null)
-					return null;
-				return (MAPIFolder)tree.SelectedNode.Tag;
+				MAPIFolder picked = null;
+				tree.AfterSelect += delegate { picked = (MAPIFolder)tree.SelectedNode.Tag; };
+				return f.ShowDialog() == DialogResult.OK ? picked : null;
 			}
 		}
 

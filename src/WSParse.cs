@@ -1,0 +1,204 @@
+using System;
+using System.Text;
+using Microsoft.Office.Interop.Outlook;
+using WSOffice;
+
+namespace PrineVio
+{
+	/// <summary>
+	/// The add-in's work on Outlook items against the database: the login check around each job,
+	/// and the WinSearch item properties (binary named properties of GUID WSItemProps.XMapiGuid,
+	/// the WSItemProps index as the id).
+	/// </summary>
+	public class WSParse
+	{
+		private const string MainProgramIssue = "Main program stand-in, Run main program, Lookup Sender / by Domain, Create Activity, open-record requests";
+		private const string EmailIssue = "Email processing: Process Email(s), Selected Text, Folder, Attachments, monitored folders, flag and tag, mail activities";
+		public const string MemoDBInfoProperty = "WS Sync DB Info";
+		public const string MemoUserInfoProperty = "WS Sync User";
+
+		private WSParse()
+		{}
+
+		public static bool Open()
+		{
+			return Open(true);
+		}
+
+		/// <summary>
+		/// Makes sure there is a login: bAsk lets the login dialog appear, false only takes the
+		/// session's login. False when the database can't be used, also when the options name a
+		/// primary database and the login is to another one.
+		/// </summary>
+		public static bool Open(bool bAsk)
+		{
+			if (!Connect.LibrariesLoaded)
+			{
+				Connect.LoadWSOutlookLibrariesFailureMsg();
+				return false;
+			}
+			bool bLoggedIn = SqlData.WSParseLoginInfo.InitializeFromWSSecDLL();
+			if (!bLoggedIn && bAsk)
+				bLoggedIn = SqlData.WSParseLoginInfo.GetOrPerformWSLogin(true);
+			if (!bLoggedIn)
+				return false;
+			if (RegData.PrimaryDatabaseEnforce && RegData.PrimaryDatabase != null && RegData.PrimaryDatabase.Length > 0
+				&& String.Compare(RegData.PrimaryDatabase, SqlData.WSParseLoginInfo.DatabaseName, true) != 0)
+			{
+				if (bAsk)
+					System.Windows.Forms.MessageBox.Show("You are logged in to the database \"" + SqlData.WSParseLoginInfo.DatabaseName +
+						"\", but the Outlook Add-In works with the primary database \"" + RegData.PrimaryDatabase + "\" only.\n\n" +
+						"Log in to the primary database, or change it in Options.", "WinSearch",
+						System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+				return false;
+			}
+			return true;
+		}
+
+		/// <summary>Ends a job begun with Open; every database call has its own connection, so nothing stays open.</summary>
+		public static void Close()
+		{
+		}
+
+		private static object MAPIObjectOf(object item)
+		{
+			if (item is MailItem) return ((MailItem)item).MAPIOBJECT;
+			if (item is ContactItem) return ((ContactItem)item).MAPIOBJECT;
+			if (item is AppointmentItem) return ((AppointmentItem)item).MAPIOBJECT;
+			return null;
+		}
+
+		private static UserProperties UserPropertiesOf(object item)
+		{
+			if (item is MailItem) return ((MailItem)item).UserProperties;
+			if (item is ContactItem) return ((ContactItem)item).UserProperties;
+			if (item is AppointmentItem) return ((AppointmentItem)item).UserProperties;
+			return null;
+		}
+
+		/// <summary>The item property's tag on this store; 0 when the property was never created and create is false.</summary>
+		private static int ItemPropertyTag(object mapiobject, int index, bool create)
+		{
+			int tag = Connect.MAPIFuncs.GetIDsFromNames(mapiobject, WSItemProps.XMapiGuid, index, create);
+			return tag == 0 ? 0 : tag | MAPIConstants.PT_BINARY;
+		}
+
+		/// <summary>The item property's text, null when the item doesn't have it.</summary>
+		public static string GetStringFromObjectsMAPIProperties(object item, int index)
+		{
+			object mapiobject = MAPIObjectOf(item);
+			if (mapiobject == null)
+				return null;
+			int tag = ItemPropertyTag(mapiobject, index, false);
+			if (tag == 0)
+				return null;
+			byte[] value = Connect.MAPIFuncs.HrGetOneProp(mapiobject, tag) as byte[];
+			return value == null ? null : Encoding.UTF8.GetString(value);
+		}
+
+		/// <summary>Sets the item property (a null value removes it); the caller saves the item.</summary>
+		public static void SetStringInObjectsMAPIProperties(object item, string value, int index)
+		{
+			object mapiobject = MAPIObjectOf(item);
+			if (mapiobject == null)
+				return;
+			int tag = ItemPropertyTag(mapiobject, index, value != null);
+			if (tag == 0)
+				return;
+			Connect.MAPIFuncs.HrSetOneProp(mapiobject, tag, value == null ? null : Encoding.UTF8.GetBytes(value), false);
+		}
+
+		/// <summary>Removes every WinSearch item property and the memo user properties from the item; the caller saves it.</summary>
+		public static void NullOutAllUserPropertiesForObject(object item)
+		{
+			for (int i = 0; i < WSItemProps.WSItemPropsCount; i++)
+				SetStringInObjectsMAPIProperties(item, null, i);
+			UserProperties ups = UserPropertiesOf(item);
+			if (ups == null)
+				return;
+			foreach (string name in new string[] { MemoDBInfoProperty, MemoUserInfoProperty })
+			{
+				UserProperty up = ups.Find(name, true);
+				if (up != null)
+					up.Delete();
+			}
+		}
+
+		/// <summary>The tag of item property index when an item of the folder carries it, else 0.</summary>
+		public static int GetMAPIPropertyTagForFirstKnownObjectInFolder(MAPIFolder folder, int index)
+		{
+			foreach (object item in folder.Items)
+			{
+				object mapiobject = MAPIObjectOf(item);
+				if (mapiobject == null)
+					continue;
+				int tag = ItemPropertyTag(mapiobject, index, false);
+				if (tag == 0)
+					return 0;
+				if (Connect.MAPIFuncs.HrGetOneProp(mapiobject, tag) != null)
+					return tag;
+			}
+			return 0;
+		}
+
+		/// <summary>The database and record an item is linked to, and who linked it, as its memo user properties show them ("" when not linked).</summary>
+		public static void GetMemoOnlyProperties(object item, out string syncDBInfo, out string syncUserInfo)
+		{
+			syncDBInfo = string.Empty;
+			syncUserInfo = string.Empty;
+			UserProperties ups = UserPropertiesOf(item);
+			if (ups == null)
+				return;
+			UserProperty up = ups.Find(MemoDBInfoProperty, true);
+			if (up != null && up.Value != null)
+				syncDBInfo = up.Value.ToString();
+			up = ups.Find(MemoUserInfoProperty, true);
+			if (up != null && up.Value != null)
+				syncUserInfo = up.Value.ToString();
+		}
+
+		/// <summary>Shows the item's link in its memo user properties: "database:id" and the user; the caller saves the item.</summary>
+		public static void SetMemoOnlyDBIDUserProperty(object item, string id)
+		{
+			UserProperties ups = UserPropertiesOf(item);
+			if (ups == null)
+				return;
+			ups.Add(MemoDBInfoProperty, OlUserPropertyType.olText, false, null).Value = SqlData.WSParseLoginInfo.DatabaseName + ":" + id;
+			ups.Add(MemoUserInfoProperty, OlUserPropertyType.olText, false, null).Value = SqlData.WSParseLoginInfo.UserName;
+		}
+
+		/// <summary>The SMTP address in "Name &lt;address&gt;" or a bare address; empty when there is none.</summary>
+		public static string GetSMTPEmailAddrOfResolvableString(string address)
+		{
+			if (address == null)
+				return string.Empty;
+			string s = address.Trim();
+			int lt = s.LastIndexOf('<');
+			if (lt >= 0 && s.EndsWith(">"))
+				s = s.Substring(lt + 1, s.Length - lt - 2).Trim();
+			return s.IndexOf('@') > 0 ? s : string.Empty;
+		}
+
+		public static string GetSenderstSMTPEmailAddr(MailItem msg)
+		{
+			return GetSMTPEmailAddrOfResolvableString(msg.SenderEmailAddress);
+		}
+
+		public static string GetSMTPEmailAddressesOfAllRecipients(MailItem msg) { throw new NotImplementedException(EmailIssue); }
+		public static long FlagAndTagMsgWithDBLookup(MailItem msg) { throw new NotImplementedException(EmailIssue); }
+		public static string BuildEmailAutoActivityHeader(MailItem msg, bool sendevent) { throw new NotImplementedException(EmailIssue); }
+		public static string BuildEmailAutoActivityFooter(MailItem msg) { throw new NotImplementedException(EmailIssue); }
+		public static long ProcessEmail(IntPtr hWnd, MailItem msg, AddPersonsOptions options, int itemcount) { throw new NotImplementedException(EmailIssue); }
+		public static long ProcessSelectedText(IntPtr hWnd, string storeID, MailItem msg, AddPersonsOptions options, int itemcount) { throw new NotImplementedException(EmailIssue); }
+		public static void ProcessAddEmailAttachmentsToRecord(MailItem msg, int itemcount) { throw new NotImplementedException(EmailIssue); }
+		public static int ImportAllAttachmentsToDataBase(Attachments attachments, ImpDoc impdoc) { throw new NotImplementedException(EmailIssue); }
+		public static void OnPersonCreatedMsgBoxAndPersonsFormHandling(int id, string displayPersonsForm) { throw new NotImplementedException(EmailIssue); }
+
+		public static void LookupDBRecordForObject(object item) { throw new NotImplementedException(MainProgramIssue); }
+		public static void LookupDBRecordForEmailDomain(string address, string source) { throw new NotImplementedException(MainProgramIssue); }
+		public static void LookupSearchWhere(string where) { throw new NotImplementedException(MainProgramIssue); }
+		public static void OpenPersonsForm(int id, string mode) { throw new NotImplementedException(MainProgramIssue); }
+		public static void OpenActivityWindowForSelectedItems() { throw new NotImplementedException(MainProgramIssue); }
+		public static void SendDBRecordChanged(int table, int change, string id) { throw new NotImplementedException(MainProgramIssue); }
+	}
+}

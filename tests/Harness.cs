@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Extensibility;
+using Microsoft.Office.Core;
+using Microsoft.Win32;
+using Outlook = Microsoft.Office.Interop.Outlook;
+
+namespace PrineVio.Tests
+{
+	/// <summary>
+	/// Runs the add-in as the host does: a SQL Server stand-in on a free port with a fresh
+	/// database, the Outlook stand-in over a temporary store, Connect loaded as an add-in, and
+	/// the dialogs answered from a timer on the one UI thread all tests share.
+	/// </summary>
+	public class Harness : IDisposable
+	{
+		private static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+		private static readonly Thread ui;
+
+		static Harness()
+		{
+			ui = new Thread(() => { foreach (Action a in queue.GetConsumingEnumerable()) a(); }) { IsBackground = true };
+			ui.SetApartmentState(ApartmentState.STA);
+			ui.Start();
+		}
+
+		public string Dir = Path.Combine(Path.GetTempPath(), "prinevio-test-" + Guid.NewGuid().ToString("N"));
+		public int Port;
+		public Outlook.Application App;
+		public IDTExtensibility2 AddIn;
+		/// <summary>Answers the next dialogs: each gets the open form and returns true once it handled it.</summary>
+		public Queue<Func<Form, bool>> Answers = new Queue<Func<Form, bool>>();
+		/// <summary>The text of every message box shown.</summary>
+		public List<string> Messages = new List<string>();
+
+		public Harness(string rowsSql = null, int version = 11, bool login = true)
+		{
+			Directory.CreateDirectory(Dir);
+			string db = Path.Combine(Dir, "winsearch.db");
+			if (rowsSql != null)
+			{
+				File.WriteAllText(Path.Combine(Dir, "rows.sql"), rowsSql);
+				SqlServerStandIn.Program.Main(new[] { "--db", db, "--exec", Path.Combine(Dir, "rows.sql") });
+			}
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			new Thread(() => SqlServerStandIn.Program.Main(new[] { "--port", Port.ToString(), "--db", db })) { IsBackground = true }.Start();
+			for (int i = 0; i < 50 && !Listening(); i++)
+				Thread.Sleep(100);
+
+			Registry.CurrentUser.DeleteSubKeyTree(@"Software\Fabrikam Labs", false);
+			Registry.CurrentUser.CreateSubKey(WSOffice.WSLoginInfo.RegistryKey).SetValue("Server", "127.0.0.1," + Port);
+			WSOffice.WSLoginInfo.Logout();
+			Answers.Enqueue(login ? Login("wsuser", "wspass") : Press("WinSearch Login", "Cancel"));
+			Run(() =>
+			{
+				App = new Outlook.Application(Path.Combine(Dir, "store.xml"), version);
+				AddIn = (IDTExtensibility2)Activator.CreateInstance(Type.GetType("PrineVio.Connect, PrineVio", true));
+				Array custom = new object[0];
+				AddIn.OnConnection(App, ext_ConnectMode.ext_cm_Startup, AddIn, ref custom);
+				AddIn.OnStartupComplete(ref custom);
+			});
+		}
+
+		private bool Listening()
+		{
+			try
+			{
+				using (TcpClient c = new TcpClient())
+				{
+					c.Connect(IPAddress.Loopback, Port);
+					return true;
+				}
+			}
+			catch (SocketException)
+			{
+				return false;
+			}
+		}
+
+		/// <summary>Runs the action on the UI thread with the dialog timer going; rethrows what it throws.</summary>
+		public void Run(Action action)
+		{
+			Exception error = null;
+			using (ManualResetEvent done = new ManualResetEvent(false))
+			{
+				queue.Add(() =>
+				{
+					System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+					timer.Tick += delegate { Answer(); };
+					timer.Start();
+					try { action(); }
+					catch (Exception e) { error = e; }
+					finally { timer.Stop(); timer.Dispose(); done.Set(); }
+				});
+				if (!done.WaitOne(TimeSpan.FromSeconds(40)))
+					throw new TimeoutException("The UI action did not finish; open forms: " +
+						string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.Text)) + "; answers left: " + Answers.Count +
+						"; messages: " + string.Join(" | ", Messages));
+			}
+			if (error != null)
+				throw new Exception("UI action failed", error);
+		}
+
+		private bool answering;
+
+		private void Answer()
+		{
+			if (answering)
+				return;
+			answering = true;
+			try
+			{
+				foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+				{
+					if (!f.Visible)
+						continue;
+					string text = MessageText(f);
+					if (text != null && !"seen".Equals(f.Tag))
+					{
+						f.Tag = "seen";
+						Messages.Add(text);
+					}
+					if (Answers.Count > 0 && Answers.Peek()(f))
+					{
+						Answers.Dequeue();
+						return;
+					}
+				}
+			}
+			finally
+			{
+				answering = false;
+			}
+		}
+
+		/// <summary>The text of a message box, null for any other form.</summary>
+		public static string MessageText(Form f)
+		{
+			FieldInfo field = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+			return field == null ? null : (string)field.GetValue(f);
+		}
+
+		/// <summary>Presses the button of that text in a message box or dialog whose text or title contains what.</summary>
+		public static Func<Form, bool> Press(string what, string button)
+		{
+			return f =>
+			{
+				string text = MessageText(f) ?? "";
+				if (!text.Contains(what) && !f.Text.Contains(what))
+					return false;
+				Button b = Buttons(f).FirstOrDefault(x => x.Text.Replace("&", "") == button);
+				if (b == null)
+					return false;
+				Push(b);
+				return true;
+			};
+		}
+
+		/// <summary>Clicks the button once the timer's tick is over, so a dialog it opens gets its own answers.</summary>
+		public static void Push(Button b)
+		{
+			b.BeginInvoke((Action)(() => b.PerformClick()));
+		}
+
+		public static void Push(Control parent, string button)
+		{
+			Push(Buttons(parent).First(b => b.Text.Replace("&", "") == button));
+		}
+
+		public static Func<Form, bool> Login(string user, string password)
+		{
+			return f =>
+			{
+				if (f.Text != "WinSearch Login")
+					return false;
+				TextBox[] boxes = f.Controls.OfType<TextBox>().ToArray();
+				boxes[2].Text = user;
+				boxes[3].Text = password;
+				Push((Button)f.AcceptButton);
+				return true;
+			};
+		}
+
+		public static IEnumerable<Button> Buttons(Control c)
+		{
+			foreach (Control child in c.Controls)
+			{
+				if (child is Button)
+					yield return (Button)child;
+				foreach (Button b in Buttons(child))
+					yield return b;
+			}
+		}
+
+		public static IEnumerable<T> ControlsOf<T>(Control c) where T : Control
+		{
+			foreach (Control child in c.Controls)
+			{
+				if (child is T)
+					yield return (T)child;
+				foreach (T t in ControlsOf<T>(child))
+					yield return t;
+			}
+		}
+
+		/// <summary>Executes the add-in's button with that caption, as a click in the explorer does.</summary>
+		public void Click(string caption)
+		{
+			CommandBarButton button = Find(App.ActiveExplorer().CommandBars.Cast<CommandBar>().SelectMany(b => b.Controls.Cast<CommandBarControl>()), caption);
+			if (button == null)
+				throw new ArgumentException("No button " + caption);
+			Run(() => button.Execute());
+		}
+
+		public static CommandBarButton Find(IEnumerable<CommandBarControl> controls, string caption)
+		{
+			foreach (CommandBarControl c in controls)
+			{
+				if (c is CommandBarButton && c.Caption == caption)
+					return (CommandBarButton)c;
+				if (c is CommandBarPopup)
+				{
+					CommandBarButton b = Find(((CommandBarPopup)c).Controls.Cast<CommandBarControl>(), caption);
+					if (b != null)
+						return b;
+				}
+			}
+			return null;
+		}
+
+		public Outlook.MAPIFolder Folder(Outlook.OlDefaultFolders which)
+		{
+			return App.Session.GetDefaultFolder(which);
+		}
+
+		/// <summary>Closes the explorer as the user does, which shuts the add-in down.</summary>
+		public void Dispose()
+		{
+			Run(() =>
+			{
+				App.ActiveExplorer()?.Close();
+				Array custom = new object[0];
+				AddIn.OnBeginShutdown(ref custom);
+				AddIn.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
+				App.Quit();
+			});
+		}
+	}
+}
