@@ -20,8 +20,30 @@ namespace WSOffice
 		public string DatabaseName;
 		public string UserName;
 		private string password;
-		/// <summary>The main program's window, non-zero while it runs.</summary>
-		public int hWndWSMain;
+		/// <summary>
+		/// Non-zero while the main program runs: it answers on 127.0.0.1 at the port of the
+		/// registry value WSMainPort under HKCU\Software\Fabrikam Labs\WinSearch (5077 when not set).
+		/// </summary>
+		public int hWndWSMain
+		{
+			get
+			{
+				RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Fabrikam Labs\WinSearch");
+				int port = key == null ? 5077 : Convert.ToInt32(key.GetValue("WSMainPort", 5077));
+				try
+				{
+					using (System.Net.Sockets.TcpClient c = new System.Net.Sockets.TcpClient())
+					{
+						c.Connect(System.Net.IPAddress.Loopback, port);
+						return 1;
+					}
+				}
+				catch (System.Net.Sockets.SocketException)
+				{
+					return 0;
+				}
+			}
+		}
 
 		/// <summary>The connection string of the session's login ("" when there is none).</summary>
 		public static string SessionConnectionString { get { return session == null ? "" : session.ToString(); } }

@@ -1,6 +1,11 @@
 using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
+using Microsoft.Win32;
 using WSOffice;
 
 namespace PrineVio
@@ -12,7 +17,6 @@ namespace PrineVio
 	/// </summary>
 	public class WSParse
 	{
-		private const string MainProgramIssue = "Main program stand-in, Run main program, Lookup Sender / by Domain, Create Activity, open-record requests";
 		private const string EmailIssue = "Email processing: Process Email(s), Selected Text, Folder, Attachments, monitored folders, flag and tag, mail activities";
 		public const string MemoDBInfoProperty = "WS Sync DB Info";
 		public const string MemoUserInfoProperty = "WS Sync User";
@@ -46,10 +50,10 @@ namespace PrineVio
 				&& String.Compare(RegData.PrimaryDatabase, SqlData.WSParseLoginInfo.DatabaseName, true) != 0)
 			{
 				if (bAsk)
-					System.Windows.Forms.MessageBox.Show("You are logged in to the database \"" + SqlData.WSParseLoginInfo.DatabaseName +
+					MessageBox.Show("You are logged in to the database \"" + SqlData.WSParseLoginInfo.DatabaseName +
 						"\", but the Outlook Add-In works with the primary database \"" + RegData.PrimaryDatabase + "\" only.\n\n" +
 						"Log in to the primary database, or change it in Options.", "WinSearch",
-						System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+						MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return false;
 			}
 			return true;
@@ -194,11 +198,138 @@ namespace PrineVio
 		public static int ImportAllAttachmentsToDataBase(Attachments attachments, ImpDoc impdoc) { throw new NotImplementedException(EmailIssue); }
 		public static void OnPersonCreatedMsgBoxAndPersonsFormHandling(int id, string displayPersonsForm) { throw new NotImplementedException(EmailIssue); }
 
-		public static void LookupDBRecordForObject(object item) { throw new NotImplementedException(MainProgramIssue); }
-		public static void LookupDBRecordForEmailDomain(string address, string source) { throw new NotImplementedException(MainProgramIssue); }
-		public static void LookupSearchWhere(string where) { throw new NotImplementedException(MainProgramIssue); }
-		public static void OpenPersonsForm(int id, string mode) { throw new NotImplementedException(MainProgramIssue); }
-		public static void OpenActivityWindowForSelectedItems() { throw new NotImplementedException(MainProgramIssue); }
-		public static void SendDBRecordChanged(int table, int change, string id) { throw new NotImplementedException(MainProgramIssue); }
+		/// <summary>
+		/// Sends one request line to the main program (on 127.0.0.1, port WSMainPort of the
+		/// WinSearch registry key); false, after saying so when bWhine, when it isn't running.
+		/// </summary>
+		private static bool SendToWSMain(string request, bool bWhine)
+		{
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Fabrikam Labs\WinSearch");
+			int port = key == null ? 5077 : Convert.ToInt32(key.GetValue("WSMainPort", 5077));
+			try
+			{
+				using (TcpClient client = new TcpClient())
+				{
+					client.Connect(IPAddress.Loopback, port);
+					StreamWriter writer = new StreamWriter(client.GetStream());
+					writer.WriteLine(request.Replace("\r", " ").Replace("\n", " "));
+					writer.Flush();
+					new StreamReader(client.GetStream()).ReadLine();
+				}
+				return true;
+			}
+			catch (SocketException)
+			{
+				if (bWhine)
+					MessageBox.Show("The main WinSearch program is not running.\n\nPlease start WinSearch and try again.",
+						"WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Information);
+				return false;
+			}
+		}
+
+		/// <summary>The database record of a mail's sender, a contact or an appointment, opened in the main program.</summary>
+		public static void LookupDBRecordForObject(object item)
+		{
+			string linked = GetStringFromObjectsMAPIProperties(item, WSItemProps.WSID);
+			string address = null;
+			if (item is MailItem)
+				address = GetSenderstSMTPEmailAddr((MailItem)item);
+			else if (item is ContactItem)
+				address = GetSMTPEmailAddrOfResolvableString(((ContactItem)item).Email1Address);
+			if (!(item is MailItem) && linked != null && linked.Length > 0)
+			{
+				OpenPersonsForm(Convert.ToInt32(linked), "Always");
+				return;
+			}
+			if (address == null || address.Length == 0)
+			{
+				MessageBox.Show("This item has no email address or database link to look up.", "WinSearch",
+					MessageBoxButtons.OK, MessageBoxIcon.Information);
+				return;
+			}
+			int id = 0, cat = 0;
+			string fullname = null;
+			int count = SqlData.GetIDFromEmailAddress(address, ref id, ref cat, ref fullname);
+			if (count == 1 && id > 0)
+				OpenPersonsForm(id, "Always");
+			else if (count > 1)
+				LookupSearchWhere("ID IN (SELECT ID FROM EMAILADDRESSES WHERE EMAILADDRESS = '" + address.Replace("'", "''") + "')");
+			else
+				MessageBox.Show("No WinSearch record was found for " + address + ".", "WinSearch",
+					MessageBoxButtons.OK, MessageBoxIcon.Information);
+		}
+
+		/// <summary>The records whose email addresses are in the address's domain, as a search in the main program.</summary>
+		public static void LookupDBRecordForEmailDomain(string address, string source)
+		{
+			int at = address == null ? -1 : address.LastIndexOf('@');
+			if (at < 0 || at == address.Length - 1)
+			{
+				MessageBox.Show("The " + source + " has no email address with a domain to look up.", "WinSearch",
+					MessageBoxButtons.OK, MessageBoxIcon.Information);
+				return;
+			}
+			string match = "'%" + address.Substring(at).Replace("'", "''") + "'";
+			if (WSSqlFuncs.SelectCountFromTable("EMAILADDRESSES", "EMAILADDRESS LIKE " + match, SqlData.WSParseLoginInfo.ToString()) <= 0)
+			{
+				MessageBox.Show("No WinSearch records were found for the domain " + address.Substring(at + 1) + ".", "WinSearch",
+					MessageBoxButtons.OK, MessageBoxIcon.Information);
+				return;
+			}
+			LookupSearchWhere("ID IN (SELECT ID FROM EMAILADDRESSES WHERE EMAILADDRESS LIKE " + match + ")");
+		}
+
+		public static void LookupSearchWhere(string where)
+		{
+			SendToWSMain("SEARCH PERSONS WHERE " + where, true);
+		}
+
+		/// <summary>Has the main program open the Persons record: mode Always, Never, or Prompt (asks first).</summary>
+		public static void OpenPersonsForm(int id, string mode)
+		{
+			if (mode == "Never")
+				return;
+			if (mode == "Prompt" && MessageBox.Show("Open the WinSearch record " + id.ToString() + " now?", "WinSearch",
+				MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+				return;
+			SendToWSMain("OPEN PERSONS " + id.ToString(), true);
+		}
+
+		/// <summary>A new activity in the main program for the selected mails, contacts and appointments, with their persons.</summary>
+		public static void OpenActivityWindowForSelectedItems()
+		{
+			StringBuilder persons = new StringBuilder();
+			string subject = null;
+			foreach (object item in Connect.applicationObject.ActiveExplorer().Selection)
+			{
+				string id = GetStringFromObjectsMAPIProperties(item, WSItemProps.WSID);
+				if (item is MailItem)
+				{
+					MailItem msg = (MailItem)item;
+					int nid = 0, cat = 0;
+					string fullname = null;
+					if (SqlData.GetIDFromEmailAddress(GetSenderstSMTPEmailAddr(msg), ref nid, ref cat, ref fullname) == 1)
+						id = nid.ToString();
+					subject = subject ?? msg.Subject;
+				}
+				else if (item is AppointmentItem)
+					subject = subject ?? ((AppointmentItem)item).Subject;
+				if (id != null && id.Length > 0)
+					persons.Append(persons.Length > 0 ? "," : "").Append(id);
+			}
+			if (persons.Length == 0 && subject == null)
+			{
+				MessageBox.Show("Please select the emails, contacts or appointments for the new activity.", "WinSearch",
+					MessageBoxButtons.OK, MessageBoxIcon.Information);
+				return;
+			}
+			SendToWSMain("NEW ACTIVITY PERSONS " + persons.ToString() + " SUBJECT " + (subject ?? ""), true);
+		}
+
+		/// <summary>Tells a running main program that a record changed (change 2: updated).</summary>
+		public static void SendDBRecordChanged(int table, int change, string id)
+		{
+			SendToWSMain("CHANGED " + WSTables.TableName(table) + " " + id + " " + change.ToString(), false);
+		}
 	}
 }

@@ -13,6 +13,9 @@ using Microsoft.Office.Core;
 using Microsoft.Win32;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
+// The add-in keeps its state in statics, as in Outlook where one copy runs: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace PrineVio.Tests
 {
 	/// <summary>
@@ -41,7 +44,10 @@ namespace PrineVio.Tests
 		/// <summary>The text of every message box shown.</summary>
 		public List<string> Messages = new List<string>();
 
-		public Harness(string rowsSql = null, int version = 11, bool login = true)
+		/// <summary>The requests the main program's stand-in received.</summary>
+		public List<string> MainRequests = new List<string>();
+
+		public Harness(string rowsSql = null, int version = 11, bool login = true, Action<RegistryKey> settings = null)
 		{
 			Directory.CreateDirectory(Dir);
 			string db = Path.Combine(Dir, "winsearch.db");
@@ -50,17 +56,20 @@ namespace PrineVio.Tests
 				File.WriteAllText(Path.Combine(Dir, "rows.sql"), rowsSql);
 				SqlServerStandIn.Program.Main(new[] { "--db", db, "--exec", Path.Combine(Dir, "rows.sql") });
 			}
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			Port = FreePort();
 			new Thread(() => SqlServerStandIn.Program.Main(new[] { "--port", Port.ToString(), "--db", db })) { IsBackground = true }.Start();
 			for (int i = 0; i < 50 && !Listening(); i++)
 				Thread.Sleep(100);
 
-			Registry.CurrentUser.DeleteSubKeyTree(@"Software\Fabrikam Labs", false);
+			Clear(Registry.CurrentUser.CreateSubKey(@"Software\Fabrikam Labs"));
 			Registry.CurrentUser.CreateSubKey(WSOffice.WSLoginInfo.RegistryKey).SetValue("Server", "127.0.0.1," + Port);
 			WSOffice.WSLoginInfo.Logout();
+			if (settings != null)
+				using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Fabrikam Labs\WinSearch"))
+				{
+					settings(key);
+					key.Flush();
+				}
 			Answers.Enqueue(login ? Login("wsuser", "wspass") : Press("WinSearch Login", "Cancel"));
 			Run(() =>
 			{
@@ -70,6 +79,53 @@ namespace PrineVio.Tests
 				AddIn.OnConnection(App, ext_ConnectMode.ext_cm_Startup, AddIn, ref custom);
 				AddIn.OnStartupComplete(ref custom);
 			});
+		}
+
+		/// <summary>Removes every value below the key (Mono's registry keeps deleted keys in use, so the keys stay).</summary>
+		private static void Clear(RegistryKey key)
+		{
+			foreach (string name in key.GetValueNames())
+				key.DeleteValue(name);
+			foreach (string sub in key.GetSubKeyNames())
+				using (RegistryKey child = key.OpenSubKey(sub, true))
+					Clear(child);
+			key.Flush();
+		}
+
+		public static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		/// <summary>Runs the main program's stand-in in this process on a free port, recording its requests.</summary>
+		public void StartMainProgram()
+		{
+			int port = FreePort();
+			Registry.CurrentUser.CreateSubKey(@"Software\Fabrikam Labs\WinSearch").SetValue("WSMainPort", port);
+			WSMainStandIn.Program.Serve(port, line => { lock (MainRequests) MainRequests.Add(line); });
+		}
+
+		/// <summary>A mail from that sender in the Inbox, selected in the explorer.</summary>
+		public Outlook.MailItem SelectNewMail(string from, string subject)
+		{
+			Outlook.MailItem m = null;
+			Run(() =>
+			{
+				m = (Outlook.MailItem)Folder(Outlook.OlDefaultFolders.olFolderInbox).Items.Add();
+				m.SenderEmailAddress = from;
+				m.SenderName = from;
+				m.SenderEmailType = "SMTP";
+				m.Subject = subject;
+				m.ReceivedTime = DateTime.Now;
+				m.Save();
+				App.ActiveExplorer().CurrentFolder = Folder(Outlook.OlDefaultFolders.olFolderInbox);
+				App.ActiveExplorer().AddToSelection(m);
+			});
+			return m;
 		}
 
 		private bool Listening()
