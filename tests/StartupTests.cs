@@ -21,7 +21,7 @@ namespace PrineVio.Tests
 				Assert.NotNull(mailbox.Folders[OfficeUI.sProcessedFolderName]);
 			}
 			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Fabrikam Labs\WinSearch\PrineVio");
-			Assert.NotNull(key.GetValue("LastInboxStartupProcessingUTC"));
+			Assert.NotNull(key.GetValue("DisposeProcessed"));
 		}
 
 		[Fact]
