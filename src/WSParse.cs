@@ -188,8 +188,50 @@ namespace PrineVio
 			return GetSMTPEmailAddrOfResolvableString(msg.SenderEmailAddress);
 		}
 
+		/// <summary>
+		/// Looks the sender up in the database and writes the sender properties (ID, entity type,
+		/// database, status, category); with FlagEmailFoundInDB set, a known sender's mail is
+		/// flagged in the multiple, applicant or contact colour. Returns the number of hits
+		/// (negative when the lookup failed); the caller saves the mail.
+		/// </summary>
+		public static long FlagAndTagMsgWithDBLookup(MailItem msg)
+		{
+			int id = 0, cat = 0;
+			string fullname = null;
+			int hits = SqlData.GetIDFromEmailAddress(GetSenderstSMTPEmailAddr(msg), ref id, ref cat, ref fullname);
+			int status = hits < 0 ? DBStatus.FailureOnLookup : hits == 0 ? DBStatus.FoundNothing
+				: hits > 1 ? DBStatus.FoundMultiple : DBStatus.FoundPerson;
+			SetStringInObjectsMAPIProperties(msg, status.ToString(), WSItemProps.SenderStatus);
+			SetStringInObjectsMAPIProperties(msg, hits == 1 ? id.ToString() : null, WSItemProps.SenderID);
+			SetStringInObjectsMAPIProperties(msg, hits == 1 ? "$PER$" : null, WSItemProps.SenderEntType);
+			SetStringInObjectsMAPIProperties(msg, hits > 0 ? SqlData.WSParseLoginInfo.DatabaseName : null, WSItemProps.SenderDB);
+			SetStringInObjectsMAPIProperties(msg, hits == 1 ? cat.ToString() : null, WSItemProps.SenderCategory);
+			if (RegData.FlagEmailFoundInDB && hits > 0)
+			{
+				string color = hits > 1 ? RegData.MultipleFlagColor
+					: cat == WSCategories.ToConstant("Applicant") ? RegData.ApplicantFlagColor : RegData.ContactFlagColor;
+				SetFlagColor(msg, color);
+			}
+			return hits;
+		}
+
+		/// <summary>Sets the mail's flag to one of the Flags labels; "No Change" leaves it.</summary>
+		private static void SetFlagColor(MailItem msg, string color)
+		{
+			switch (color)
+			{
+				case "No Change": return;
+				case "Red": msg.FlagIcon = OlFlagIcon.olRedFlagIcon; break;
+				case "Blue": msg.FlagIcon = OlFlagIcon.olBlueFlagIcon; break;
+				case "Yellow": msg.FlagIcon = OlFlagIcon.olYellowFlagIcon; break;
+				case "Green": msg.FlagIcon = OlFlagIcon.olGreenFlagIcon; break;
+				case "Orange": msg.FlagIcon = OlFlagIcon.olOrangeFlagIcon; break;
+				case "Purple": msg.FlagIcon = OlFlagIcon.olPurpleFlagIcon; break;
+				default: msg.FlagIcon = OlFlagIcon.olNoFlagIcon; break;
+			}
+		}
+
 		public static string GetSMTPEmailAddressesOfAllRecipients(MailItem msg) { throw new NotImplementedException(EmailIssue); }
-		public static long FlagAndTagMsgWithDBLookup(MailItem msg) { throw new NotImplementedException(EmailIssue); }
 		public static string BuildEmailAutoActivityHeader(MailItem msg, bool sendevent) { throw new NotImplementedException(EmailIssue); }
 		public static string BuildEmailAutoActivityFooter(MailItem msg) { throw new NotImplementedException(EmailIssue); }
 		public static long ProcessEmail(IntPtr hWnd, MailItem msg, AddPersonsOptions options, int itemcount) { throw new NotImplementedException(EmailIssue); }

@@ -1,0 +1,44 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+using Outlook = Microsoft.Office.Interop.Outlook;
+
+namespace PrineVio.Tests
+{
+	public class MailTests
+	{
+		private const string Rows = "INSERT INTO PERSONS (ID, FIRSTNAME, LASTNAME, CATEGORY) VALUES (1001, 'Ann', 'Lee', 1);" +
+			"INSERT INTO PERSONS (ID, FIRSTNAME, LASTNAME, CATEGORY) VALUES (1002, 'Bob', 'Ray', 2);" +
+			"INSERT INTO EMAILADDRESSES (REPLICID, ID, ENTITYTYPE, EMAILADDRESS) VALUES (3001, 1001, '$PER$', 'ann@example.com');" +
+			"INSERT INTO EMAILADDRESSES (REPLICID, ID, ENTITYTYPE, EMAILADDRESS) VALUES (3002, 1002, '$PER$', 'bob@example.com');";
+
+		private static Outlook.MailItem Receive(Harness h, string from)
+		{
+			string incoming = Path.Combine(h.Dir, "incoming");
+			Directory.CreateDirectory(incoming);
+			File.WriteAllText(Path.Combine(incoming, "a.msg.txt"), "From: " + from + "\nSubject: Hello\n\nBody\n");
+			h.Run(() => h.App.Session.SendAndReceive(false));
+			return (Outlook.MailItem)h.Folder(Outlook.OlDefaultFolders.olFolderInbox).Items.Cast<object>().Last();
+		}
+
+		[Fact]
+		public void NewMailIsTaggedWithTheSendersRecordAndFlaggedByCategory()
+		{
+			using (Harness h = new Harness(Rows))
+			{
+				Outlook.MailItem ann = Receive(h, "Ann Lee <ann@example.com>");
+				Assert.Equal("1001", WSParse.GetStringFromObjectsMAPIProperties(ann, WSItemProps.SenderID));
+				Assert.Equal(DBStatus.FoundPerson.ToString(), WSParse.GetStringFromObjectsMAPIProperties(ann, WSItemProps.SenderStatus));
+				Assert.Equal(Outlook.OlFlagIcon.olRedFlagIcon, ann.FlagIcon);
+
+				Outlook.MailItem bob = Receive(h, "bob@example.com");
+				Assert.Equal(Outlook.OlFlagIcon.olBlueFlagIcon, bob.FlagIcon);
+
+				Outlook.MailItem stranger = Receive(h, "who@nowhere.example");
+				Assert.Equal(DBStatus.FoundNothing.ToString(), WSParse.GetStringFromObjectsMAPIProperties(stranger, WSItemProps.SenderStatus));
+				Assert.Null(WSParse.GetStringFromObjectsMAPIProperties(stranger, WSItemProps.SenderID));
+				Assert.Equal(Outlook.OlFlagIcon.olNoFlagIcon, stranger.FlagIcon);
+			}
+		}
+	}
+}
