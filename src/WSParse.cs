@@ -191,8 +191,8 @@ namespace PrineVio
 		/// <summary>
 		/// Looks the sender up in the database and writes the sender properties (ID, entity type,
 		/// database, status, category); with FlagEmailFoundInDB set, a known sender's mail is
-		/// flagged in the multiple, applicant or contact colour. Returns the number of hits
-		/// (negative when the lookup failed); the caller saves the mail.
+		/// flagged in the multiple, applicant or contact colour, and the mail is saved. Returns the
+		/// number of hits (negative when the lookup failed).
 		/// </summary>
 		public static long FlagAndTagMsgWithDBLookup(MailItem msg)
 		{
@@ -212,6 +212,7 @@ namespace PrineVio
 					: cat == WSCategories.ToConstant("Applicant") ? RegData.ApplicantFlagColor : RegData.ContactFlagColor;
 				SetFlagColor(msg, color);
 			}
+			msg.Save();
 			return hits;
 		}
 

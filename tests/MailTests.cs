@@ -40,5 +40,21 @@ namespace PrineVio.Tests
 				Assert.Equal(Outlook.OlFlagIcon.olNoFlagIcon, stranger.FlagIcon);
 			}
 		}
+
+		[Fact]
+		public void LinkCheckOfSelectedEmailsTagsAndFlagsThem()
+		{
+			using (Harness h = new Harness(Rows))
+			{
+				Outlook.MailItem m = h.SelectNewMail("bob@example.com", "Re: offer");
+				h.Answers.Enqueue(Harness.Press("CONFIRM", "OK"));
+				h.Answers.Enqueue(Harness.Press("Processing Completed Successfully", "OK"));
+				h.Click(OfficeUI.sCheckFlagSelectedEmailsCaption);
+				Assert.Empty(h.Answers);
+				Assert.Equal("1002", WSParse.GetStringFromObjectsMAPIProperties(m, WSItemProps.SenderID));
+				Assert.Equal(Outlook.OlFlagIcon.olBlueFlagIcon, m.FlagIcon);
+				Assert.Contains("<f name=\"FlagIcon\" t=\"i\">5</f>", File.ReadAllText(Path.Combine(h.Dir, "store.xml")));
+			}
+		}
 	}
 }
