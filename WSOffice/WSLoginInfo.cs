@@ -20,6 +20,16 @@ namespace WSOffice
 		public string DatabaseName;
 		public string UserName;
 		private string password;
+		/// <summary>The main program's port on 127.0.0.1: WSMainPort under HKCU\Software\Fabrikam Labs\WinSearch, 5077 when not set.</summary>
+		public static int WSMainPort
+		{
+			get
+			{
+				RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Fabrikam Labs\WinSearch");
+				return key == null ? 5077 : Convert.ToInt32(key.GetValue("WSMainPort", 5077));
+			}
+		}
+
 		/// <summary>
 		/// Non-zero while the main program runs: it answers on 127.0.0.1 at the port of the
 		/// registry value WSMainPort under HKCU\Software\Fabrikam Labs\WinSearch (5077 when not set).
@@ -28,13 +38,11 @@ namespace WSOffice
 		{
 			get
 			{
-				RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Fabrikam Labs\WinSearch");
-				int port = key == null ? 5077 : Convert.ToInt32(key.GetValue("WSMainPort", 5077));
 				try
 				{
 					using (System.Net.Sockets.TcpClient c = new System.Net.Sockets.TcpClient())
 					{
-						c.Connect(System.Net.IPAddress.Loopback, port);
+						c.Connect(System.Net.IPAddress.Loopback, WSMainPort);
 						return 1;
 					}
 				}

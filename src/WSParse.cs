@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
-using Microsoft.Win32;
 using WSOffice;
 
 namespace PrineVio
@@ -247,13 +246,11 @@ namespace PrineVio
 		/// </summary>
 		private static bool SendToWSMain(string request, bool bWhine)
 		{
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Fabrikam Labs\WinSearch");
-			int port = key == null ? 5077 : Convert.ToInt32(key.GetValue("WSMainPort", 5077));
 			try
 			{
 				using (TcpClient client = new TcpClient())
 				{
-					client.Connect(IPAddress.Loopback, port);
+					client.Connect(IPAddress.Loopback, WSLoginInfo.WSMainPort);
 					StreamWriter writer = new StreamWriter(client.GetStream());
 					writer.WriteLine(request.Replace("\r", " ").Replace("\n", " "));
 					writer.Flush();
