@@ -34,6 +34,49 @@ namespace WSOffice
 				return cmd.ExecuteScalar();
 			}
 		}
+
+		/// <summary>Runs sql with the parameters @P0, @P1, ... taken in order from args; the number of rows it changed.</summary>
+		public static int ExecuteNonQuery(string connectionString, string sql, params object[] args)
+		{
+			using (SqlConnection cn = new SqlConnection(connectionString))
+			{
+				cn.Open();
+				return Command(cn, sql, args).ExecuteNonQuery();
+			}
+		}
+
+		public static object ExecuteScalar(string connectionString, string sql, params object[] args)
+		{
+			using (SqlConnection cn = new SqlConnection(connectionString))
+			{
+				cn.Open();
+				return Command(cn, sql, args).ExecuteScalar();
+			}
+		}
+
+		/// <summary>The reader closes its connection when it is closed.</summary>
+		public static SqlDataReader ExecuteReader(string connectionString, string sql, params object[] args)
+		{
+			SqlConnection cn = new SqlConnection(connectionString);
+			try
+			{
+				cn.Open();
+				return Command(cn, sql, args).ExecuteReader(CommandBehavior.CloseConnection);
+			}
+			catch
+			{
+				cn.Close();
+				throw;
+			}
+		}
+
+		private static SqlCommand Command(SqlConnection cn, string sql, object[] args)
+		{
+			SqlCommand cmd = new SqlCommand(sql, cn);
+			for (int i = 0; i < args.Length; i++)
+				cmd.Parameters.AddWithValue("@P" + i.ToString(), args[i] ?? DBNull.Value);
+			return cmd;
+		}
 	}
 
 	public class WSSqlFuncs

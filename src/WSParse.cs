@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
 using WSOffice;
@@ -16,7 +17,6 @@ namespace PrineVio
 	/// </summary>
 	public class WSParse
 	{
-		private const string EmailIssue = "Email processing: Process Email(s), Selected Text, Folder, Attachments, monitored folders, flag and tag, mail activities";
 		public const string MemoDBInfoProperty = "WS Sync DB Info";
 		public const string MemoUserInfoProperty = "WS Sync User";
 
@@ -231,14 +231,240 @@ namespace PrineVio
 			}
 		}
 
-		public static string GetSMTPEmailAddressesOfAllRecipients(MailItem msg) { throw new NotImplementedException(EmailIssue); }
-		public static string BuildEmailAutoActivityHeader(MailItem msg, bool sendevent) { throw new NotImplementedException(EmailIssue); }
-		public static string BuildEmailAutoActivityFooter(MailItem msg) { throw new NotImplementedException(EmailIssue); }
-		public static long ProcessEmail(IntPtr hWnd, MailItem msg, AddPersonsOptions options, int itemcount) { throw new NotImplementedException(EmailIssue); }
-		public static long ProcessSelectedText(IntPtr hWnd, string storeID, MailItem msg, AddPersonsOptions options, int itemcount) { throw new NotImplementedException(EmailIssue); }
-		public static void ProcessAddEmailAttachmentsToRecord(MailItem msg, int itemcount) { throw new NotImplementedException(EmailIssue); }
-		public static int ImportAllAttachmentsToDataBase(Attachments attachments, ImpDoc impdoc) { throw new NotImplementedException(EmailIssue); }
-		public static void OnPersonCreatedMsgBoxAndPersonsFormHandling(int id, string displayPersonsForm) { throw new NotImplementedException(EmailIssue); }
+		/// <summary>The SMTP addresses of the mail's recipients, ";"-separated.</summary>
+		public static string GetSMTPEmailAddressesOfAllRecipients(MailItem msg)
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (Recipient r in msg.Recipients)
+			{
+				string address = GetSMTPEmailAddrOfResolvableString(r.Address);
+				if (address.Length > 0)
+					sb.Append(sb.Length > 0 ? ";" : "").Append(address);
+			}
+			return sb.ToString();
+		}
+
+		public static string BuildEmailAutoActivityHeader(MailItem msg, bool sendevent)
+		{
+			return (sendevent ? "Email Sent" : "Email Received") + "\r\nFrom:\t" + msg.SenderName + " <" + GetSenderstSMTPEmailAddr(msg) +
+				">\r\nTo:\t" + msg.To + (String.IsNullOrEmpty(msg.CC) ? "" : "\r\nCC:\t" + msg.CC) +
+				"\r\nSubject:\t" + msg.Subject + "\r\nDate:\t" + msg.ReceivedTime.ToString() + "\r\n\r\n";
+		}
+
+		/// <summary>The names of the mail's attachments, after the body; empty when it has none.</summary>
+		public static string BuildEmailAutoActivityFooter(MailItem msg)
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (Attachment a in msg.Attachments)
+				sb.Append(sb.Length > 0 ? "\r\n\t" : "\r\n\r\nAttachments:\r\n\t").Append(a.FileName);
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// Files the sender as a Persons record, with the mail's attachments (the resume) as its
+		/// documents; a mail without attachments is skipped as having no resume. See ProcessPerson.
+		/// </summary>
+		public static long ProcessEmail(IntPtr hWnd, MailItem msg, AddPersonsOptions options, int itemcount)
+		{
+			return ProcessPerson(msg, msg.SenderName, GetSenderstSMTPEmailAddr(msg), true, options, itemcount);
+		}
+
+		/// <summary>
+		/// Files the person whose name (the first line without an address) and email address the
+		/// user selected in the mail's open window, with the mail's attachments as documents.
+		/// </summary>
+		public static long ProcessSelectedText(IntPtr hWnd, string storeID, MailItem msg, AddPersonsOptions options, int itemcount)
+		{
+			string text = "";
+			foreach (Inspector i in Connect.applicationObject.Inspectors)
+				if (i.CurrentItem is MailItem && ((MailItem)i.CurrentItem).EntryID == msg.EntryID)
+					text = i.SelectedText;
+			string name = null;
+			foreach (string line in text.Split('\n'))
+				if (name == null && line.Trim().Length > 0 && line.IndexOf('@') < 0)
+					name = line.Trim();
+			if (name == null)
+			{
+				MessageBox.Show("Please open the email and select the text with the person's name and email address first.",
+					"WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return 1;
+			}
+			Match address = Regex.Match(text, @"[\w.+-]+@[\w-]+(\.[\w-]+)+");
+			return ProcessPerson(msg, name, address.Value, false, options, itemcount);
+		}
+
+		/// <summary>
+		/// Checks for duplicates per options.DupAction and creates the Persons record with its email
+		/// address, or takes the existing one, and imports the attachments. The outcome (LastAction
+		/// 0 created, 1 attachments added, 2 skipped as duplicate, 3 skipped without resume) goes
+		/// into the item properties; processed mails are flagged, and every mail is disposed of per
+		/// its outcome's setting. A single mail that created a record shows it. 0 unless there was a
+		/// problem.
+		/// </summary>
+		private static long ProcessPerson(MailItem msg, string name, string address, bool bNeedsResume, AddPersonsOptions options, int itemcount)
+		{
+			int action = -1;
+			int id = 0;
+			try
+			{
+				PersonsFullName pfn = new PersonsFullName(name);
+				if (bNeedsResume && msg.Attachments.Count == 0)
+					action = 3;
+				else if (pfn.Last == null)
+					WSErrLog.WriteMsgToLogFile("Process Email: no name found in \"" + name + "\"");
+				else if (msg.Attachments.Count > 0 && !SqlData.ImpDocsInfo.ImpDocsDirOk())
+					SqlData.ImpDocsInfo.DisplayImpDocsDirStatusMsg();
+				else
+				{
+					NameAddr na = new NameAddr();
+					na.Honorific = pfn.Honorific;
+					na.First = pfn.First;
+					na.Middle = pfn.Middle;
+					na.Last = pfn.Last;
+					int nDupID = 0;
+					ImpDoc impdoc = new ImpDoc();
+					WSProcWrapper.GetWinRunDefaults(ref impdoc);
+					WSProcWrapper.CheckForDuplicatesSimple(ref na, options.DupAction, ref nDupID, ref impdoc);
+					if (nDupID < 0)
+						action = 2;
+					else if (nDupID == 1)
+					{
+						id = impdoc.nEntID;
+						action = 1;
+					}
+					else
+					{
+						id = WSProcWrapper.AddNewPersonToDBSimple(ref na, ref options, "Added from WSOutlook Email");
+						if (id <= 0)
+							throw new Exception("Error Creating DB Persons Record (" + id.ToString() + ") for " + name);
+						if (address.Length > 0)
+						{
+							EmailAddresses.DBTableStruct dbts = new EmailAddresses.DBTableStruct();
+							dbts.ID = id;
+							dbts.ReplicID = WSSqlFuncs.GetNewDBEntityID(SqlData.WSParseLoginInfo.ToString(), "REPLIC_ID");
+							dbts.EntityType = "$PER$";
+							dbts.EmailAddress = address;
+							dbts.Description = "Primary";
+							EmailAddresses.InsertIntoDatabase(ref dbts, SqlData.WSParseLoginInfo.ToString());
+						}
+						action = 0;
+					}
+					if (id > 0 && msg.Attachments.Count > 0)
+					{
+						impdoc.nEntID = id;
+						impdoc.EntType = "$PER$";
+						impdoc.nIsPrimary = 1;
+						ImportAllAttachmentsToDataBase(msg.Attachments, impdoc);
+					}
+				}
+			}
+			catch (System.Exception e)
+			{
+				WSErrLog.ExceptionHandler(e);
+				action = -1;
+			}
+			RecordAndDisposeOfEmail(msg, action, id);
+			if (action == 0 && itemcount == 1)
+				OnPersonCreatedMsgBoxAndPersonsFormHandling(id, RegData.DisplayPersonsForm);
+			return action < 0 ? 1 : 0;
+		}
+
+		/// <summary>
+		/// Writes the outcome into the item properties (none for a problem, -1), flags a processed
+		/// mail, and leaves, moves or deletes it per the outcome's Dispose setting.
+		/// </summary>
+		private static void RecordAndDisposeOfEmail(MailItem msg, int action, int id)
+		{
+			if (action >= 0)
+			{
+				DateTime now = DateTime.Now;
+				SetStringInObjectsMAPIProperties(msg, action.ToString(), WSItemProps.LastAction);
+				SetStringInObjectsMAPIProperties(msg, id > 0 ? id.ToString() : null, WSItemProps.WSID);
+				SetStringInObjectsMAPIProperties(msg, id > 0 ? "$PER$" : null, WSItemProps.WSEntType);
+				SetStringInObjectsMAPIProperties(msg, id > 0 ? SqlData.WSParseLoginInfo.DatabaseName : null, WSItemProps.WSDB);
+				SetStringInObjectsMAPIProperties(msg, now.ToShortDateString(), WSItemProps.LastDate);
+				SetStringInObjectsMAPIProperties(msg, now.ToShortTimeString(), WSItemProps.LastTime);
+				SetStringInObjectsMAPIProperties(msg, ((MAPIFolder)msg.Parent).FolderPath, WSItemProps.LastFolder);
+			}
+			if (action == 0 || action == 1)
+				SetFlagColor(msg, RegData.AfterProcessingFlagColor);
+			msg.Save();
+			int[] dispose = { RegData.DisposeProcessed, RegData.DisposeAddExisting, RegData.DisposeSkippedDup, RegData.DisposeSkippedNoResume };
+			MAPIFolder[] folders = { OfficeUI.WSProcessedFolder, OfficeUI.WSProcessedFolder, OfficeUI.WSDuplicatesFolder, OfficeUI.WSSkippedFolder };
+			int how = action >= 0 ? dispose[action] : RegData.DisposeSkippedProblem;
+			if (how == DisposeEmail.Move)
+				msg.Move(action >= 0 ? folders[action] : OfficeUI.WSProblemFolder);
+			else if (how == DisposeEmail.Delete)
+				msg.Delete();
+		}
+
+		/// <summary>The sender's existing record gets the mail's attachments as its documents (LastAction 1).</summary>
+		public static void ProcessAddEmailAttachmentsToRecord(MailItem msg, int itemcount)
+		{
+			string address = GetSenderstSMTPEmailAddr(msg);
+			int id = 0, cat = 0;
+			string fullname = null;
+			int hits = SqlData.GetIDFromEmailAddress(address, ref id, ref cat, ref fullname);
+			string problem = msg.Attachments.Count == 0 ? "This email has no attachments to add." :
+				hits == 0 ? "No WinSearch record was found for the sender " + address + "." :
+				hits > 1 ? "Several WinSearch records have the sender's address " + address + ".\n\nPlease add the attachments in WinSearch." :
+				hits < 0 ? "The sender could not be looked up in WinSearch." : null;
+			if (problem != null)
+			{
+				MessageBox.Show(problem, "WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
+			ImpDoc impdoc = new ImpDoc();
+			WSProcWrapper.GetWinRunDefaults(ref impdoc);
+			impdoc.nEntID = id;
+			impdoc.EntType = "$PER$";
+			if (ImportAllAttachmentsToDataBase(msg.Attachments, impdoc) < 0)
+				return;
+			RecordAndDisposeOfEmail(msg, 1, id);
+			MessageBox.Show(msg.Attachments.Count.ToString() + " attachment(s) added to the WinSearch record of " + fullname + ".",
+				"WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Information);
+		}
+
+		/// <summary>
+		/// Saves each attachment into the import-documents directory as a document of impdoc's
+		/// record (table DOCUMENTS); the number imported, -1 after saying so when the directory
+		/// can't be used.
+		/// </summary>
+		public static int ImportAllAttachmentsToDataBase(Attachments attachments, ImpDoc impdoc)
+		{
+			if (!SqlData.ImpDocsInfo.ImpDocsDirOk())
+			{
+				SqlData.ImpDocsInfo.DisplayImpDocsDirStatusMsg();
+				return -1;
+			}
+			string cs = SqlData.WSParseLoginInfo.ToString();
+			int n = 0;
+			foreach (Attachment a in attachments)
+			{
+				int replicID = WSSqlFuncs.GetNewDBEntityID(cs, "REPLIC_ID");
+				string file = replicID.ToString() + "_" + Path.GetFileName(a.FileName);
+				a.SaveAsFile(Path.Combine(SqlData.ImpDocsInfo.ImpDocsDir, file));
+				SqlHelper.ExecuteNonQuery(cs, "INSERT INTO DOCUMENTS (REPLICID, ID, ENTITYTYPE, FILENAME, ISPRIMARY, PROCESSKW, ADDED) VALUES (@P0, @P1, @P2, @P3, @P4, @P5, @P6)",
+					replicID, impdoc.nEntID, impdoc.EntType, file, n == 0 ? impdoc.nIsPrimary : 0, impdoc.nProcessKW, DateTime.Now);
+				n++;
+			}
+			return n;
+		}
+
+		/// <summary>Says that the record was created and, per displayPersonsForm (Never, Always, Prompt), has the main program open it.</summary>
+		public static void OnPersonCreatedMsgBoxAndPersonsFormHandling(int id, string displayPersonsForm)
+		{
+			string created = "A new WinSearch Persons record was created (ID " + id.ToString() + ").";
+			if (displayPersonsForm == "Prompt")
+			{
+				if (MessageBox.Show(created + "\n\nOpen it now?", "WinSearch", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+					OpenPersonsForm(id, "Always");
+			}
+			else if (displayPersonsForm == "Never")
+				MessageBox.Show(created, "WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Information);
+			else
+				OpenPersonsForm(id, displayPersonsForm);
+		}
 
 		/// <summary>
 		/// Sends one request line to the main program (on 127.0.0.1, port WSMainPort of the

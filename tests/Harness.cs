@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -78,7 +79,18 @@ namespace PrineVio.Tests
 				Array custom = new object[0];
 				AddIn.OnConnection(App, ext_ConnectMode.ext_cm_Startup, AddIn, ref custom);
 				AddIn.OnStartupComplete(ref custom);
+				SqlData.ImpDocsInfo.ResetImpDocsDir();
 			});
+		}
+
+		/// <summary>The rows of the query on the session's database, each as its values joined by "|".</summary>
+		public List<string> Rows(string sql)
+		{
+			List<string> rows = new List<string>();
+			using (SqlDataReader r = WSOffice.SqlHelper.ExecuteReader(WSOffice.WSLoginInfo.SessionConnectionString, sql))
+				while (r.Read())
+					rows.Add(string.Join("|", Enumerable.Range(0, r.FieldCount).Select(i => Convert.ToString(r.GetValue(i)))));
+			return rows;
 		}
 
 		/// <summary>Removes every value below the key (Mono's registry keeps deleted keys in use, so the keys stay).</summary>
@@ -110,19 +122,22 @@ namespace PrineVio.Tests
 		}
 
 		/// <summary>A mail from that sender in the Inbox, selected in the explorer.</summary>
-		public Outlook.MailItem SelectNewMail(string from, string subject)
+		public Outlook.MailItem SelectNewMail(string from, string subject, string attachment = null)
 		{
 			Outlook.MailItem m = null;
 			Run(() =>
 			{
 				m = (Outlook.MailItem)Folder(Outlook.OlDefaultFolders.olFolderInbox).Items.Add();
 				m.SenderEmailAddress = from;
-				m.SenderName = from;
+				m.SenderName = from.Contains("<") ? from.Substring(0, from.IndexOf('<')).Trim() : from;
 				m.SenderEmailType = "SMTP";
 				m.Subject = subject;
 				m.ReceivedTime = DateTime.Now;
+				if (attachment != null)
+					m.Attachments.Add(attachment);
 				m.Save();
-				App.ActiveExplorer().CurrentFolder = Folder(Outlook.OlDefaultFolders.olFolderInbox);
+				if (App.ActiveExplorer().CurrentFolder != Folder(Outlook.OlDefaultFolders.olFolderInbox))
+					App.ActiveExplorer().CurrentFolder = Folder(Outlook.OlDefaultFolders.olFolderInbox);
 				App.ActiveExplorer().AddToSelection(m);
 			});
 			return m;
@@ -160,18 +175,28 @@ namespace PrineVio.Tests
 					finally { timer.Stop(); timer.Dispose(); done.Set(); }
 				});
 				if (!done.WaitOne(TimeSpan.FromSeconds(40)))
+				{
+					// Close what is left open, so that the next test finds the UI thread free.
+					abandon = true;
+					done.WaitOne(TimeSpan.FromSeconds(10));
+					abandon = false;
 					throw new TimeoutException("The UI action did not finish; open forms: " +
 						string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.Text)) + "; answers left: " + Answers.Count +
 						"; messages: " + string.Join(" | ", Messages));
+				}
 			}
 			if (error != null)
 				throw new Exception("UI action failed", error);
 		}
 
 		private bool answering;
+		private volatile bool abandon;
 
 		private void Answer()
 		{
+			if (abandon)
+				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+					f.Close();
 			if (answering)
 				return;
 			answering = true;

@@ -31,6 +31,9 @@ namespace PrineVio.Tests
 				Assert.Equal(DBStatus.FoundPerson.ToString(), WSParse.GetStringFromObjectsMAPIProperties(ann, WSItemProps.SenderStatus));
 				Assert.Equal(Outlook.OlFlagIcon.olRedFlagIcon, ann.FlagIcon);
 
+				h.Run(() => Actions.OnNewMailExEvent(ann.EntryID));
+				Assert.Equal(new[] { "EMAILIN|1001|1" }, h.Rows("SELECT A.ACTCODE, L.ENTID, L.ISPRIMARY FROM ACTIVITY A, ACTLINKS L WHERE L.ACTID = A.ID"));
+
 				Outlook.MailItem bob = Receive(h, "bob@example.com");
 				Assert.Equal(Outlook.OlFlagIcon.olBlueFlagIcon, bob.FlagIcon);
 
@@ -38,6 +41,25 @@ namespace PrineVio.Tests
 				Assert.Equal(DBStatus.FoundNothing.ToString(), WSParse.GetStringFromObjectsMAPIProperties(stranger, WSItemProps.SenderStatus));
 				Assert.Null(WSParse.GetStringFromObjectsMAPIProperties(stranger, WSItemProps.SenderID));
 				Assert.Equal(Outlook.OlFlagIcon.olNoFlagIcon, stranger.FlagIcon);
+			}
+		}
+
+		[Fact]
+		public void SentMailBecomesAnActivityOfItsRecipientsRecords()
+		{
+			using (Harness h = new Harness(Rows))
+			{
+				h.Run(() =>
+				{
+					Outlook.MailItem m = (Outlook.MailItem)h.App.CreateItem(Outlook.OlItemType.olMailItem);
+					m.To = "Bob Ray <bob@example.com>; ann@example.com";
+					m.Subject = "Offer";
+					m.Body = "Dear Bob";
+					m.Send();
+				});
+				Assert.Equal(new[] { "EMAILOUT|1002", "EMAILOUT|1001" },
+					h.Rows("SELECT A.ACTCODE, L.ENTID FROM ACTIVITY A, ACTLINKS L WHERE L.ACTID = A.ID ORDER BY L.ISPRIMARY DESC"));
+				Assert.Contains("Subject:\tOffer", h.Rows("SELECT NOTES FROM ACTIVITY").Single());
 			}
 		}
 

@@ -314,6 +314,45 @@ namespace Microsoft.Office.Interop.Outlook
 		public bool AllDayEvent { get { return Fields.ContainsKey("AllDayEvent") && (bool)Fields["AllDayEvent"]; } set { Set("AllDayEvent", value); } }
 		public bool ReminderSet { get { return Fields.ContainsKey("ReminderSet") && (bool)Fields["ReminderSet"]; } set { Set("ReminderSet", value); } }
 		public int ReminderMinutesBeforeStart { get { return I("ReminderMinutesBeforeStart"); } set { Set("ReminderMinutesBeforeStart", value); } }
+		/// <summary>The contacts linked to the appointment, kept in its field Links as ";"-separated entry ids.</summary>
+		public Links Links { get { return new Links(this); } }
+	}
+
+	public class Links : IEnumerable
+	{
+		private OutlookItem item;
+		internal Links(OutlookItem item) { this.item = item; }
+		private List<string> Ids
+		{
+			get { object v; return new List<string>((item.Fields.TryGetValue("Links", out v) ? (string)v : "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)); }
+		}
+		public int Count { get { return Ids.Count; } }
+		public Link this[object Index] { get { return new Link(Ids[Convert.ToInt32(Index) - 1]); } }
+		public Link Add(object Item)
+		{
+			List<string> ids = Ids;
+			string id = ((OutlookItem)Item).EntryID;
+			if (!ids.Contains(id))
+				ids.Add(id);
+			item.Fields["Links"] = string.Join(";", ids.ToArray());
+			return new Link(id);
+		}
+		public void Remove(object Index)
+		{
+			List<string> ids = Ids;
+			ids.RemoveAt(Convert.ToInt32(Index) - 1);
+			item.Fields["Links"] = string.Join(";", ids.ToArray());
+		}
+		public IEnumerator GetEnumerator() { return Ids.ConvertAll(id => new Link(id)).GetEnumerator(); }
+	}
+
+	/// <summary>A linked contact; Item is null once the contact is gone.</summary>
+	public class Link
+	{
+		private string id;
+		internal Link(string id) { this.id = id; }
+		public object Item { get { return Application.Current.Store.FindItem(id); } }
+		public string Name { get { ContactItem c = Item as ContactItem; return c == null ? "" : c.FullName; } }
 	}
 
 	public class Attachment

@@ -1,0 +1,130 @@
+using System;
+using System.Linq;
+using Xunit;
+using Outlook = Microsoft.Office.Interop.Outlook;
+
+namespace PrineVio.Tests
+{
+	public class CalendarTests
+	{
+		private static readonly string Tomorrow = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
+
+		private static readonly string Rows =
+			"INSERT INTO PERSONS (ID, FIRSTNAME, LASTNAME) VALUES (50, 'Ann', 'Lee');" +
+			"INSERT INTO ACTIVITY (ID, ACTCODE, TITLE, STAFF_REP, STARTDATE, ENDDATE) VALUES (80, 'APPT', 'Interview', 'wsuser', '" + Tomorrow + " 09:00', '" + Tomorrow + " 10:00');" +
+			"INSERT INTO ACTLINKS (ACTID, ENTID, ENTITYTYPE, ENTNAME, ISPRIMARY) VALUES (80, '50', '$PER$', 'Ann Lee', 1);" +
+			"INSERT INTO ACTIVITY (ID, ACTCODE, TITLE, STAFF_REP, STARTDATE) VALUES (81, 'EMAILIN', 'A mail', 'wsuser', '" + Tomorrow + " 08:00');";
+
+		private static void Synchronize(Harness h)
+		{
+			h.Answers.Enqueue(Harness.Press("Confirm:  Synchronize Calendar", "OK"));
+			h.Answers.Enqueue(Harness.Press("Processing Completed Successfully", "OK"));
+			h.Click(OfficeUI.sSynchronizeCaption);
+			Assert.Empty(h.Answers);
+		}
+
+		private static Outlook.AppointmentItem Appointment(Harness h, string subject)
+		{
+			return h.Folder(Outlook.OlDefaultFolders.olFolderCalendar).Items.Cast<Outlook.AppointmentItem>().Single(a => a.Subject == subject);
+		}
+
+		/// <summary>Makes the appointment look edited since its last sync, whose stamp is set back a minute.</summary>
+		private static void EditLater(Harness h, Outlook.AppointmentItem a, string location)
+		{
+			h.Run(() =>
+			{
+				string stamp = WSParse.GetStringFromObjectsMAPIProperties(a, WSItemProps.WSLastSyncUTC);
+				WSParse.SetStringInObjectsMAPIProperties(a, Convert.ToDateTime(stamp).AddMinutes(-1).ToString(), WSItemProps.WSLastSyncUTC);
+				a.Location = location;
+				a.Save();
+			});
+		}
+
+		[Fact]
+		public void SynchronizeImportsActivitiesAndTurnsNewAppointmentsIntoActivities()
+		{
+			using (Harness h = new Harness(Rows))
+			{
+				h.Run(() =>
+				{
+					Outlook.AppointmentItem a = (Outlook.AppointmentItem)h.Folder(Outlook.OlDefaultFolders.olFolderCalendar).Items.Add();
+					a.Subject = "Lunch";
+					a.Start = DateTime.Today.AddDays(2).AddHours(12);
+					a.End = a.Start.AddHours(1);
+					a.Save();
+				});
+				Synchronize(h);
+
+				Assert.Equal(new[] { "APPT|Lunch|wsuser" }, h.Rows("SELECT ACTCODE, TITLE, STAFF_REP FROM ACTIVITY WHERE ID > 100 AND ACTCODE = 'APPT'"));
+				Outlook.AppointmentItem interview = Appointment(h, "Interview");
+				Assert.Equal(DateTime.Today.AddDays(1).AddHours(9), interview.Start);
+				Assert.Equal("WinSearch", WSParse.GetStringFromObjectsMAPIProperties(interview, WSItemProps.OriginalDB));
+				Assert.Equal("50", WSParse.GetStringFromObjectsMAPIProperties(interview, WSItemProps.WSPIDLinks));
+				Assert.Equal(2, h.Folder(Outlook.OlDefaultFolders.olFolderCalendar).Items.Count);
+				Assert.Equal(new[] { "SYNC" }, h.Rows("SELECT ACTCODE FROM ACTIVITY WHERE ACTCODE = 'SYNC'"));
+			}
+		}
+
+		[Fact]
+		public void ChangesCrossOverAndAChangeOnBothSidesIsAConflict()
+		{
+			using (Harness h = new Harness(Rows))
+			{
+				Synchronize(h);
+				Outlook.AppointmentItem a = Appointment(h, "Interview");
+
+				h.Rows("UPDATE ACTIVITY SET LOCATION = 'Room 1' WHERE ID = 80");
+				Synchronize(h);
+				Assert.Equal("Room 1", a.Location);
+
+				EditLater(h, a, "Room 2");
+				Synchronize(h);
+				Assert.Equal(new[] { "Room 2" }, h.Rows("SELECT LOCATION FROM ACTIVITY WHERE ID = 80"));
+
+				// Both sides: the default conflict action overwrites the database.
+				EditLater(h, a, "Room 3");
+				h.Rows("UPDATE ACTIVITY SET LOCATION = 'Room 4' WHERE ID = 80");
+				h.Answers.Enqueue(Harness.Press("Confirm:  Synchronize Calendar", "OK"));
+				h.Answers.Enqueue(Harness.Press("1\tCalendar Conflicts", "OK"));
+				h.Click(OfficeUI.sSynchronizeCaption);
+				Assert.Empty(h.Answers);
+				Assert.Equal(new[] { "Room 3" }, h.Rows("SELECT LOCATION FROM ACTIVITY WHERE ID = 80"));
+			}
+		}
+
+		[Fact]
+		public void SynchronizeAsksForAValidAppointmentActivityCode()
+		{
+			using (Harness h = new Harness(Rows + "UPDATE SETTINGS SET SETTINGVALUE = 'NOPE' WHERE SETTINGNAME = 'OLDFLTAPPTACTCODE';"))
+			{
+				h.Answers.Enqueue(Harness.Press("you must select a valid", "No"));
+				h.Click(OfficeUI.sSynchronizeCaption);
+				Assert.Empty(h.Answers);
+				Assert.Equal(0, h.Folder(Outlook.OlDefaultFolders.olFolderCalendar).Items.Count);
+			}
+		}
+
+		[Fact]
+		public void PurgeImportedAppointmentsRemovesThemAndClearsTheOthersLinks()
+		{
+			using (Harness h = new Harness(Rows))
+			{
+				h.Run(() =>
+				{
+					Outlook.AppointmentItem a = (Outlook.AppointmentItem)h.Folder(Outlook.OlDefaultFolders.olFolderCalendar).Items.Add();
+					a.Subject = "Lunch";
+					a.Start = DateTime.Today.AddDays(2).AddHours(12);
+					a.Save();
+				});
+				Synchronize(h);
+				h.Answers.Enqueue(Harness.Press("PERMANENTLY", "Yes"));
+				h.Answers.Enqueue(Harness.Press("This function DELETES", "OK"));
+				h.Click(OfficeUI.sPurgeApptsCaption);
+				Assert.Empty(h.Answers);
+				Outlook.AppointmentItem left = h.Folder(Outlook.OlDefaultFolders.olFolderCalendar).Items.Cast<Outlook.AppointmentItem>().Single();
+				Assert.Equal("Lunch", left.Subject);
+				Assert.Null(WSParse.GetStringFromObjectsMAPIProperties(left, WSItemProps.WSID));
+			}
+		}
+	}
+}
