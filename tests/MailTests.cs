@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
@@ -41,6 +42,40 @@ namespace PrineVio.Tests
 				Assert.Equal(DBStatus.FoundNothing.ToString(), WSParse.GetStringFromObjectsMAPIProperties(stranger, WSItemProps.SenderStatus));
 				Assert.Null(WSParse.GetStringFromObjectsMAPIProperties(stranger, WSItemProps.SenderID));
 				Assert.Equal(Outlook.OlFlagIcon.olNoFlagIcon, stranger.FlagIcon);
+			}
+		}
+
+		private static TreeNode Node(TreeNodeCollection nodes, string name)
+		{
+			foreach (TreeNode n in nodes)
+			{
+				TreeNode found = n.Text == name ? n : Node(n.Nodes, name);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		[Fact]
+		public void LinkCheckOfAPickedFolderTagsItsMails()
+		{
+			using (Harness h = new Harness(Rows))
+			{
+				Outlook.MailItem m = h.SelectNewMail("ann@example.com", "Hi");
+				h.Answers.Enqueue(f =>
+				{
+					if (f.Text != "Select Folder")
+						return false;
+					TreeView tree = Harness.ControlsOf<TreeView>(f).Single();
+					tree.SelectedNode = Node(tree.Nodes, "Inbox");
+					Harness.Push(f, "OK");
+					return true;
+				});
+				h.Answers.Enqueue(Harness.Press("CONFIRM:   Process all  1  items", "OK"));
+				h.Answers.Enqueue(Harness.Press("Processing Completed Successfully", "OK"));
+				h.Click(OfficeUI.sCheckFlagFolderCaption);
+				Assert.Empty(h.Answers);
+				Assert.Equal("1001", WSParse.GetStringFromObjectsMAPIProperties(m, WSItemProps.SenderID));
 			}
 		}
 
