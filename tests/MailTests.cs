@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -76,6 +77,20 @@ namespace PrineVio.Tests
 				h.Click(OfficeUI.sCheckFlagFolderCaption);
 				Assert.Empty(h.Answers);
 				Assert.Equal("1001", WSParse.GetStringFromObjectsMAPIProperties(m, WSItemProps.SenderID));
+			}
+		}
+
+		[Fact]
+		public void StartUpCheckTagsTheMailsThatArrivedSinceTheLastCheck()
+		{
+			using (Harness h = new Harness(Rows))
+			{
+				RegData.LastInboxStartupProcessingUTC = DateTime.UtcNow.AddHours(-1);
+				Receive(h, "ann@example.com");
+				Outlook.MailItem m = h.SelectNewMail("bob@example.com", "While away");
+				h.Run(() => Actions.CheckFlagNewMsgsOnStartUpUsingMAPITable());
+				Assert.Equal("1002", WSParse.GetStringFromObjectsMAPIProperties(m, WSItemProps.SenderID));
+				Assert.True(RegData.LastInboxStartupProcessingUTC > DateTime.UtcNow.AddMinutes(-5));
 			}
 		}
 
