@@ -59,6 +59,7 @@ namespace PrineVio
 					continue;
 				int actid = Convert.ToInt32(id);
 				bool found = false;
+				bool pending = false;
 				string wsrid = null;
 				using (SqlDataReader rdr = SqlHelper.ExecuteReader(cs, "SELECT " + ActivityColumns + " FROM ACTIVITY WHERE ID = @P0", actid))
 				{
@@ -78,6 +79,9 @@ namespace PrineVio
 							action = WSSyncConflicts.OverwriteOutlook;
 						else if (bApptIsNewer && toDB)
 							action = WSSyncConflicts.OverwriteDatabase;
+						// A change left alone (Do Nothing, or a direction not synchronized) keeps
+						// its stamps, so it comes up again at the next sync.
+						pending = action == WSSyncConflicts.DoNothing && (bDBIsNewer || bApptIsNewer);
 						if (action == WSSyncConflicts.MoveConflictsNoUpdate)
 						{
 							ai.Move(OfficeUI.WSConflictsContactsFolder);
@@ -112,6 +116,8 @@ namespace PrineVio
 					ai.Delete();
 					continue;
 				}
+				if (pending)
+					continue;
 				SyncLinks(cs, ai, actid, toOutlook, toDB);
 				StampAppointment(ai, cs, actid);
 			}

@@ -93,6 +93,34 @@ namespace PrineVio.Tests
 		}
 
 		[Fact]
+		public void LinkedPersonsFollowTheSideThatChangedThem()
+		{
+			using (Harness h = new Harness(Rows))
+			{
+				h.Run(() =>
+				{
+					Outlook.ContactItem c = (Outlook.ContactItem)h.Folder(Outlook.OlDefaultFolders.olFolderContacts).Items.Add();
+					c.FirstName = "Ann";
+					c.LastName = "Lee";
+					WSParse.SetStringInObjectsMAPIProperties(c, "50", WSItemProps.WSID);
+					c.Save();
+				});
+				Synchronize(h);
+				Outlook.AppointmentItem a = Appointment(h, "Interview");
+				Assert.Equal("Lee", ((Outlook.ContactItem)a.Links[1].Item).LastName);
+
+				h.Run(() => { a.Links.Remove(1); a.Save(); });
+				Synchronize(h);
+				Assert.Empty(h.Rows("SELECT ENTID FROM ACTLINKS WHERE ACTID = 80"));
+
+				h.Rows("INSERT INTO ACTLINKS (ACTID, ENTID, ENTITYTYPE, ENTNAME, ISPRIMARY) VALUES (80, '50', '$PER$', 'Ann Lee', 1)");
+				Synchronize(h);
+				Assert.Equal(1, a.Links.Count);
+				Assert.Equal("50", WSParse.GetStringFromObjectsMAPIProperties(a, WSItemProps.WSPIDLinks));
+			}
+		}
+
+		[Fact]
 		public void SynchronizeAsksForAValidAppointmentActivityCode()
 		{
 			using (Harness h = new Harness(Rows + "UPDATE SETTINGS SET SETTINGVALUE = 'NOPE' WHERE SETTINGNAME = 'OLDFLTAPPTACTCODE';"))
