@@ -97,7 +97,7 @@ namespace PrineVio
 							ai.Subject = rdr["TITLE"] as string;
 							ai.Body = rdr["NOTES"] as string;
 							ai.Start = Convert.ToDateTime(rdr["STARTDATE"]);
-							ai.End = Convert.ToDateTime(rdr["ENDDATE"]);
+							ai.End = rdr["ENDDATE"] is DBNull ? ai.Start.AddMinutes(30) : Convert.ToDateTime(rdr["ENDDATE"]);
 							ai.Location = rdr["LOCATION"] as string;
 							downloaded++;
 						}

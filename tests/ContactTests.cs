@@ -123,6 +123,7 @@ namespace PrineVio.Tests
 				string stamp = WSParse.GetStringFromObjectsMAPIProperties(c, WSItemProps.WSLastSyncUTC);
 				WSParse.SetStringInObjectsMAPIProperties(c, Convert.ToDateTime(stamp).AddMinutes(-1).ToString(), WSItemProps.WSLastSyncUTC);
 				c.JobTitle = title;
+				c.Email1Address = title.ToLower() + "@example.com";
 				c.Save();
 			});
 		}
@@ -144,6 +145,7 @@ namespace PrineVio.Tests
 				EditLater(h, c, "Chief");
 				Synchronize(h, "No Concurrency/Sync (Multiple Update) Conflicts Found.");
 				Assert.Equal(new[] { "Chief" }, h.Rows("SELECT TITLE FROM PERSONS WHERE ID = 50"));
+				Assert.Equal(new[] { "chief@example.com" }, h.Rows("SELECT EMAILADDRESS FROM EMAILADDRESSES WHERE ID = 50"));
 
 				// Both sides: the default conflict action overwrites the database.
 				EditLater(h, c, "Boss");
