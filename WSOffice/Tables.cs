@@ -49,29 +49,16 @@ namespace WSOffice
 		/// <summary>Inserts the address under its ReplicID and reads back its WSRID; 0, or the SQL error number.</summary>
 		public static int InsertIntoDatabase(ref DBTableStruct dbts, string connectionString)
 		{
-			try
-			{
-				SqlHelper.ExecuteNonQuery(connectionString, "INSERT INTO EMAILADDRESSES (REPLICID, ID, ENTITYTYPE, EMAILADDRESS, EMAILTYPE, DESCRIPTION) VALUES (@P0, @P1, @P2, @P3, @P4, @P5)",
-					dbts.ReplicID, dbts.ID, dbts.EntityType, dbts.EmailAddress, dbts.EmailType, dbts.Description);
-				dbts.WSRID = RowVersion.Read("EMAILADDRESSES", dbts.ReplicID, connectionString);
-				return 0;
-			}
-			catch (SqlException ex)
-			{
-				WSErrLog.ExceptionHandler(ex);
-				return ex.Number;
-			}
+			return RowVersion.Insert("EMAILADDRESSES", dbts.ReplicID, ref dbts.WSRID, connectionString,
+				"INSERT INTO EMAILADDRESSES (REPLICID, ID, ENTITYTYPE, EMAILADDRESS, EMAILTYPE, DESCRIPTION) VALUES (@P0, @P1, @P2, @P3, @P4, @P5)",
+				dbts.ReplicID, dbts.ID, dbts.EntityType, dbts.EmailAddress, dbts.EmailType, dbts.Description);
 		}
 
 		/// <summary>Updates the address unless it changed in the database since WSRID was read; 0 when updated.</summary>
 		public static int UpdateInDatabase(ref DBTableStruct dbts, string connectionString)
 		{
-			int n = SqlHelper.ExecuteNonQuery(connectionString, "UPDATE EMAILADDRESSES SET EMAILADDRESS = @P0, DESCRIPTION = @P1 WHERE REPLICID = @P2" + RowVersion.Condition(dbts.WSRID, 3),
-				dbts.EmailAddress, dbts.Description, dbts.ReplicID, RowVersion.Value(dbts.WSRID));
-			if (n != 1)
-				return 1;
-			dbts.WSRID = RowVersion.Read("EMAILADDRESSES", dbts.ReplicID, connectionString);
-			return 0;
+			return RowVersion.Update("EMAILADDRESSES", dbts.ReplicID, ref dbts.WSRID, connectionString,
+				"UPDATE EMAILADDRESSES SET EMAILADDRESS = @P0, DESCRIPTION = @P1 WHERE REPLICID = @P2", dbts.EmailAddress, dbts.Description, dbts.ReplicID);
 		}
 
 		/// <summary>Deletes the address unless it changed in the database since wsrid was read; 0 when it is gone.</summary>
@@ -89,13 +76,44 @@ namespace WSOffice
 			return SqlHelper.ExecuteScalar(connectionString, "SELECT CONVERT(BIGINT,WSROWID) FROM " + table + " WHERE REPLICID = @P0", replicID).ToString();
 		}
 
+		/// <summary>Runs the INSERT and reads back the new row's WSRID; 0, or the SQL error number.</summary>
+		internal static int Insert(string table, int replicID, ref string wsrid, string connectionString, string sql, params object[] args)
+		{
+			try
+			{
+				SqlHelper.ExecuteNonQuery(connectionString, sql, args);
+				wsrid = Read(table, replicID, connectionString);
+				return 0;
+			}
+			catch (SqlException ex)
+			{
+				WSErrLog.ExceptionHandler(ex);
+				return ex.Number;
+			}
+		}
+
+		/// <summary>
+		/// Runs the UPDATE (its WHERE names the row) only if the row still has the version wsrid
+		/// (when one is known), then reads back the new WSRID; 0 when the row was updated.
+		/// </summary>
+		internal static int Update(string table, int replicID, ref string wsrid, string connectionString, string sql, params object[] args)
+		{
+			object[] all = new object[args.Length + 1];
+			args.CopyTo(all, 0);
+			all[args.Length] = Value(wsrid);
+			if (SqlHelper.ExecuteNonQuery(connectionString, sql + Condition(wsrid, args.Length), all) != 1)
+				return 1;
+			wsrid = Read(table, replicID, connectionString);
+			return 0;
+		}
+
 		/// <summary>" AND the row version is @Pn", none when wsrid is empty.</summary>
-		internal static string Condition(string wsrid, int parameter)
+		private static string Condition(string wsrid, int parameter)
 		{
 			return wsrid == null || wsrid.Length == 0 ? "" : " AND CONVERT(BIGINT,WSROWID) = @P" + parameter.ToString();
 		}
 
-		internal static object Value(string wsrid)
+		private static object Value(string wsrid)
 		{
 			return wsrid == null || wsrid.Length == 0 ? (object)null : Convert.ToInt64(wsrid);
 		}
@@ -176,29 +194,16 @@ namespace WSOffice
 		/// <summary>Inserts the number under its ReplicID and reads back its WSRID; 0, or the SQL error number.</summary>
 		public static int InsertIntoDatabase(ref DBTableStruct dbts, string connectionString)
 		{
-			try
-			{
-				SqlHelper.ExecuteNonQuery(connectionString, "INSERT INTO PHONENUMBERS (REPLICID, ID, ENTITYTYPE, NUMBERTYPE, PHONENUMBER, AREACODE, LOCALNUMBER, DESCRIPTION) VALUES (@P0, @P1, @P2, @P3, @P4, @P5, @P6, @P7)",
-					dbts.ReplicID, dbts.ID, dbts.EntityType, dbts.NumberType, dbts.PhoneNumber, dbts.AreaCode, dbts.LocalNumber, dbts.Description);
-				dbts.WSRID = RowVersion.Read("PHONENUMBERS", dbts.ReplicID, connectionString);
-				return 0;
-			}
-			catch (SqlException ex)
-			{
-				WSErrLog.ExceptionHandler(ex);
-				return ex.Number;
-			}
+			return RowVersion.Insert("PHONENUMBERS", dbts.ReplicID, ref dbts.WSRID, connectionString,
+				"INSERT INTO PHONENUMBERS (REPLICID, ID, ENTITYTYPE, NUMBERTYPE, PHONENUMBER, AREACODE, LOCALNUMBER, DESCRIPTION) VALUES (@P0, @P1, @P2, @P3, @P4, @P5, @P6, @P7)",
+				dbts.ReplicID, dbts.ID, dbts.EntityType, dbts.NumberType, dbts.PhoneNumber, dbts.AreaCode, dbts.LocalNumber, dbts.Description);
 		}
 
 		/// <summary>Updates the number unless it changed in the database since WSRID was read; 0 when updated.</summary>
 		public static int UpdateInDatabase(ref DBTableStruct dbts, string connectionString)
 		{
-			int n = SqlHelper.ExecuteNonQuery(connectionString, "UPDATE PHONENUMBERS SET PHONENUMBER = @P0, AREACODE = @P1, LOCALNUMBER = @P2 WHERE REPLICID = @P3" + RowVersion.Condition(dbts.WSRID, 4),
-				dbts.PhoneNumber, dbts.AreaCode, dbts.LocalNumber, dbts.ReplicID, RowVersion.Value(dbts.WSRID));
-			if (n != 1)
-				return 1;
-			dbts.WSRID = RowVersion.Read("PHONENUMBERS", dbts.ReplicID, connectionString);
-			return 0;
+			return RowVersion.Update("PHONENUMBERS", dbts.ReplicID, ref dbts.WSRID, connectionString,
+				"UPDATE PHONENUMBERS SET PHONENUMBER = @P0, AREACODE = @P1, LOCALNUMBER = @P2 WHERE REPLICID = @P3", dbts.PhoneNumber, dbts.AreaCode, dbts.LocalNumber, dbts.ReplicID);
 		}
 
 		public static int DeleteFromDatabase(string replicID, string wsrid, string connectionString)
