@@ -54,11 +54,11 @@ namespace WSOffice
 				dbts.ReplicID, dbts.ID, dbts.EntityType, dbts.EmailAddress, dbts.EmailType, dbts.Description);
 		}
 
-		/// <summary>Updates the address unless it changed in the database since WSRID was read; 0 when updated.</summary>
+		/// <summary>Updates the address (its description stays) unless it changed in the database since WSRID was read; 0 when updated.</summary>
 		public static int UpdateInDatabase(ref DBTableStruct dbts, string connectionString)
 		{
 			return RowVersion.Update("EMAILADDRESSES", dbts.ReplicID, ref dbts.WSRID, connectionString,
-				"UPDATE EMAILADDRESSES SET EMAILADDRESS = @P0, DESCRIPTION = @P1 WHERE REPLICID = @P2", dbts.EmailAddress, dbts.Description, dbts.ReplicID);
+				"UPDATE EMAILADDRESSES SET EMAILADDRESS = @P0 WHERE REPLICID = @P1", dbts.EmailAddress, dbts.ReplicID);
 		}
 
 		/// <summary>Deletes the address unless it changed in the database since wsrid was read; 0 when it is gone.</summary>

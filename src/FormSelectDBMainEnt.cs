@@ -342,7 +342,6 @@ namespace PrineVio
          // pbOk
          // 
          this.pbOk.Anchor = (System.Windows.Forms.AnchorStyles) (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
-         this.pbOk.DialogResult = System.Windows.Forms.DialogResult.OK;
          this.pbOk.FlatStyle = System.Windows.Forms.FlatStyle.System;
          this.pbOk.Location = new System.Drawing.Point(532, 424);
          this.pbOk.Name = "pbOk";

@@ -11,9 +11,12 @@ namespace PrineVio.Tests
 		private const string Rows =
 			"INSERT INTO PERSONS (ID, FIRSTNAME, LASTNAME, CATEGORY, CITY, STAFF_REP) VALUES (50, 'Ann', 'Lee', 2, 'Oslo', 'WSUSER');" +
 			"INSERT INTO EMAILADDRESSES (REPLICID, ID, ENTITYTYPE, EMAILADDRESS, EMAILTYPE, DESCRIPTION) VALUES (60, 50, '$PER$', 'ann@example.com', 0, 'Primary');" +
+			"INSERT INTO EMAILADDRESSES (REPLICID, ID, ENTITYTYPE, EMAILADDRESS, EMAILTYPE, DESCRIPTION) VALUES (62, 50, '$PER$', 'ann@work.example', 1, 'Email 2');" +
+			"INSERT INTO EMAILADDRESSES (REPLICID, ID, ENTITYTYPE, EMAILADDRESS, EMAILTYPE, DESCRIPTION) VALUES (63, 50, '$PER$', 'ann@home.example', 1, 'Email 3');" +
 			"INSERT INTO PHONENUMBERS (REPLICID, ID, ENTITYTYPE, NUMBERTYPE, PHONENUMBER, AREACODE, LOCALNUMBER, DESCRIPTION) VALUES (61, 50, '$PER$', 1, '(555) 222-3333', '555', '2223333', 'Business');" +
 			"INSERT INTO SAVEDLISTMASTER (LISTID, LISTNAME, LISTDESC, LISTCREATEDBY, LISTENTTYPE) VALUES (70, 'Leads', 'Spring leads', 'WSUSER', '$PER$');" +
-			"INSERT INTO SAVEDLISTLINKS (LINKLISTID, LINKENTID) VALUES (70, 50);";
+			"INSERT INTO SAVEDLISTLINKS (LINKLISTID, LINKENTID) VALUES (70, 50);" +
+			"INSERT INTO SAVEDLISTMASTER (LISTID, LISTNAME, LISTDESC, LISTCREATEDBY, LISTENTTYPE) VALUES (71, 'Leads lost', 'No one yet', 'WSUSER', '$PER$');";
 
 		private static Outlook.ContactItem SelectNewContact(Harness h, string first, string last)
 		{
@@ -85,7 +88,8 @@ namespace PrineVio.Tests
 				h.Click(OfficeUI.sImportContactsCaption);
 				Assert.Empty(h.Answers);
 				Outlook.ContactItem c = h.Folder(Outlook.OlDefaultFolders.olFolderContacts).Items.Cast<Outlook.ContactItem>().Single();
-				Assert.Equal("Ann|Lee|ann@example.com|(555) 222-3333", string.Join("|", c.FirstName, c.LastName, c.Email1Address, c.BusinessTelephoneNumber));
+				Assert.Equal("Ann|Lee|ann@example.com|ann@work.example|ann@home.example|(555) 222-3333",
+					string.Join("|", c.FirstName, c.LastName, c.Email1Address, c.Email2Address, c.Email3Address, c.BusinessTelephoneNumber));
 				Assert.Equal("50", WSParse.GetStringFromObjectsMAPIProperties(c, WSItemProps.WSID));
 
 				h.Run(() => { c.JobTitle = "Local edit"; c.Save(); });
@@ -140,12 +144,13 @@ namespace PrineVio.Tests
 
 				h.Rows("UPDATE PERSONS SET CITY = 'Bergen' WHERE ID = 50");
 				Synchronize(h, "No Concurrency/Sync (Multiple Update) Conflicts Found.");
-				Assert.Equal("Bergen", c.HomeAddressCity);
+				Assert.Equal("Bergen|ann@work.example", c.HomeAddressCity + "|" + c.Email2Address);
 
 				EditLater(h, c, "Chief");
 				Synchronize(h, "No Concurrency/Sync (Multiple Update) Conflicts Found.");
 				Assert.Equal(new[] { "Chief" }, h.Rows("SELECT TITLE FROM PERSONS WHERE ID = 50"));
-				Assert.Equal(new[] { "chief@example.com" }, h.Rows("SELECT EMAILADDRESS FROM EMAILADDRESSES WHERE ID = 50"));
+				Assert.Equal(new[] { "chief@example.com|Primary", "ann@work.example|Email 2", "ann@home.example|Email 3" },
+					h.Rows("SELECT EMAILADDRESS, DESCRIPTION FROM EMAILADDRESSES WHERE ID = 50 ORDER BY REPLICID"));
 
 				// Both sides: the default conflict action overwrites the database.
 				EditLater(h, c, "Boss");
@@ -159,23 +164,30 @@ namespace PrineVio.Tests
 			}
 		}
 
+		private static Func<Form, bool> PickSavedList(string id)
+		{
+			return f =>
+			{
+				if (!(f is FormSelectDBMainEnt))
+					return false;
+				Harness.ControlsOf<TabControl>(f).Single().SelectedIndex = 1;
+				Harness.ControlsOf<TextBox>(f).Single(t => t.Name == "dfCriteriaSL").Text = "Lead";
+				Harness.Buttons(f).Single(b => b.Name == "pbLookupSL").PerformClick();
+				Harness.ControlsOf<ListView>(f).Single(l => l.Name == "lvLists").Items.Cast<ListViewItem>().Single(i => i.Text == id).Selected = true;
+				Harness.Push(f, "OK");
+				return true;
+			};
+		}
+
 		[Fact]
 		public void ImportBySavedListImportsTheListsRecords()
 		{
 			using (Harness h = new Harness(Rows))
 			{
-				h.Answers.Enqueue(f =>
-				{
-					if (!(f is FormSelectDBMainEnt))
-						return false;
-					TabControl tabs = Harness.ControlsOf<TabControl>(f).Single();
-					tabs.SelectedIndex = 1;
-					Harness.ControlsOf<TextBox>(f).Single(t => t.Name == "dfCriteriaSL").Text = "Lead";
-					Harness.Buttons(f).Single(b => b.Name == "pbLookupSL").PerformClick();
-					Harness.ControlsOf<ListView>(f).Single(l => l.Name == "lvLists").Items[0].Selected = true;
-					Harness.Push(f, "OK");
-					return true;
-				});
+				// An empty list is refused and the dialog stays open for another choice.
+				h.Answers.Enqueue(PickSavedList("71"));
+				h.Answers.Enqueue(Harness.Press("'Leads lost' is empty!", "OK"));
+				h.Answers.Enqueue(PickSavedList("70"));
 				h.Answers.Enqueue(Harness.Press("In the Saved List: 'Leads'", "OK"));
 				h.Answers.Enqueue(Harness.Press("1 Outlook contact(s) imported/updated", "OK"));
 				h.Click(OfficeUI.sImportContactsCaption);

@@ -40,7 +40,8 @@ namespace Microsoft.Office.Interop.Outlook
 		internal abstract string Kind { get; }
 		internal abstract OlItemType ItemType { get; }
 
-		protected string S(string name) { object v; return Fields.TryGetValue(name, out v) && v != null ? v.ToString() : ""; }
+		/// <summary>A field never set reads as ""; one set to null gives back null, as Outlook does.</summary>
+		protected string S(string name) { object v; return !Fields.TryGetValue(name, out v) ? "" : v == null ? null : v.ToString(); }
 		protected DateTime D(string name) { object v; return Fields.TryGetValue(name, out v) && v is DateTime ? (DateTime)v : NoDate; }
 		protected int I(string name) { object v; return Fields.TryGetValue(name, out v) && v is int ? (int)v : 0; }
 		protected void Set(string name, object value) { Fields[name] = value; }
