@@ -90,27 +90,30 @@ namespace WSOffice
 			string code = WSActFuncs.GetEnabledAAKActivityCode(index, cs);
 			if (code.Length == 0)
 				return -1;
+			List<KeyValuePair<int, string>> persons = new List<KeyValuePair<int, string>>();
+			foreach (string address in (fromto ?? "").Split(';'))
+			{
+				if (address.Trim().Length == 0)
+					continue;
+				using (SqlDataReader rdr = SqlHelper.ExecuteReader(cs, "SELECT P.ID, P.FIRSTNAME, P.LASTNAME FROM EMAILADDRESSES E, PERSONS P " +
+					"WHERE E.EMAILADDRESS = @P0 AND E.ENTITYTYPE = '$PER$' AND P.ID = E.ID", address.Trim()))
+				{
+					while (rdr.Read())
+						persons.Add(new KeyValuePair<int, string>(Convert.ToInt32(rdr.GetValue(0)), (rdr["FIRSTNAME"] + " " + rdr["LASTNAME"]).Trim()));
+				}
+			}
+			// No activity for a mail of which no sender or recipient has a record.
+			if (persons.Count == 0)
+				return -1;
 			WSActivity act = new WSActivity(code, index, code + ": " + acttime + " " + subject, header + body, ref login);
 			act.InsertDBRecord();
 			if (act.WSRID == null)
 				return -1;
 			int primary = 1;
-			foreach (string address in (fromto ?? "").Split(';'))
+			foreach (KeyValuePair<int, string> p in persons)
 			{
-				if (address.Trim().Length == 0)
-					continue;
-				List<KeyValuePair<int, string>> persons = new List<KeyValuePair<int, string>>();
-				using (SqlDataReader rdr = SqlHelper.ExecuteReader(cs, "SELECT P.ID, P.FIRSTNAME, P.LASTNAME FROM EMAILADDRESSES E, PERSONS P " +
-					"WHERE E.EMAILADDRESS = @P0 AND E.ENTITYTYPE = '$PER$' AND P.ID = E.ID", address.Trim()))
-				{
-					while (rdr.Read())
-						persons.Add(new KeyValuePair<int, string>(Convert.ToInt32(rdr.GetValue(0)), rdr["FIRSTNAME"] + " " + rdr["LASTNAME"]));
-				}
-				foreach (KeyValuePair<int, string> p in persons)
-				{
-					act.InsertEntityLinkAndAppendNotes(p.Key, p.Value, "$PER$", primary, null);
-					primary = 0;
-				}
+				act.InsertEntityLinkAndAppendNotes(p.Key, p.Value, "$PER$", primary, null);
+				primary = 0;
 			}
 			return 0;
 		}

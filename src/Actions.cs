@@ -2139,8 +2139,8 @@ namespace PrineVio
 				if (msg == null)
 					return 0;
 
-				// time as subject text for winsearch activity records
-				string s_acttime = msg.ReceivedTime.ToString("MMMM dd, yyyy HH:mm:ss");
+				// time as subject text for winsearch activity records: a mail being sent has no received time
+				string s_acttime = (sendevent ? DateTime.Now : msg.ReceivedTime).ToString("MMMM dd, yyyy HH:mm:ss");
 				// Make sure that the msg only gets 1 auto activity
 				string tmpstr;
 				if (sendevent) // Send Event

@@ -109,6 +109,8 @@ namespace PrineVio
 					bool bLoggedIn = SqlData.WSParseLoginInfo.InitializeFromWSSecDLL();
 					if (!bLoggedIn && RegData.OnStartUpAskForLogin)
 						bLoggedIn = SqlData.WSParseLoginInfo.GetOrPerformWSLogin(true);
+					if (bLoggedIn)
+						LoadAAKActCodes();
 					if (bLoggedIn && RegData.OnLoginRunWSMain)
 						Actions.RunWSMainFromLastLocation(false);
 				}
@@ -118,6 +120,13 @@ namespace PrineVio
 			{
 				WSErrLog.ExceptionHandler(ex);
 			}
+		}
+
+		/// <summary>The received- and sent-mail activity codes of the logged-in database ("" when off).</summary>
+		public static void LoadAAKActCodes()
+		{
+			AAKActCodeEmailRcvd = WSActFuncs.GetEnabledAAKActivityCode((int)WSActTypes.CodeIndices.RECVDEMAIL, SqlData.WSParseLoginInfo.ToString());
+			AAKActCodeEmailSent = WSActFuncs.GetEnabledAAKActivityCode((int)WSActTypes.CodeIndices.SENTEMAIL, SqlData.WSParseLoginInfo.ToString());
 		}
 
 		public void OnAddInsUpdate(ref Array custom)

@@ -844,8 +844,8 @@ namespace PrineVio
 
             if (_categorystring == "<Use WS Default>")
                 apo.Category = (int) WSOffice.UtlDefine.CategoryConstants.WS_CATEG_EMAILALL;
-
-            apo.Category = CategoryConstant;
+            else
+                apo.Category = CategoryConstant;
         }
     
     

@@ -45,6 +45,8 @@ namespace PrineVio
 				bLoggedIn = SqlData.WSParseLoginInfo.GetOrPerformWSLogin(true);
 			if (!bLoggedIn)
 				return false;
+			if (Connect.AAKActCodeEmailRcvd == null)
+				Connect.LoadAAKActCodes();
 			if (RegData.PrimaryDatabaseEnforce && RegData.PrimaryDatabase != null && RegData.PrimaryDatabase.Length > 0
 				&& String.Compare(RegData.PrimaryDatabase, SqlData.WSParseLoginInfo.DatabaseName, true) != 0)
 			{
@@ -205,7 +207,8 @@ namespace PrineVio
 			SetStringInObjectsMAPIProperties(msg, hits == 1 ? "$PER$" : null, WSItemProps.SenderEntType);
 			SetStringInObjectsMAPIProperties(msg, hits > 0 ? SqlData.WSParseLoginInfo.DatabaseName : null, WSItemProps.SenderDB);
 			SetStringInObjectsMAPIProperties(msg, hits == 1 ? cat.ToString() : null, WSItemProps.SenderCategory);
-			if (RegData.FlagEmailFoundInDB && hits > 0)
+			// A processed mail keeps the flag that processing gave it.
+			if (RegData.FlagEmailFoundInDB && hits > 0 && GetStringFromObjectsMAPIProperties(msg, WSItemProps.LastAction) == null)
 			{
 				string color = hits > 1 ? RegData.MultipleFlagColor
 					: cat == WSCategories.ToConstant("Applicant") ? RegData.ApplicantFlagColor : RegData.ContactFlagColor;
@@ -248,7 +251,7 @@ namespace PrineVio
 		{
 			return (sendevent ? "Email Sent" : "Email Received") + "\r\nFrom:\t" + msg.SenderName + " <" + GetSenderstSMTPEmailAddr(msg) +
 				">\r\nTo:\t" + msg.To + (String.IsNullOrEmpty(msg.CC) ? "" : "\r\nCC:\t" + msg.CC) +
-				"\r\nSubject:\t" + msg.Subject + "\r\nDate:\t" + msg.ReceivedTime.ToString() + "\r\n\r\n";
+				"\r\nSubject:\t" + msg.Subject + "\r\nDate:\t" + (sendevent ? DateTime.Now : msg.ReceivedTime).ToString() + "\r\n\r\n";
 		}
 
 		/// <summary>The names of the mail's attachments, after the body; empty when it has none.</summary>
@@ -266,7 +269,9 @@ namespace PrineVio
 		/// </summary>
 		public static long ProcessEmail(IntPtr hWnd, MailItem msg, AddPersonsOptions options, int itemcount)
 		{
-			return ProcessPerson(msg, msg.SenderName, GetSenderstSMTPEmailAddr(msg), true, options, itemcount);
+			// A sender name that is only the address is no name.
+			string address = GetSenderstSMTPEmailAddr(msg);
+			return ProcessPerson(msg, String.Compare(msg.SenderName, address, true) == 0 ? "" : msg.SenderName, address, true, options, itemcount);
 		}
 
 		/// <summary>
@@ -278,7 +283,11 @@ namespace PrineVio
 			string text = "";
 			foreach (Inspector i in Connect.applicationObject.Inspectors)
 				if (i.CurrentItem is MailItem && ((MailItem)i.CurrentItem).EntryID == msg.EntryID)
-					text = i.SelectedText;
+				{
+					// The open window's HTML document (MSHTML, late-bound) holds the selection.
+					dynamic doc = i.HTMLEditor;
+					text = doc.selection.createRange().text;
+				}
 			string name = null;
 			foreach (string line in text.Split('\n'))
 				if (name == null && line.Trim().Length > 0 && line.IndexOf('@') < 0)
@@ -353,7 +362,7 @@ namespace PrineVio
 					{
 						impdoc.nEntID = id;
 						impdoc.EntType = "$PER$";
-						impdoc.nIsPrimary = 1;
+						impdoc.nIsPrimary = action == 0 ? 1 : 0;
 						ImportAllAttachmentsToDataBase(msg.Attachments, impdoc);
 					}
 				}

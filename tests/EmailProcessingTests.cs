@@ -70,6 +70,7 @@ namespace PrineVio.Tests
 				Outlook.MailItem dup = h.SelectNewMail("Ann Lee <ann2@example.com>", "Again", resume);
 				Outlook.MailItem bare = h.SelectNewMail("Dan Fox <dan@example.com>", "Hello");
 				Outlook.MailItem carl = h.SelectNewMail("Carl Park <carl@example.com>", "Resume", resume);
+				Outlook.MailItem nameless = h.SelectNewMail("info@company.example", "Resume", resume);
 				h.Click(OfficeUI.sProcessEmailCaption);
 
 				Assert.Empty(h.Messages);
@@ -79,6 +80,7 @@ namespace PrineVio.Tests
 				Assert.Same(h.Folder(Outlook.OlDefaultFolders.olFolderDeletedItems), bare.Parent);
 				Assert.Equal("0", WSParse.GetStringFromObjectsMAPIProperties(carl, WSItemProps.LastAction));
 				Assert.Same(h.Folder(Outlook.OlDefaultFolders.olFolderInbox), carl.Parent);
+				Assert.Null(WSParse.GetStringFromObjectsMAPIProperties(nameless, WSItemProps.LastAction));
 				Assert.Equal(new[] { "Ann|Lee", "Carl|Park" }, h.Rows("SELECT FIRSTNAME, LASTNAME FROM PERSONS ORDER BY ID"));
 			}
 		}
@@ -94,7 +96,7 @@ namespace PrineVio.Tests
 				h.Click(OfficeUI.sProcessEmailCaption);
 				Assert.Empty(h.Answers);
 				Assert.Equal("1", WSParse.GetStringFromObjectsMAPIProperties(m, WSItemProps.LastAction));
-				Assert.Equal(new[] { "50" }, h.Rows("SELECT ID FROM DOCUMENTS"));
+				Assert.Equal(new[] { "50|0" }, h.Rows("SELECT ID, ISPRIMARY FROM DOCUMENTS"));
 
 				// Always: a second Ann Lee without asking.
 				RegData.DuplicateActionManual = "Always";
@@ -169,7 +171,9 @@ namespace PrineVio.Tests
 					File.Copy(resume, Path.Combine(incoming, "resume.txt"));
 					File.WriteAllText(Path.Combine(incoming, "a.msg.txt"), "From: Carl Park <carl@example.com>\nSubject: Resume\nAttach: resume.txt\n\nHello\n");
 					h.Run(() => h.App.Session.SendAndReceive(false));
-					Assert.Equal(new[] { "Carl|Park|New" }, h.Rows("SELECT FIRSTNAME, LASTNAME, STATUS FROM PERSONS WHERE ID > 50"));
+					Assert.Equal(new[] { "Carl|Park|New|1" }, h.Rows("SELECT FIRSTNAME, LASTNAME, STATUS, CATEGORY FROM PERSONS WHERE ID > 50"));
+					// The new-mail check that follows leaves the flag that processing gave.
+					Assert.Equal(Outlook.OlFlagIcon.olGreenFlagIcon, inbox.Items.Cast<Outlook.MailItem>().Single().FlagIcon);
 				}
 				finally
 				{

@@ -65,6 +65,8 @@ namespace PrineVio.Tests
 			Clear(Registry.CurrentUser.CreateSubKey(@"Software\Fabrikam Labs"));
 			Registry.CurrentUser.CreateSubKey(WSOffice.WSLoginInfo.RegistryKey).SetValue("Server", "127.0.0.1," + Port);
 			WSOffice.WSLoginInfo.Logout();
+			// A new Outlook process: the add-in has not looked up its activity codes yet.
+			Connect.AAKActCodeEmailRcvd = Connect.AAKActCodeEmailSent = null;
 			if (settings != null)
 				using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Fabrikam Labs\WinSearch"))
 				{

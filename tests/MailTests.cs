@@ -109,7 +109,11 @@ namespace PrineVio.Tests
 				});
 				Assert.Equal(new[] { "EMAILOUT|1002", "EMAILOUT|1001" },
 					h.Rows("SELECT A.ACTCODE, L.ENTID FROM ACTIVITY A, ACTLINKS L WHERE L.ACTID = A.ID ORDER BY L.ISPRIMARY DESC"));
-				Assert.Contains("Subject:\tOffer", h.Rows("SELECT NOTES FROM ACTIVITY").Single());
+				// Dated when it was sent: a mail being sent has no received time.
+				string activity = h.Rows("SELECT TITLE, NOTES FROM ACTIVITY").Single();
+				Assert.Contains("Subject:\tOffer", activity);
+				Assert.Contains(DateTime.Now.ToString("MMMM dd, yyyy"), activity);
+				Assert.DoesNotContain("4501", activity);
 			}
 		}
 
@@ -119,6 +123,7 @@ namespace PrineVio.Tests
 			using (Harness h = new Harness(Rows))
 			{
 				Outlook.MailItem m = h.SelectNewMail("bob@example.com", "Re: offer");
+				h.SelectNewMail("who@nowhere.example", "Hello");
 				h.Answers.Enqueue(Harness.Press("CONFIRM", "OK"));
 				h.Answers.Enqueue(Harness.Press("Processing Completed Successfully", "OK"));
 				h.Click(OfficeUI.sCheckFlagSelectedEmailsCaption);
@@ -126,6 +131,8 @@ namespace PrineVio.Tests
 				Assert.Equal("1002", WSParse.GetStringFromObjectsMAPIProperties(m, WSItemProps.SenderID));
 				Assert.Equal(Outlook.OlFlagIcon.olBlueFlagIcon, m.FlagIcon);
 				Assert.Contains("<f name=\"FlagIcon\" t=\"i\">5</f>", File.ReadAllText(Path.Combine(h.Dir, "store.xml")));
+				// The activity code is known from the login on; the unknown sender gets no activity.
+				Assert.Equal(new[] { "EMAILIN|1002" }, h.Rows("SELECT A.ACTCODE, L.ENTID FROM ACTIVITY A LEFT JOIN ACTLINKS L ON L.ACTID = A.ID"));
 			}
 		}
 	}

@@ -298,8 +298,8 @@ namespace Microsoft.Office.Interop.Outlook
 				window.Close();
 		}
 
-		/// <summary>The text selected in the item's body, as the window shows it ("" when none).</summary>
-		public string SelectedText { get { return window != null ? window.SelectedBodyText : ""; } }
+		/// <summary>The body's HTML document, whose selection is the text selected in the window ("" when none).</summary>
+		public object HTMLEditor { get { return new mshtml.HTMLDocument(window != null ? window.SelectedBodyText : ""); } }
 	}
 
 	public class Reminders
