@@ -125,17 +125,21 @@ namespace PrineVio
 		}
 
 		/// <summary>
-		/// This user's activities from since on that are not in the calendar yet, except the
-		/// automatic ones (the AAK*ACTCODE codes), become appointments marked with OriginalDB.
+		/// This user's activities from since on that are not in the calendar (or moved to WS
+		/// Conflicts) yet, except the automatic ones (the AAK*ACTCODE codes), become appointments
+		/// marked with OriginalDB, unless SyncActionAppts writes to the database only.
 		/// </summary>
 		public static int ImportNewCalendarItemsFromDB(WSLoginInfo LoginData, DateTime since, ref int imported, ref int errors)
 		{
+			if (RegData.SyncActionAppts == WSSyncActions.SyncToDatabase)
+				return 0;
 			string cs = LoginData.ToString();
 			MAPIFolder calendar = Connect.nsMAPINameSpace.GetDefaultFolder(OlDefaultFolders.olFolderCalendar);
 			List<string> known = new List<string>();
-			foreach (object o in calendar.Items)
-				if (WSParse.GetStringFromObjectsMAPIProperties(o, WSItemProps.WSDB) == LoginData.DatabaseName)
-					known.Add(WSParse.GetStringFromObjectsMAPIProperties(o, WSItemProps.WSID));
+			foreach (MAPIFolder f in new MAPIFolder[] { calendar, OfficeUI.WSConflictsContactsFolder })
+				foreach (object o in f.Items)
+					if (o is AppointmentItem && WSParse.GetStringFromObjectsMAPIProperties(o, WSItemProps.WSDB) == LoginData.DatabaseName)
+						known.Add(WSParse.GetStringFromObjectsMAPIProperties(o, WSItemProps.WSID));
 			List<object[]> rows = new List<object[]>();
 			using (SqlDataReader rdr = SqlHelper.ExecuteReader(cs, "SELECT " + ActivityColumns + " FROM ACTIVITY WHERE STAFF_REP = @P0 AND STARTDATE >= @P1 " +
 				"AND ACTCODE NOT IN (SELECT SETTINGVALUE FROM SETTINGS WHERE SETTINGNAME LIKE 'AAK%ACTCODE') ORDER BY STARTDATE", LoginData.UserName, since))
@@ -288,10 +292,11 @@ namespace PrineVio
 					case LinkSyncActions.LinkToExistingCI_OrCreateCIAndLink:
 						if (toOutlook)
 						{
+							// A person without a contact is not linked in Outlook yet.
 							ContactItem ci = FindLinkedContact(id);
 							if (ci != null)
 								ai.Links.Add(ci);
-							l.ShouldBeLinked = true;
+							l.ShouldBeLinked = ci != null;
 						}
 						break;
 					case LinkSyncActions.LinkToExistingDB_OrCreateDBAndLink:

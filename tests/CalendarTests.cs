@@ -59,9 +59,12 @@ namespace PrineVio.Tests
 				Outlook.AppointmentItem interview = Appointment(h, "Interview");
 				Assert.Equal(DateTime.Today.AddDays(1).AddHours(9), interview.Start);
 				Assert.Equal("WinSearch", WSParse.GetStringFromObjectsMAPIProperties(interview, WSItemProps.OriginalDB));
-				Assert.Equal("50", WSParse.GetStringFromObjectsMAPIProperties(interview, WSItemProps.WSPIDLinks));
 				Assert.Equal(2, h.Folder(Outlook.OlDefaultFolders.olFolderCalendar).Items.Count);
 				Assert.Equal(new[] { "SYNC" }, h.Rows("SELECT ACTCODE FROM ACTIVITY WHERE ACTCODE = 'SYNC'"));
+
+				// The linked person has no contact: it is not taken as unlinked in Outlook.
+				Synchronize(h);
+				Assert.Equal(new[] { "50" }, h.Rows("SELECT ENTID FROM ACTLINKS WHERE ACTID = 80"));
 			}
 		}
 
@@ -89,6 +92,43 @@ namespace PrineVio.Tests
 				h.Click(OfficeUI.sSynchronizeCaption);
 				Assert.Empty(h.Answers);
 				Assert.Equal(new[] { "Room 3" }, h.Rows("SELECT LOCATION FROM ACTIVITY WHERE ID = 80"));
+
+				// Move to WS Conflicts: neither side is updated, nor is the activity imported again.
+				EditLater(h, a, "Room 5");
+				h.Rows("UPDATE ACTIVITY SET LOCATION = 'Room 6' WHERE ID = 80");
+				RegData.ConflictActionAppts = WSSyncConflicts.MoveConflictsNoUpdate;
+				try
+				{
+					h.Answers.Enqueue(Harness.Press("Confirm:  Synchronize Calendar", "OK"));
+					h.Answers.Enqueue(Harness.Press("1\tCalendar Conflicts", "OK"));
+					h.Click(OfficeUI.sSynchronizeCaption);
+				}
+				finally
+				{
+					RegData.ConflictActionAppts = WSSyncConflicts.OverwriteDatabase;
+				}
+				Assert.Empty(h.Answers);
+				Assert.Empty(h.Folder(Outlook.OlDefaultFolders.olFolderCalendar).Items.Cast<Outlook.AppointmentItem>().Where(x => x.Subject == "Interview"));
+				Assert.Equal("Room 5", OfficeUI.WSConflictsContactsFolder.Items.Cast<Outlook.AppointmentItem>().Single().Location);
+				Assert.Equal(new[] { "Room 6" }, h.Rows("SELECT LOCATION FROM ACTIVITY WHERE ID = 80"));
+			}
+		}
+
+		[Fact]
+		public void SyncToDatabaseOnlyWritesNothingIntoOutlook()
+		{
+			using (Harness h = new Harness(Rows))
+			{
+				RegData.SyncActionAppts = WSSyncActions.SyncToDatabase;
+				try
+				{
+					Synchronize(h);
+				}
+				finally
+				{
+					RegData.SyncActionAppts = WSSyncActions.Synchronize;
+				}
+				Assert.Equal(0, h.Folder(Outlook.OlDefaultFolders.olFolderCalendar).Items.Count);
 			}
 		}
 
