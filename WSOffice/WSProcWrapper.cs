@@ -63,9 +63,10 @@ namespace WSOffice
 			return progress.Cancelled ? -1 : b.Value;
 		}
 
+		/// <summary>The about box; text is written as for a label, where a doubled ampersand stands for one.</summary>
 		public static void WSAboutBox(IntPtr hWnd, string title, string text)
 		{
-			MessageBox.Show(text, title, MessageBoxButtons.OK, MessageBoxIcon.Information);
+			MessageBox.Show(text.Replace("&&", "&"), title, MessageBoxButtons.OK, MessageBoxIcon.Information);
 		}
 
 		/// <summary>The main program's directory from HKCU\Software\Fabrikam Labs\WinSearch (value WnsrchDir), at most capacity characters.</summary>

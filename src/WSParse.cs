@@ -113,7 +113,7 @@ namespace PrineVio
 			Connect.MAPIFuncs.HrSetOneProp(mapiobject, tag, value == null ? null : Encoding.UTF8.GetBytes(value), false);
 		}
 
-		/// <summary>Removes every WinSearch item property and the memo user properties from the item; the caller saves it.</summary>
+		/// <summary>Removes every WinSearch item property and the memo user properties from the item, and saves it.</summary>
 		public static void NullOutAllUserPropertiesForObject(object item)
 		{
 			for (int i = 0; i < WSItemProps.WSItemPropsCount; i++)
@@ -127,6 +127,7 @@ namespace PrineVio
 				if (up != null)
 					up.Delete();
 			}
+			((dynamic)item).Save();
 		}
 
 		/// <summary>The tag of item property index when an item of the folder carries it, else 0.</summary>
@@ -578,17 +579,21 @@ namespace PrineVio
 			foreach (object item in Connect.applicationObject.ActiveExplorer().Selection)
 			{
 				string id = GetStringFromObjectsMAPIProperties(item, WSItemProps.WSID);
+				string address = null;
 				if (item is MailItem)
 				{
-					MailItem msg = (MailItem)item;
-					int nid = 0, cat = 0;
-					string fullname = null;
-					if (SqlData.GetIDFromEmailAddress(GetSenderstSMTPEmailAddr(msg), ref nid, ref cat, ref fullname) == 1)
-						id = nid.ToString();
-					subject = subject ?? msg.Subject;
+					address = GetSenderstSMTPEmailAddr((MailItem)item);
+					subject = subject ?? ((MailItem)item).Subject;
 				}
+				else if (item is ContactItem && (id == null || id.Length == 0))
+					// A contact without a link: its person by the address, as the lookup finds it.
+					address = GetSMTPEmailAddrOfResolvableString(((ContactItem)item).Email1Address);
 				else if (item is AppointmentItem)
 					subject = subject ?? ((AppointmentItem)item).Subject;
+				int nid = 0, cat = 0;
+				string fullname = null;
+				if (address != null && SqlData.GetIDFromEmailAddress(address, ref nid, ref cat, ref fullname) == 1)
+					id = nid.ToString();
 				if (id != null && id.Length > 0)
 					persons.Append(persons.Length > 0 ? "," : "").Append(id);
 			}

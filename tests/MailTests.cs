@@ -118,6 +118,28 @@ namespace PrineVio.Tests
 		}
 
 		[Fact]
+		public void DisplayEmailPropertiesBreaksTheLinksAndSavesTheMail()
+		{
+			using (Harness h = new Harness(Rows))
+			{
+				Outlook.MailItem m = Receive(h, "ann@example.com");
+				// The command that Options' Ctrl+Shift+W puts on the menu, with the buttons that its key sequence shows.
+				h.Run(() => { OfficeUI.DebugOnlyPlaceMsgPropsOptionOnMenu(); h.App.ActiveExplorer().AddToSelection(m); });
+				RegData.ShowBreakLinksPBs = true;
+				h.Click(OfficeUI.sDisplayEmailPropertiesCaption);
+				RegData.ShowBreakLinksPBs = false;
+				h.Run(() =>
+				{
+					Form f = Application.OpenForms.OfType<MsgProps>().Single();
+					Harness.Buttons(f).Single(b => b.Text == "Break All Links").PerformClick();
+					f.Close();
+				});
+				Assert.Null(WSParse.GetStringFromObjectsMAPIProperties(m, WSItemProps.SenderID));
+				Assert.DoesNotContain(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("1001")), File.ReadAllText(Path.Combine(h.Dir, "store.xml")));
+			}
+		}
+
+		[Fact]
 		public void LinkCheckOfSelectedEmailsTagsAndFlagsThem()
 		{
 			using (Harness h = new Harness(Rows))

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
@@ -71,6 +72,19 @@ namespace PrineVio.Tests
 				h.SelectNewMail("ann@example.com", "Interview");
 				h.Click(OfficeUI.sCreateActivityCaption);
 				Assert.Equal(new[] { "NEW ACTIVITY PERSONS 1001 SUBJECT Interview" }, h.MainRequests);
+
+				// A contact never imported or exported: its person by the address.
+				h.Run(() =>
+				{
+					Outlook.ContactItem c = (Outlook.ContactItem)h.Folder(Outlook.OlDefaultFolders.olFolderContacts).Items.Add();
+					c.LastName = "Lee";
+					c.Email1Address = "ann@example.com";
+					c.Save();
+					h.App.ActiveExplorer().CurrentFolder = h.Folder(Outlook.OlDefaultFolders.olFolderContacts);
+					h.App.ActiveExplorer().AddToSelection(c);
+				});
+				h.Click(OfficeUI.sCreateActivityCaption);
+				Assert.Equal("NEW ACTIVITY PERSONS 1001 SUBJECT ", h.MainRequests.Last());
 			}
 		}
 

@@ -47,6 +47,18 @@ namespace PrineVio.Tests
 		}
 
 		[Fact]
+		public void AboutShowsTheProductAndVersion()
+		{
+			using (Harness h = new Harness())
+			{
+				h.Answers.Enqueue(Harness.Press("Version " + Connect.PrineVioVersion, "OK"));
+				h.Click(OfficeUI.sAboutCaption);
+				Assert.Empty(h.Answers);
+				Assert.StartsWith("WinSearch & WSOutlook Add-In\r\n", h.Messages.Single());
+			}
+		}
+
+		[Fact]
 		public void OlderOutlookSaysTheNewerCommandsAreNotSupported()
 		{
 			using (Harness h = new Harness(version: 10))
