@@ -13,6 +13,20 @@ namespace PrineVio.Tests
 		private const string Ann = "INSERT INTO PERSONS (ID, FIRSTNAME, LASTNAME, CATEGORY) VALUES (1001, 'Ann', 'Lee', 1);" +
 			"INSERT INTO EMAILADDRESSES (REPLICID, ID, ENTITYTYPE, EMAILADDRESS) VALUES (3001, 1001, '$PER$', 'ann@example.com');";
 
+		/// <summary>A new contact with that address in the Contacts folder, selected in the explorer.</summary>
+		private static void SelectNewContact(Harness h, string last, string email)
+		{
+			h.Run(() =>
+			{
+				Outlook.ContactItem c = (Outlook.ContactItem)h.Folder(Outlook.OlDefaultFolders.olFolderContacts).Items.Add();
+				c.LastName = last;
+				c.Email1Address = email;
+				c.Save();
+				h.App.ActiveExplorer().CurrentFolder = h.Folder(Outlook.OlDefaultFolders.olFolderContacts);
+				h.App.ActiveExplorer().AddToSelection(c);
+			});
+		}
+
 		[Fact]
 		public void LookupSenderOpensTheSendersRecord()
 		{
@@ -47,15 +61,7 @@ namespace PrineVio.Tests
 				h.StartMainProgram();
 				h.SelectNewMail("someone@example.com", "Hi");
 				h.Click(OfficeUI.sLookupByEmailDomainCaption);
-				h.Run(() =>
-				{
-					Outlook.ContactItem c = (Outlook.ContactItem)h.Folder(Outlook.OlDefaultFolders.olFolderContacts).Items.Add();
-					c.LastName = "Nobody";
-					c.Email1Address = "x@other.example";
-					c.Save();
-					h.App.ActiveExplorer().CurrentFolder = h.Folder(Outlook.OlDefaultFolders.olFolderContacts);
-					h.App.ActiveExplorer().AddToSelection(c);
-				});
+				SelectNewContact(h, "Nobody", "x@other.example");
 				h.Answers.Enqueue(Harness.Press("No WinSearch records", "OK"));
 				h.Click(OfficeUI.sLookupByEmailDomainCaption);
 				Assert.Equal(new[] { "SEARCH PERSONS WHERE ID IN (SELECT ID FROM EMAILADDRESSES WHERE EMAILADDRESS LIKE '%@example.com')" }, h.MainRequests);
@@ -74,15 +80,7 @@ namespace PrineVio.Tests
 				Assert.Equal(new[] { "NEW ACTIVITY PERSONS 1001 SUBJECT Interview" }, h.MainRequests);
 
 				// A contact never imported or exported: its person by the address.
-				h.Run(() =>
-				{
-					Outlook.ContactItem c = (Outlook.ContactItem)h.Folder(Outlook.OlDefaultFolders.olFolderContacts).Items.Add();
-					c.LastName = "Lee";
-					c.Email1Address = "ann@example.com";
-					c.Save();
-					h.App.ActiveExplorer().CurrentFolder = h.Folder(Outlook.OlDefaultFolders.olFolderContacts);
-					h.App.ActiveExplorer().AddToSelection(c);
-				});
+				SelectNewContact(h, "Lee", "ann@example.com");
 				h.Click(OfficeUI.sCreateActivityCaption);
 				Assert.Equal("NEW ACTIVITY PERSONS 1001 SUBJECT ", h.MainRequests.Last());
 			}
