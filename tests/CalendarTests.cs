@@ -15,14 +15,6 @@ namespace PrineVio.Tests
 			"INSERT INTO ACTLINKS (ACTID, ENTID, ENTITYTYPE, ENTNAME, ISPRIMARY) VALUES (80, '50', '$PER$', 'Ann Lee', 1);" +
 			"INSERT INTO ACTIVITY (ID, ACTCODE, TITLE, STAFF_REP, STARTDATE) VALUES (81, 'EMAILIN', 'A mail', 'wsuser', '" + Tomorrow + " 08:00');";
 
-		private static void Synchronize(Harness h)
-		{
-			h.Answers.Enqueue(Harness.Press("Confirm:  Synchronize Calendar", "OK"));
-			h.Answers.Enqueue(Harness.Press("Processing Completed Successfully", "OK"));
-			h.Click(OfficeUI.sSynchronizeCaption);
-			Assert.Empty(h.Answers);
-		}
-
 		private static Outlook.AppointmentItem Appointment(Harness h, string subject)
 		{
 			return h.Folder(Outlook.OlDefaultFolders.olFolderCalendar).Items.Cast<Outlook.AppointmentItem>().Single(a => a.Subject == subject);
@@ -53,7 +45,7 @@ namespace PrineVio.Tests
 					a.End = a.Start.AddHours(1);
 					a.Save();
 				});
-				Synchronize(h);
+				h.Synchronize();
 
 				Assert.Equal(new[] { "APPT|Lunch|wsuser" }, h.Rows("SELECT ACTCODE, TITLE, STAFF_REP FROM ACTIVITY WHERE ID > 100 AND ACTCODE = 'APPT'"));
 				Outlook.AppointmentItem interview = Appointment(h, "Interview");
@@ -63,7 +55,7 @@ namespace PrineVio.Tests
 				Assert.Equal(new[] { "SYNC" }, h.Rows("SELECT ACTCODE FROM ACTIVITY WHERE ACTCODE = 'SYNC'"));
 
 				// The linked person has no contact: it is not taken as unlinked in Outlook.
-				Synchronize(h);
+				h.Synchronize();
 				Assert.Equal(new[] { "50" }, h.Rows("SELECT ENTID FROM ACTLINKS WHERE ACTID = 80"));
 			}
 		}
@@ -73,24 +65,21 @@ namespace PrineVio.Tests
 		{
 			using (Harness h = new Harness(Rows))
 			{
-				Synchronize(h);
+				h.Synchronize();
 				Outlook.AppointmentItem a = Appointment(h, "Interview");
 
 				h.Rows("UPDATE ACTIVITY SET LOCATION = 'Room 1' WHERE ID = 80");
-				Synchronize(h);
+				h.Synchronize();
 				Assert.Equal("Room 1", a.Location);
 
 				EditLater(h, a, "Room 2");
-				Synchronize(h);
+				h.Synchronize();
 				Assert.Equal(new[] { "Room 2" }, h.Rows("SELECT LOCATION FROM ACTIVITY WHERE ID = 80"));
 
 				// Both sides: the default conflict action overwrites the database.
 				EditLater(h, a, "Room 3");
 				h.Rows("UPDATE ACTIVITY SET LOCATION = 'Room 4' WHERE ID = 80");
-				h.Answers.Enqueue(Harness.Press("Confirm:  Synchronize Calendar", "OK"));
-				h.Answers.Enqueue(Harness.Press("1\tCalendar Conflicts", "OK"));
-				h.Click(OfficeUI.sSynchronizeCaption);
-				Assert.Empty(h.Answers);
+				h.Synchronize("1\tCalendar Conflicts");
 				Assert.Equal(new[] { "Room 3" }, h.Rows("SELECT LOCATION FROM ACTIVITY WHERE ID = 80"));
 
 				// Move to WS Conflicts: neither side is updated, nor is the activity imported again.
@@ -99,15 +88,12 @@ namespace PrineVio.Tests
 				RegData.ConflictActionAppts = WSSyncConflicts.MoveConflictsNoUpdate;
 				try
 				{
-					h.Answers.Enqueue(Harness.Press("Confirm:  Synchronize Calendar", "OK"));
-					h.Answers.Enqueue(Harness.Press("1\tCalendar Conflicts", "OK"));
-					h.Click(OfficeUI.sSynchronizeCaption);
+					h.Synchronize("1\tCalendar Conflicts");
 				}
 				finally
 				{
 					RegData.ConflictActionAppts = WSSyncConflicts.OverwriteDatabase;
 				}
-				Assert.Empty(h.Answers);
 				Assert.Empty(h.Folder(Outlook.OlDefaultFolders.olFolderCalendar).Items.Cast<Outlook.AppointmentItem>().Where(x => x.Subject == "Interview"));
 				Assert.Equal("Room 5", OfficeUI.WSConflictsContactsFolder.Items.Cast<Outlook.AppointmentItem>().Single().Location);
 				Assert.Equal(new[] { "Room 6" }, h.Rows("SELECT LOCATION FROM ACTIVITY WHERE ID = 80"));
@@ -122,7 +108,7 @@ namespace PrineVio.Tests
 				RegData.SyncActionAppts = WSSyncActions.SyncToDatabase;
 				try
 				{
-					Synchronize(h);
+					h.Synchronize();
 				}
 				finally
 				{
@@ -145,16 +131,16 @@ namespace PrineVio.Tests
 					WSParse.SetStringInObjectsMAPIProperties(c, "50", WSItemProps.WSID);
 					c.Save();
 				});
-				Synchronize(h);
+				h.Synchronize();
 				Outlook.AppointmentItem a = Appointment(h, "Interview");
 				Assert.Equal("Lee", ((Outlook.ContactItem)a.Links[1].Item).LastName);
 
 				h.Run(() => { a.Links.Remove(1); a.Save(); });
-				Synchronize(h);
+				h.Synchronize();
 				Assert.Empty(h.Rows("SELECT ENTID FROM ACTLINKS WHERE ACTID = 80"));
 
 				h.Rows("INSERT INTO ACTLINKS (ACTID, ENTID, ENTITYTYPE, ENTNAME, ISPRIMARY) VALUES (80, '50', '$PER$', 'Ann Lee', 1)");
-				Synchronize(h);
+				h.Synchronize();
 				Assert.Equal(1, a.Links.Count);
 				Assert.Equal("50", WSParse.GetStringFromObjectsMAPIProperties(a, WSItemProps.WSPIDLinks));
 			}
@@ -184,7 +170,7 @@ namespace PrineVio.Tests
 					a.Start = DateTime.Today.AddDays(2).AddHours(12);
 					a.Save();
 				});
-				Synchronize(h);
+				h.Synchronize();
 				h.Answers.Enqueue(Harness.Press("PERMANENTLY", "Yes"));
 				h.Answers.Enqueue(Harness.Press("This function DELETES", "OK"));
 				h.Click(OfficeUI.sPurgeApptsCaption);

@@ -111,14 +111,6 @@ namespace PrineVio.Tests
 			}
 		}
 
-		private static void Synchronize(Harness h, string summary)
-		{
-			h.Answers.Enqueue(Harness.Press("Confirm:  Synchronize Calendar", "OK"));
-			h.Answers.Enqueue(Harness.Press(summary, "OK"));
-			h.Click(OfficeUI.sSynchronizeCaption);
-			Assert.Empty(h.Answers);
-		}
-
 		/// <summary>Edits the contact as if well after its last sync, whose stamp is set back a minute.</summary>
 		private static void EditLater(Harness h, Outlook.ContactItem c, string title)
 		{
@@ -143,11 +135,11 @@ namespace PrineVio.Tests
 				Outlook.ContactItem c = h.Folder(Outlook.OlDefaultFolders.olFolderContacts).Items.Cast<Outlook.ContactItem>().Single();
 
 				h.Rows("UPDATE PERSONS SET CITY = 'Bergen' WHERE ID = 50");
-				Synchronize(h, "No Concurrency/Sync (Multiple Update) Conflicts Found.");
+				h.Synchronize("No Concurrency/Sync (Multiple Update) Conflicts Found.");
 				Assert.Equal("Bergen|ann@work.example", c.HomeAddressCity + "|" + c.Email2Address);
 
 				EditLater(h, c, "Chief");
-				Synchronize(h, "No Concurrency/Sync (Multiple Update) Conflicts Found.");
+				h.Synchronize("No Concurrency/Sync (Multiple Update) Conflicts Found.");
 				Assert.Equal(new[] { "Chief" }, h.Rows("SELECT TITLE FROM PERSONS WHERE ID = 50"));
 				Assert.Equal(new[] { "chief@example.com|Primary", "ann@work.example|Email 2", "ann@home.example|Email 3" },
 					h.Rows("SELECT EMAILADDRESS, DESCRIPTION FROM EMAILADDRESSES WHERE ID = 50 ORDER BY REPLICID"));
@@ -155,11 +147,11 @@ namespace PrineVio.Tests
 				// Both sides: the default conflict action overwrites the database.
 				EditLater(h, c, "Boss");
 				h.Rows("UPDATE PERSONS SET CITY = 'Rome' WHERE ID = 50");
-				Synchronize(h, "1\tContact Conflicts");
+				h.Synchronize("1\tContact Conflicts");
 				Assert.Equal(new[] { "Boss|Bergen" }, h.Rows("SELECT TITLE, CITY FROM PERSONS WHERE ID = 50"));
 
 				h.Rows("DELETE FROM PERSONS WHERE ID = 50");
-				Synchronize(h, "Processing Completed Successfully");
+				h.Synchronize("Processing Completed Successfully");
 				Assert.Equal(0, h.Folder(Outlook.OlDefaultFolders.olFolderContacts).Items.Count);
 			}
 		}

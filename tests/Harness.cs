@@ -322,6 +322,15 @@ namespace PrineVio.Tests
 			return null;
 		}
 
+		/// <summary>Runs Synchronize, confirms it and closes its summary, which must contain that text.</summary>
+		public void Synchronize(string summary = "Processing Completed Successfully")
+		{
+			Answers.Enqueue(Press("Confirm:  Synchronize Calendar", "OK"));
+			Answers.Enqueue(Press(summary, "OK"));
+			Click(OfficeUI.sSynchronizeCaption);
+			Xunit.Assert.Empty(Answers);
+		}
+
 		public Outlook.MAPIFolder Folder(Outlook.OlDefaultFolders which)
 		{
 			return App.Session.GetDefaultFolder(which);
