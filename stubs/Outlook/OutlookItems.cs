@@ -40,7 +40,7 @@ namespace Microsoft.Office.Interop.Outlook
 		internal abstract string Kind { get; }
 		internal abstract OlItemType ItemType { get; }
 
-		/// <summary>A field never set reads as ""; one set to null gives back null, as Outlook does.</summary>
+		/// <summary>A field never set reads as ""; one set to null gives back null, as Outlook does. Members that join fields take null as empty.</summary>
 		protected string S(string name) { object v; return !Fields.TryGetValue(name, out v) ? "" : v == null ? null : v.ToString(); }
 		protected DateTime D(string name) { object v; return Fields.TryGetValue(name, out v) && v is DateTime ? (DateTime)v : NoDate; }
 		protected int I(string name) { object v; return Fields.TryGetValue(name, out v) && v is int ? (int)v : 0; }
@@ -130,7 +130,7 @@ namespace Microsoft.Office.Interop.Outlook
 		}
 
 		/// <summary>The subject, or for a contact its name, as the explorer lists it.</summary>
-		public virtual string Caption { get { return Subject; } }
+		public virtual string Caption { get { return Subject ?? ""; } }
 		public virtual DateTime ListDate { get { return LastModificationTime; } }
 	}
 
@@ -196,7 +196,7 @@ namespace Microsoft.Office.Interop.Outlook
 		/// <summary>First, middle and last name; setting it splits the words into those three.</summary>
 		public string FullName
 		{
-			get { return string.Join(" ", Array.FindAll(new string[] { FirstName, MiddleName, LastName }, s => s.Length > 0)); }
+			get { return string.Join(" ", Array.FindAll(new string[] { FirstName, MiddleName, LastName }, s => !string.IsNullOrEmpty(s))); }
 			set
 			{
 				string[] w = (value ?? "").Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -207,7 +207,7 @@ namespace Microsoft.Office.Interop.Outlook
 		}
 		public string LastNameAndFirstName
 		{
-			get { return FirstName.Length == 0 ? LastName : LastName.Length == 0 ? FirstName : LastName + ", " + FirstName; }
+			get { string first = FirstName ?? "", last = LastName ?? ""; return first.Length == 0 ? last : last.Length == 0 ? first : last + ", " + first; }
 		}
 
 		public string Email1Address { get { return S("Email1Address"); } set { Set("Email1Address", value); } }
@@ -287,11 +287,11 @@ namespace Microsoft.Office.Interop.Outlook
 		private static string Block(string box, string street, string city, string state, string zip, string country)
 		{
 			List<string> lines = new List<string>();
-			if (box.Length > 0) lines.Add(box);
-			if (street.Length > 0) lines.Add(street);
+			if (!string.IsNullOrEmpty(box)) lines.Add(box);
+			if (!string.IsNullOrEmpty(street)) lines.Add(street);
 			string place = (city + " " + state + " " + zip).Trim();
 			if (place.Length > 0) lines.Add(place);
-			if (country.Length > 0) lines.Add(country);
+			if (!string.IsNullOrEmpty(country)) lines.Add(country);
 			return string.Join("\r\n", lines.ToArray());
 		}
 	}

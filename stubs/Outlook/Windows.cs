@@ -48,7 +48,7 @@ namespace Microsoft.Office.Interop.Outlook
 			tree.Dock = DockStyle.Left;
 			tree.Width = 220;
 			tree.HideSelection = false;
-			tree.AfterSelect += delegate { explorer.CurrentFolder = (MAPIFolder)tree.SelectedNode.Tag; };
+			tree.AfterSelect += delegate { if (tree.SelectedNode.Tag != explorer.CurrentFolder) explorer.CurrentFolder = (MAPIFolder)tree.SelectedNode.Tag; };
 			Controls.Add(list);
 			Controls.Add(new Splitter { Dock = DockStyle.Left });
 			Controls.Add(tree);
