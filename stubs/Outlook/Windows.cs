@@ -67,6 +67,7 @@ namespace Microsoft.Office.Interop.Outlook
 			Activated += delegate { ShowFolder(); };
 			FormClosed += delegate { timer.Stop(); explorer.window = null; explorer.Close(); };
 			ShowTree();
+			ShowFolder();
 			BuildBars();
 		}
 
