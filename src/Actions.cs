@@ -38,7 +38,9 @@ namespace PrineVio
 
         public static void OnInboxItemAdd(Object Item)
 		{
-            // A non-MailItem added to the Inbox makes this cast throw.
+            // A meeting request, report or other non-mail item is not checked.
+            if (!(Item is MailItem))
+                return;
             MailItem msg = (MailItem)Item;
 			string id = msg.EntryID;
 			OnNewMailExEvent(id);
@@ -2112,11 +2114,12 @@ namespace PrineVio
 				WSProcWrapper.SetProgressTotalBar1(1, "");
 				WSProcWrapper.StepProgressBar1("Folder: " + inbox.Name);
 				ret = CheckFlagMsgsInThisFolderUsingMAPITable(inbox, true);
-				// The cutoff is advanced only after the folder pass returns; if it throws, the old
-				// cutoff stays and the same messages are offered again next start-up. startTime is
-				// taken before any work, so mail arriving during the pass falls inside the next
-				// window.
-				RegData.LastInboxStartupProcessingUTC = startTime;
+				// The cutoff is advanced only after the folder pass completes; if it throws or is
+				// cancelled, the old cutoff stays and the same messages are offered again next
+				// start-up. startTime is taken before any work, so mail arriving during the pass
+				// falls inside the next window.
+				if (ret >= 0)
+					RegData.LastInboxStartupProcessingUTC = startTime;
 				return ret;
 			}
 			catch(System.Exception e)

@@ -216,11 +216,14 @@ namespace PrineVio
             {
                 WSParse.Open();
                 WSParse.LookupDBRecordForObject(this.ci);
-                WSParse.Close();
             }
             catch (Exception exc)
             {
                 WSErrLog.ExceptionHandler(exc);
+            }
+            finally
+            {
+                WSParse.Close();
             }
         }
 
@@ -235,11 +238,14 @@ namespace PrineVio
                 // False opens the contact modeless, so this dialog stays usable while the form is
                 // open.
                 this.ins.Display(false);
-                WSParse.Close();
             }
             catch (Exception exc)
             {
                 WSErrLog.ExceptionHandler(exc);
+            }
+            finally
+            {
+                WSParse.Close();
             }
         }
 
@@ -251,11 +257,14 @@ namespace PrineVio
                 WSParse.LookupDBRecordForObject(this.ci);
                 this.ins = this.ci.GetInspector;
                 this.ins.Display(false);
-                WSParse.Close();
             }
             catch (Exception exc)
             {
                 WSErrLog.ExceptionHandler(exc);
+            }
+            finally
+            {
+                WSParse.Close();
             }
         }
 

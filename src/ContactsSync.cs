@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Collections;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using System.Windows.Forms;
@@ -143,7 +144,9 @@ namespace PrineVio
 			nFolderItems = nFolderItemsCount;
 			WSProcWrapper.SetProgressTotalBar2(nFolderItemsCount, "");
 
-            foreach (object contactItemObj in iContacts)
+            // The items are listed first: deleting or moving a contact while Outlook enumerates
+            // the folder would skip the contact after it.
+            foreach (object contactItemObj in iContacts.Cast<object>().ToArray())
             {
                 // perform garbage collection to minimize memory requirements
                 if (++ garbageCounter > 25)
@@ -196,6 +199,7 @@ namespace PrineVio
                 WSSqlFuncs.CloseNamedSqlDataReader(ref rdr);
                 WSSqlFuncs.CloseNamedSqlDataReader(ref rdrcnt);
                 WSSqlFuncs.CloseNamedSqlDataReader(ref rdrpern);
+                WSSqlFuncs.CloseNamedSqlServerConnection(ref cn);
 
                 WSSqlFuncs.OpenNamedSqlServerConnection(ref cn, LoginData.ToString());
 
@@ -368,7 +372,7 @@ namespace PrineVio
 			{
                 // strErr is set only here. A null value in the finally block means the loop
                 // completed.
-                strErr = e.ToString();
+                strErr = e.Message == "Processing Cancelled by User" ? e.Message : e.ToString();
                 throw e;
 			}
 			finally
@@ -423,6 +427,7 @@ namespace PrineVio
             SqlConnection cn = null;
             Outlook.ContactItem ci = null;
             Outlook.Items i = null;
+            FormDupsDetected fmDups = null;
 
 		    try
 		    {
@@ -463,7 +468,7 @@ namespace PrineVio
                             {
                                 DialogResult enResult;
                                 object oDups = i;
-                                FormDupsDetected fmDups = new FormDupsDetected(ref oDups);
+                                fmDups = new FormDupsDetected(ref oDups);
                                 fmDups.TotalIDsToBeProcessed = nTotIDCount;
                                 fmDups.UpdateSelected = bUpdate;
                                 enResult = fmDups.ShowDialog();
@@ -538,6 +543,8 @@ namespace PrineVio
 			{
                 WSSqlFuncs.CloseNamedSqlDataReader(ref rdr);
                 WSSqlFuncs.CloseNamedSqlServerConnection(ref cn);
+                if (fmDups != null)
+                    fmDups.Dispose();
                 rdr = null;
                 cmd = null;
                 cn = null;
@@ -882,13 +889,15 @@ namespace PrineVio
 				// merges succeeded, so the contact keeps the WSRIDs of what was actually written.
 				if (errperson == 0 || errphone == 0 || erremail == 0)
 				{
-                    string CWSDBRID = null;
+                    string CWSDBRID = ciwsridperson;
                     // A successful UPDATE gives the Persons row a new WSROWID, so it is read back
                     // and stored on the contact. If the contact kept the old value,
                     // IsDBPersonRecDirty would report the record as changed on the next sync and
-                    // pull the contact's own edit back over it.
-                    SqlData.GetSingleInstDBWSRID(LoginData.ToString(), WSTables.TableName(WSTables.ePersons),
-                                                 "ID = " + ciwsid, ref CWSDBRID);
+                    // pull the contact's own edit back over it. A failed UPDATE keeps the row
+                    // version the merge started from.
+                    if (errperson == 0)
+                        SqlData.GetSingleInstDBWSRID(LoginData.ToString(), WSTables.TableName(WSTables.ePersons),
+                                                     "ID = " + ciwsid, ref CWSDBRID);
 
                     WSParse.SetStringInObjectsMAPIProperties(ci, ciwsid, 1);
                     WSParse.SetStringInObjectsMAPIProperties(ci, "$PER$", MAPIConstants.NATIVEPropIndex_WSEMID);
@@ -900,7 +909,12 @@ namespace PrineVio
 
                     WSParse.SetMemoOnlyDBIDUserProperty(ci, ciwsid);
 
-                    SaveAndTimeStampContact(ref ci);
+                    // Without the person's UPDATE the contact keeps its old sync stamp, so it stays
+                    // newer than the database and the next sync posts it again.
+                    if (errperson == 0)
+                        SaveAndTimeStampContact(ref ci);
+                    else
+                        ci.Save();
 
                     // Other parts of the program are told that this Persons record changed.
                     WSParse.SendDBRecordChanged(WSTables.ePersons,
@@ -1598,7 +1612,7 @@ namespace PrineVio
 			finally
 			{
 			    cnDBMatchCmd = null;
-				cn = null;
+				WSSqlFuncs.CloseNamedSqlServerConnection(ref cn);
 			}
 		}//End MergeContactItemIntoDBPersons
 
@@ -2340,6 +2354,9 @@ namespace PrineVio
                 }
                 else
                 {
+                    // The contact's own selectors, elements 2 to 5, are checked and kept.
+                    for (int i = 0; i < nNewPhoneSelectors.Length; i ++)
+                        nNewPhoneSelectors[i] = Convert.ToInt32(((Array) mvstrarrobj).GetValue(i + 2));
                     SetPhoneDisplayFieldsForExistingCI(ref ci, ref nNewPhoneSelectors);
                     mappedphonearr = (Array) mvstrarrobj;
                 }

@@ -1139,7 +1139,7 @@ namespace PrineVio
 				// The selection is set while every label is still present, and only the last label
 				// is removed afterwards. The remaining indices therefore still line up with
 				// Flags.Labels, which is what the save at 1319 relies on. A stored colour not
-				// found in Flags.Labels gives -1 and leaves nothing selected.
+				// found in Flags.Labels gives -1 and leaves nothing selected; the save keeps it.
 				cmbFlagContacts.SelectedIndex = System.Array.IndexOf(Flags.Labels, RegData.ContactFlagColor);
 				cmbFlagApplicants.SelectedIndex = System.Array.IndexOf(Flags.Labels, RegData.ApplicantFlagColor);
 				cmbFlagMultiple.SelectedIndex = System.Array.IndexOf(Flags.Labels, RegData.MultipleFlagColor);
@@ -1235,11 +1235,16 @@ namespace PrineVio
 					EnableFlagOptions(false);
 				}
 				
-				_tempStandardDataDefaults = RegData.StandardDataDefaults;
-				// Array.Copy copies references only, so these entries are the same
-				// FolderDataDefaults objects held by RegData. The source must have at least 32
-				// elements or Copy throws, and the catch then skips the rest of setup.
+				// The dialog edits copies, so Cancel leaves RegData's defaults as they were; OK
+				// puts the copies in their place. The source must have at least 32 elements or
+				// Copy throws, and the catch then skips the rest of setup.
+				_tempStandardDataDefaults = RegData.StandardDataDefaults.Copy();
 				Array.Copy(RegData.WSFolderDataDefaults, _tempFolderDataDefaults, _tempFolderDataDefaults.Length);
+				for (int i = 0; i < _tempFolderDataDefaults.Length; i++)
+				{
+					if (_tempFolderDataDefaults[i] != null)
+						_tempFolderDataDefaults[i] = _tempFolderDataDefaults[i].Copy();
+				}
 
 				for (int i = 0; i < _tempFolderDataDefaults.Length; i++)
 				{
@@ -1362,10 +1367,11 @@ namespace PrineVio
 				RegData.DisposeSkippedDup = cmbDisposeSkippedDup.SelectedIndex;
 				RegData.DisposeAddExisting = cmbDisposeAddExisting.SelectedIndex;
 
-				RegData.ContactFlagColor = Flags.Labels[cmbFlagContacts.SelectedIndex];
-				RegData.ApplicantFlagColor = Flags.Labels[cmbFlagApplicants.SelectedIndex];
-				RegData.MultipleFlagColor = Flags.Labels[cmbFlagMultiple.SelectedIndex];
-				RegData.AfterProcessingFlagColor = Flags.Labels[cmbAfterProcessing.SelectedIndex];
+				// A combo with nothing selected keeps the stored colour.
+				if (cmbFlagContacts.SelectedIndex >= 0) RegData.ContactFlagColor = Flags.Labels[cmbFlagContacts.SelectedIndex];
+				if (cmbFlagApplicants.SelectedIndex >= 0) RegData.ApplicantFlagColor = Flags.Labels[cmbFlagApplicants.SelectedIndex];
+				if (cmbFlagMultiple.SelectedIndex >= 0) RegData.MultipleFlagColor = Flags.Labels[cmbFlagMultiple.SelectedIndex];
+				if (cmbAfterProcessing.SelectedIndex >= 0) RegData.AfterProcessingFlagColor = Flags.Labels[cmbAfterProcessing.SelectedIndex];
 
 				RegData.DisplayPersonsForm = cmbDisplayPersonsForm.Text;
 				RegData.DuplicateActionAuto = cmbDupActionAuto.Text;
@@ -1431,6 +1437,8 @@ namespace PrineVio
 			catch(Exception ex)
 			{
 				WSErrLog.ExceptionHandler(ex);
+				// The dialog stays open: the settings were not all saved.
+				this.DialogResult = DialogResult.None;
 			}
 		}
 
@@ -1631,6 +1639,7 @@ namespace PrineVio
 				{
 					FolderDefaults fd = new FolderDefaults(_tempFolderDataDefaults[index], fldr);
 					fd.ShowDialog();
+					fd.Dispose();
 					// re-initialize the checkbox in case it was changed in the dialog
 					cbAutoProcessFolder.Checked = _tempFolderDataDefaults[index].AutoProcess;
 				}
@@ -1692,6 +1701,7 @@ namespace PrineVio
 			// by the save at 1368.
 			FolderDefaults fd = new FolderDefaults(_tempStandardDataDefaults, null);
 			fd.ShowDialog();
+			fd.Dispose();
 		}
 
 		private void FormOptions_Closed(object sender, System.EventArgs e)
@@ -1718,8 +1728,7 @@ namespace PrineVio
 				int index = this.GetCreateDataDefaultsIndexForFolder(path);
 				if (index >= 0)
 				{
-					// The change goes into the in-memory defaults right away, with no separate
-					// apply step.
+					// The change goes into the dialog's copy of the defaults, which OK saves.
 					_tempFolderDataDefaults[index].AutoProcess = this.cbAutoProcessFolder.Checked;
 				}
 			}

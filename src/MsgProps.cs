@@ -245,6 +245,7 @@ namespace PrineVio
             {
                 ListViewItem lvi = this.lvMsgProps.Items.Add(msg.SenderName);
                 lvi.SubItems.Add(msg.EntryID);
+                lvi.Tag = msg;
                 lvi.SubItems.Add(WSParse.GetSenderstSMTPEmailAddr(msg));
                 lvi.SubItems.Add(msg.ReceivedTime.ToShortDateString() + " " + msg.ReceivedTime.ToShortTimeString());
                 lvi.SubItems.Add(msg.Subject);
@@ -313,6 +314,7 @@ namespace PrineVio
             {
                 ListViewItem lvi = this.lvMsgProps.Items.Add(ci.FullName);
                 lvi.SubItems.Add(ci.EntryID);
+                lvi.Tag = ci;
 
                 SafeContactItem safe = new SafeContactItem();
                 safe.Item = ci;
@@ -366,6 +368,7 @@ namespace PrineVio
                 // row aligned with the columns.
                 ListViewItem lvi = this.lvMsgProps.Items.Add("Appt");
                 lvi.SubItems.Add(ai.EntryID);
+                lvi.Tag = ai;
                 lvi.SubItems.Add(String.Empty);
                 lvi.SubItems.Add(ai.Start.ToShortDateString() + " " + ai.Start.ToShortTimeString());
                 lvi.SubItems.Add(ai.Subject);
@@ -469,8 +472,8 @@ namespace PrineVio
 					TheItem.EnsureVisible();
 					TheItem.Focused = true;
 
-					// The entry ID is resolved against the store of the explorer's current folder.
-					obj=Connect.applicationObject.Session.GetItemFromID(TheItem.SubItems[EntryIDIndex].Text, CurrentExplorer.CurrentFolder.StoreID);
+					// Each row holds the item it shows, whichever store that item is in.
+					obj=TheItem.Tag;
 					WSParse.NullOutAllUserPropertiesForObject(obj);
 				}
 				// The list is rebuilt so the cleared properties show up.

@@ -91,16 +91,16 @@ namespace PrineVio
 
 			// Setup the PDA Mapping Tables
 
-			string[] indexes = WSOffice.WSSettings.GetStringValue("OLGOODLINKINDEXES").Split('~'); 
-			string[] syncindexes = WSOffice.WSSettings.GetStringValue("OLACTIVESYNCINDEXES").Split('~'); 
-			string[] palmosindexes = WSOffice.WSSettings.GetStringValue("OLPALMOSINDEXES").Split('~'); 			
-			string[] windowsmobileindexes = WSOffice.WSSettings.GetStringValue("OLWINDOWSMOBILEINDEXES").Split('~'); 		
-			string[] otherindexes = WSOffice.WSSettings.GetStringValue("OLOTHERINDEXES").Split('~'); 
-			string[] blackindexes = WSOffice.WSSettings.GetStringValue("OLBLACKBERRYINDEXES").Split('~'); 
+			string[] indexes = WSOffice.WSSettings.GetStringValue("OLGOODLINKINDEXES").Split(new char[] {'~'}, StringSplitOptions.RemoveEmptyEntries); 
+			string[] syncindexes = WSOffice.WSSettings.GetStringValue("OLACTIVESYNCINDEXES").Split(new char[] {'~'}, StringSplitOptions.RemoveEmptyEntries); 
+			string[] palmosindexes = WSOffice.WSSettings.GetStringValue("OLPALMOSINDEXES").Split(new char[] {'~'}, StringSplitOptions.RemoveEmptyEntries); 			
+			string[] windowsmobileindexes = WSOffice.WSSettings.GetStringValue("OLWINDOWSMOBILEINDEXES").Split(new char[] {'~'}, StringSplitOptions.RemoveEmptyEntries); 		
+			string[] otherindexes = WSOffice.WSSettings.GetStringValue("OLOTHERINDEXES").Split(new char[] {'~'}, StringSplitOptions.RemoveEmptyEntries); 
+			string[] blackindexes = WSOffice.WSSettings.GetStringValue("OLBLACKBERRYINDEXES").Split(new char[] {'~'}, StringSplitOptions.RemoveEmptyEntries); 
 			int ndx;
 			// Each of these tables holds 19 slots. A setting with more than 19 entries, or an
 			// entry that is not a whole number, throws inside the static constructor, and then the
-			// whole class cannot be used.
+			// whole class cannot be used. An empty setting leaves its table at -1.
 			for (ndx=0; ndx<indexes.Length; ndx++)
 			{
 				// Only the leading slots are filled from the setting. The rest stay -1, which

@@ -496,6 +496,9 @@ namespace PrineVio
                 string[] names = regkeybase.GetSubKeyNames();
                 foreach (string s in names)
                 {
+                    // The previous subkey is closed before the next one is opened; finally closes the last.
+                    if (regkeymfcurrent != null)
+                        regkeymfcurrent.Close();
                     regkeymfcurrent = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(fullmfpath + "\\" + s);
                     if (regkeymfcurrent == null) 
                         continue;
@@ -607,7 +610,11 @@ namespace PrineVio
                 { 
                     WSOffice.WSErrLog.ExceptionHandler(ex);
                 }
-                finally { regkey = null; }
+                finally
+                {
+                    if (regkey != null)
+                        regkey.Close();
+                }
             }
         }
 
@@ -846,6 +853,14 @@ namespace PrineVio
                 apo.Category = (int) WSOffice.UtlDefine.CategoryConstants.WS_CATEG_EMAILALL;
             else
                 apo.Category = CategoryConstant;
+        }
+
+        /// <summary>
+        /// A copy to edit, so that the original keeps its values until the copy replaces it.
+        /// </summary>
+        public FolderDataDefaults Copy()
+        {
+            return (FolderDataDefaults) MemberwiseClone();
         }
     
     

@@ -320,6 +320,8 @@ namespace PrineVio
 				{
 					case "text" :  columnvalue = rdr.GetString(columnindex);
 						break;
+					case "nvarchar" :
+					case "nchar" :
 					case "varchar" :  columnvalue = rdr.GetString(columnindex);
 						break;
 					case "datetime" : DateTime	dt;
@@ -353,7 +355,7 @@ namespace PrineVio
 				StringBuilder sb = new StringBuilder(2048);
 				string delim = ", ";
 				char[]	delim2 = delim.ToCharArray();
-				string[] inpnamearr = ColumnNames.Split(delim2);
+				string[] inpnamearr = ColumnNames.Split(delim2, StringSplitOptions.RemoveEmptyEntries);
 
 				// Compose a list of all valid column names:
 				foreach (string s in inpnamearr)

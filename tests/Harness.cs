@@ -297,6 +297,28 @@ namespace PrineVio.Tests
 			}
 		}
 
+		/// <summary>Presses Cancel in the progress window of that title at the first message after it opens.</summary>
+		public static void CancelProgress(string title)
+		{
+			Application.AddMessageFilter(new ProgressCanceller { Title = title });
+		}
+
+		private class ProgressCanceller : IMessageFilter
+		{
+			public string Title;
+
+			public bool PreFilterMessage(ref Message m)
+			{
+				Form progress = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "ProgressForm" && f.Text == Title);
+				if (progress != null)
+				{
+					Application.RemoveMessageFilter(this);
+					Buttons(progress).Single().PerformClick();
+				}
+				return false;
+			}
+		}
+
 		/// <summary>Executes the add-in's button with that caption, as a click in the explorer does.</summary>
 		public void Click(string caption)
 		{

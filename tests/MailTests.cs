@@ -88,6 +88,18 @@ namespace PrineVio.Tests
 				RegData.LastInboxStartupProcessingUTC = DateTime.UtcNow.AddHours(-1);
 				Receive(h, "ann@example.com");
 				Outlook.MailItem m = h.SelectNewMail("bob@example.com", "While away");
+				Outlook.MailItem newer = h.SelectNewMail("who@nowhere.example", "Later");
+				h.Run(() => { newer.ReceivedTime = DateTime.Now.AddMinutes(1); newer.Save(); });
+
+				// Cancel as the progress window opens stops the pass after the newest mail: the others are checked the next time.
+				h.Run(() =>
+				{
+					Harness.CancelProgress("WinSearch New Message Check");
+					Assert.True(Actions.CheckFlagNewMsgsOnStartUpUsingMAPITable() < 0);
+				});
+				Assert.True(RegData.LastInboxStartupProcessingUTC < DateTime.UtcNow.AddMinutes(-30));
+				Assert.Null(WSParse.GetStringFromObjectsMAPIProperties(m, WSItemProps.SenderID));
+
 				h.Run(() => Actions.CheckFlagNewMsgsOnStartUpUsingMAPITable());
 				Assert.Equal("1002", WSParse.GetStringFromObjectsMAPIProperties(m, WSItemProps.SenderID));
 				Assert.True(RegData.LastInboxStartupProcessingUTC > DateTime.UtcNow.AddMinutes(-5));

@@ -72,8 +72,36 @@ namespace PrineVio.Tests
 		[Fact]
 		public void OptionsSavesAMonitoredFolderAndItsDefaults()
 		{
-			using (Harness h = new Harness())
+			// A stored flag colour that the list does not offer is kept.
+			using (Harness h = new Harness(settings: key => key.CreateSubKey("PrineVio").SetValue("MultipleFlagColor", "None")))
 			{
+				// Cancel drops an edit of the standard defaults.
+				h.Answers.Enqueue(f =>
+				{
+					if (f.GetType().Name != "FormOptions")
+						return false;
+					Harness.Push(f, "Inbox  Contact Defaults");
+					return true;
+				});
+				h.Answers.Enqueue(f =>
+				{
+					if (!(f is FolderDefaults))
+						return false;
+					Harness.ControlsOf<ComboBox>(f).ElementAt(1).Text = "Temp";
+					Harness.Push(f, "OK");
+					return true;
+				});
+				h.Answers.Enqueue(f =>
+				{
+					if (f.GetType().Name != "FormOptions")
+						return false;
+					Harness.Push(f, "Cancel");
+					return true;
+				});
+				h.Click(OfficeUI.sOptionsCaption);
+				Assert.Empty(h.Answers);
+				Assert.Equal("<None>", RegData.StandardDataDefaults.Type);
+
 				h.Answers.Enqueue(f =>
 				{
 					if (f.GetType().Name != "FormOptions")
@@ -118,9 +146,12 @@ namespace PrineVio.Tests
 			}
 			RegData.WSFolderDataDefaults = new FolderDataDefaults[RegData.WSFolderDataDefaults.Length];
 			RegData.InitRegistryData();
+			string multipleFlagColor = RegData.MultipleFlagColor;
+			RegData.MultipleFlagColor = "Yellow";
 			FolderDataDefaults inbox = RegData.WSFolderDataDefaults.First(d => d != null && d.FolderPath == @"\\Personal Folders\Inbox");
 			Assert.Equal("Temp", inbox.Type);
 			Assert.True(inbox.AutoProcess);
+			Assert.Equal("None", multipleFlagColor);
 		}
 	}
 }
