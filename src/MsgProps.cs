@@ -24,11 +24,6 @@ namespace PrineVio
 
 		private Microsoft.Office.Interop.Outlook.Selection CurrentSelection = null;
 		private Microsoft.Office.Interop.Outlook.Explorer	CurrentExplorer = null;
-		/// <summary>
-		/// This must match the position of the "EntryID" column added in SetupListViewDisplay. The
-		/// break-links handler reads the entry ID from that column.
-		/// </summary>
-		private int EntryIDIndex = 1;
 		private int KeyStroke = 0;
 
 		private static int XPVisualThemesContext = -1;
