@@ -105,7 +105,7 @@ namespace PrineVio
 					else
 					{
 						// Mark the message as unprocessed so it is checked later
-						WSParse.SetStringInObjectsMAPIProperties(msg, ((int)WSSenderStatus.UnProcessed).ToString(), 10);
+						WSParse.SetStringInObjectsMAPIProperties(msg, ((int)WSSenderStatus.UnProcessed).ToString(), WSItemProps.SenderStatus);
 					}
 				} // Next EntryID
 
@@ -323,7 +323,7 @@ namespace PrineVio
 					{
 						// Every 26th item forces a collection so COM objects from earlier items
 						// are released during long loops.
-						if (++numItemsSinceLastCollect > 25)
+						if (++numItemsSinceLastCollect > Constants.GarbageCollectionInterval)
 						{
 							System.GC.Collect();
 							System.GC.WaitForPendingFinalizers();
@@ -534,7 +534,7 @@ namespace PrineVio
 				// success.
 				foreach (Object obj in startfolder.Items)
 				{
-					if (++numItemsSinceLastCollect > 25)
+					if (++numItemsSinceLastCollect > Constants.GarbageCollectionInterval)
 					{
 						System.GC.Collect();
 						System.GC.WaitForPendingFinalizers();
@@ -591,7 +591,7 @@ namespace PrineVio
 				// Skip builtin and/or disposition folders
 				foreach (Object mproc in startfolder.Folders)
 				{
-					if (++numItemsSinceLastCollect > 25)
+					if (++numItemsSinceLastCollect > Constants.GarbageCollectionInterval)
 					{
 						System.GC.Collect();
 						System.GC.WaitForPendingFinalizers();
@@ -654,7 +654,7 @@ namespace PrineVio
 				// Iterate selected emails
 				foreach (Object obj in mailselection)
 				{
-					if (++numItemsSinceLastCollect > 25)
+					if (++numItemsSinceLastCollect > Constants.GarbageCollectionInterval)
 					{
 						System.GC.Collect();
 						System.GC.WaitForPendingFinalizers();
@@ -753,7 +753,7 @@ namespace PrineVio
 				// Iterate selected contacts
 				foreach (Object obj in mailselection)
 				{
-					if (++numItemsSinceLastCollect > 25)
+					if (++numItemsSinceLastCollect > Constants.GarbageCollectionInterval)
 					{
 						System.GC.Collect();
 						System.GC.WaitForPendingFinalizers();
@@ -874,7 +874,7 @@ namespace PrineVio
 				stepResult = 0;
 				foreach (Object obj in mailselection)
 				{
-					if (++numItemsSinceLastCollect > 25)
+					if (++numItemsSinceLastCollect > Constants.GarbageCollectionInterval)
 					{
 						System.GC.Collect();
 						System.GC.WaitForPendingFinalizers();
@@ -1052,7 +1052,7 @@ namespace PrineVio
 
 				for (int i=0; i < RecordsToProcess; i++)
 				{
-					if (++numItemsSinceLastCollect > 25)
+					if (++numItemsSinceLastCollect > Constants.GarbageCollectionInterval)
 					{
 						System.GC.Collect();
 						System.GC.WaitForPendingFinalizers();
@@ -1609,8 +1609,8 @@ namespace PrineVio
 				string wsolfln = "wsoutlook.log";
 				string wsdir = System.IO.Path.GetDirectoryName(wsolflp);
 				// The second log is looked for in the directory of this add-in's log file.
-				string wssearchlflp = "wswordsc.log";
-				string wssearchlfln = System.IO.Path.Combine(wsdir, wssearchlflp);
+				string wssearchlfln = "wswordsc.log";
+				string wssearchlflp = System.IO.Path.Combine(wsdir, wssearchlfln);
 				// Creates the mailitem object
 				MailItem mi = (MailItem)Connect.applicationObject.CreateItem(OlItemType.olMailItem);
 				StringBuilder body = new StringBuilder(1024);
@@ -1623,7 +1623,7 @@ namespace PrineVio
 				FileInfo lf = new FileInfo(wsolflp);
 				if (lf.Exists)
 				{
-					mi.Attachments.Add((object)wsolflp, OlAttachmentType.olByValue, posinbody, (object)wsolfln);
+					mi.Attachments.Add(wsolflp, OlAttachmentType.olByValue, posinbody, wsolfln);
 					body.AppendFormat("Attached: {0}\n\n", wsolflp);
 					subject.AppendFormat("{0}; ", wsolfln);
 					posinbody++;
@@ -1632,17 +1632,17 @@ namespace PrineVio
 				{
 					body.AppendFormat("Not Found: {0}\n\n", wsolflp);
 				}
-				lf = new FileInfo(wssearchlfln);
+				lf = new FileInfo(wssearchlflp);
 				if (lf.Exists)
 				{
-					mi.Attachments.Add((object)wssearchlfln, OlAttachmentType.olByValue, posinbody, (object)wssearchlflp);
-					body.AppendFormat("Attached: {0}\n\n", wssearchlfln);
-					subject.AppendFormat("{0}", wssearchlflp);
+					mi.Attachments.Add(wssearchlflp, OlAttachmentType.olByValue, posinbody, wssearchlfln);
+					body.AppendFormat("Attached: {0}\n\n", wssearchlflp);
+					subject.AppendFormat("{0}", wssearchlfln);
 					posinbody++;
 				}
 				else
 				{
-					body.AppendFormat("Not Found: {0}\n\n", wssearchlfln);
+					body.AppendFormat("Not Found: {0}\n\n", wssearchlflp);
 				}
 				mi.Subject = subject.ToString();
 				mi.Body = body.ToString();
@@ -1922,7 +1922,7 @@ namespace PrineVio
 					for (int n = 0; n < readcount; n++)
 					{
 						WSErrLog.WriteMsgToLogFile("CheckFlagMsgs: fetch loop iteration, n=" + n.ToString() + ", ThisFetchCount=" + readcount.ToString(), false, true);
-						if (++numItemsSinceLastCollect > 25)
+						if (++numItemsSinceLastCollect > Constants.GarbageCollectionInterval)
 						{
 							System.GC.Collect();
 							System.GC.WaitForPendingFinalizers();
@@ -2161,7 +2161,7 @@ namespace PrineVio
 						}
 					}
 					// Check for AutoAct has already been done on this email
-					tmpstr = WSParse.GetStringFromObjectsMAPIProperties(msg, 24);
+					tmpstr = WSParse.GetStringFromObjectsMAPIProperties(msg, WSItemProps.AutoLogSent);
 					if (tmpstr != null && tmpstr != String.Empty)
 					{
 						WSErrLog.WriteStartupMsgToLogFile("AAK Check: WSItemProps.AutoLogSent Not Null(1)");
@@ -2180,7 +2180,7 @@ namespace PrineVio
 						}
 					}
 					// Check for AutoAct has already been done on this email
-					tmpstr = WSParse.GetStringFromObjectsMAPIProperties(msg, 25);
+					tmpstr = WSParse.GetStringFromObjectsMAPIProperties(msg, WSItemProps.AutoLogReceived);
 					if (tmpstr != null && tmpstr != String.Empty)
 					{
 						WSErrLog.WriteMsgToLogFile("AAK Check: WSItemProps.AutoLogSent Not Null(2)", false, true);
@@ -2227,9 +2227,9 @@ namespace PrineVio
 				if (rr == 0)
 				{
 					if (sendevent)
-						WSParse.SetStringInObjectsMAPIProperties(msg, s_acttime, 24);
+						WSParse.SetStringInObjectsMAPIProperties(msg, s_acttime, WSItemProps.AutoLogSent);
 					else
-						WSParse.SetStringInObjectsMAPIProperties(msg, s_acttime, 25);
+						WSParse.SetStringInObjectsMAPIProperties(msg, s_acttime, WSItemProps.AutoLogReceived);
 				}
 				return rr;
 			}
@@ -2483,7 +2483,7 @@ namespace PrineVio
 							MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						return;
 					}
-					if (++numItemsSinceLastCollect > 25)
+					if (++numItemsSinceLastCollect > Constants.GarbageCollectionInterval)
 					{
 						System.GC.Collect();
 						System.GC.WaitForPendingFinalizers();

@@ -85,7 +85,7 @@ namespace PrineVio
             string strErr = null;
 
             string strWSSyncDBID = null;
-            string strWSSyncDBID2 = null;
+            string strWSSyncDBName = null;
             string strWSSyncDBRID = null;
             string strWSSyncPhoneRIDs = null;
             string strWSSyncEmailRIDs = null;
@@ -149,7 +149,7 @@ namespace PrineVio
             foreach (object contactItemObj in iContacts.Cast<object>().ToArray())
             {
                 // perform garbage collection to minimize memory requirements
-                if (++ garbageCounter > 25)
+                if (++ garbageCounter > Constants.GarbageCollectionInterval)
                 {
                     // This runs once every 26 items. It releases the COM wrappers of contacts
                     // already visited so Outlook memory does not grow through a large folder.
@@ -172,21 +172,21 @@ namespace PrineVio
 
                 // These are reset per item so values read for the previous contact cannot carry
                 // over when a property is missing.
-                strWSSyncDBID = null; strWSSyncDBID2 = null; strWSSyncDBRID = null;
+                strWSSyncDBID = null; strWSSyncDBName = null; strWSSyncDBRID = null;
                 strWSSyncPhoneRIDs = null; strWSSyncEmailRIDs = null;
 
-                strWSSyncDBID = WSParse.GetStringFromObjectsMAPIProperties(ci, 1);
-                strWSSyncDBID2 = WSParse.GetStringFromObjectsMAPIProperties(ci, MAPIConstants.NATIVEPropIndex_WSDBID);
+                strWSSyncDBID = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSID);
+                strWSSyncDBName = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSDB);
                 // Property index 1 holds the Persons ID and WSDBID holds the database name. A
                 // contact is linked only when both are present.
                 if (strWSSyncDBID == null || strWSSyncDBID == String.Empty
-                    || strWSSyncDBID2 == null || strWSSyncDBID2 == String.Empty)
+                    || strWSSyncDBName == null || strWSSyncDBName == String.Empty)
                 {
                     nSkipped ++;
                     continue;   //Contact not linked yet ?
                 }
 
-                if (strWSSyncDBID2 != DBName)
+                if (strWSSyncDBName != DBName)
                 {
                     nSkippedDiffDB ++;
                     continue;   //Contact linked to another database
@@ -226,9 +226,9 @@ namespace PrineVio
 				EmailAddresses.InitSqlDataReader(ref rdrcnt, lPersonsID,
                                                  PhoneNumbers.SUFFIX_PERSON, LoginData.ToString());
 
-                strWSSyncDBRID = WSParse.GetStringFromObjectsMAPIProperties(ci, MAPIConstants.NATIVEPropIndex_WSDBRID);
-                strWSSyncPhoneRIDs = WSParse.GetStringFromObjectsMAPIProperties(ci, MAPIConstants.NATIVEPropIndex_WSPHONERIDS);
-                strWSSyncEmailRIDs = WSParse.GetStringFromObjectsMAPIProperties(ci, MAPIConstants.NATIVEPropIndex_WSEMAILRIDS);
+                strWSSyncDBRID = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSRIDPerson);
+                strWSSyncPhoneRIDs = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSRIDPhone);
+                strWSSyncEmailRIDs = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSRIDEmail);
 
                 bool bSyncIsNeeded = false;
                 bool bCItemIsNewer = false;
@@ -323,7 +323,7 @@ namespace PrineVio
                             // lines or removed fields from surviving on the contact.
                             NullOutHomeAndWorkAddresses(ref ci);
                             MergeDBPersonsRecordIntoContact(ref rdr, ref ci, ref strWSSyncDBRID);
-                            WSParse.SetStringInObjectsMAPIProperties(ci, strWSSyncDBRID, MAPIConstants.NATIVEPropIndex_WSDBRID);
+                            WSParse.SetStringInObjectsMAPIProperties(ci, strWSSyncDBRID, WSItemProps.WSRIDPerson);
                         }
 
                         if (bPhoneAreOutOfSync)
@@ -335,7 +335,7 @@ namespace PrineVio
                                                                 ref strWSSyncPhoneRIDs,
             										            lPersonsID,
                                                                 PhoneNumbers.SUFFIX_PERSON);
-                            WSParse.SetStringInObjectsMAPIProperties(ci, strWSSyncPhoneRIDs, MAPIConstants.NATIVEPropIndex_WSPHONERIDS);
+                            WSParse.SetStringInObjectsMAPIProperties(ci, strWSSyncPhoneRIDs, WSItemProps.WSRIDPhone);
                             SetDisplayFieldsForContactForm(ref ci);
                         }
 
@@ -346,7 +346,7 @@ namespace PrineVio
                                                                 ref strWSSyncEmailRIDs,
                                                                 lPersonsID,
                                                                 PhoneNumbers.SUFFIX_PERSON);
-                            WSParse.SetStringInObjectsMAPIProperties(ci, strWSSyncEmailRIDs, MAPIConstants.NATIVEPropIndex_WSEMAILRIDS);
+                            WSParse.SetStringInObjectsMAPIProperties(ci, strWSSyncEmailRIDs, WSItemProps.WSRIDEmail);
                         }
 
                         // The mailing address is settled before saving so the saved contact and
@@ -638,8 +638,8 @@ namespace PrineVio
                 PhoneSyncStruct[] CIPNA = new PhoneSyncStruct[PhoneFields.Count];
                 EmailSyncStruct[] CIEMA = new EmailSyncStruct[EmailFields.Count];
 
-                ciwsridlastmod = WSParse.GetStringFromObjectsMAPIProperties(ci, MAPIConstants.NATIVEPropIndex_WSPHONERIDS);
-                strEmailBuf = WSParse.GetStringFromObjectsMAPIProperties(ci, MAPIConstants.NATIVEPropIndex_WSEMAILRIDS);
+                ciwsridlastmod = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSRIDPhone);
+                strEmailBuf = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSRIDEmail);
                 // No reader is passed, so every phone number and address on the contact is treated
                 // as absent from the new record and classified for insertion.
                 LoadPhoneNumArrayAndSyncCheck(ref rdr, ref ci, ref CIPNA,
@@ -683,30 +683,30 @@ namespace PrineVio
                 // the link properties are written, and the contact is saved last so everything is
                 // stored in one timestamped save.
                 MergeDBPersonsRecordIntoContact(ref rdr, ref ci, ref CWSDBRID);
-                WSParse.SetStringInObjectsMAPIProperties(ci, CWSDBRID, MAPIConstants.NATIVEPropIndex_WSDBRID);
+                WSParse.SetStringInObjectsMAPIProperties(ci, CWSDBRID, WSItemProps.WSRIDPerson);
 
                 //Import and merge phone number fields into appropriate slots
                 string TAGFld = null;
                 ImportDBPhoneRecordsIntoContactItem(LoginData, ref ci, ref TAGFld, id,
                                                     PhoneNumbers.SUFFIX_PERSON);
 
-                WSParse.SetStringInObjectsMAPIProperties(ci, TAGFld, MAPIConstants.NATIVEPropIndex_WSPHONERIDS);
+                WSParse.SetStringInObjectsMAPIProperties(ci, TAGFld, WSItemProps.WSRIDPhone);
                 SetDisplayFieldsForContactForm(ref ci);
 
                 TAGFld = null;
                 ImportDBEmailRecordsIntoContactItem(LoginData, ref ci, ref TAGFld, id,
                                                     PhoneNumbers.SUFFIX_PERSON);
 
-                WSParse.SetStringInObjectsMAPIProperties(ci, TAGFld, MAPIConstants.NATIVEPropIndex_WSEMAILRIDS);
+                WSParse.SetStringInObjectsMAPIProperties(ci, TAGFld, WSItemProps.WSRIDEmail);
 
                 string strDBRowID = id.ToString();
-                WSParse.SetStringInObjectsMAPIProperties(ci, strDBRowID, 1);
-                WSParse.SetStringInObjectsMAPIProperties(ci, "$PER$", MAPIConstants.NATIVEPropIndex_WSEMID);
-                WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.DatabaseName, MAPIConstants.NATIVEPropIndex_WSDBID);
-                WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.UserName, MAPIConstants.NATIVEPropIndex_WSSAVEDON);
+                WSParse.SetStringInObjectsMAPIProperties(ci, strDBRowID, WSItemProps.WSID);
+                WSParse.SetStringInObjectsMAPIProperties(ci, "$PER$", WSItemProps.WSEntType);
+                WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.DatabaseName, WSItemProps.WSDB);
+                WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.UserName, WSItemProps.WSSyncdAsUser);
                 // The WSCNAMEID property is written only for contacts created by the import.
                 if (isnewci)
-                    WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.DatabaseName, MAPIConstants.NATIVEPropIndex_WSCNAMEID);
+                    WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.DatabaseName, WSItemProps.OriginalDB);
 
                 WSParse.SetMemoOnlyDBIDUserProperty(ci, strDBRowID);
                 FinalizeWSContactFields(ref ci);
@@ -729,14 +729,14 @@ namespace PrineVio
 		    try
 		    {
 				if (ci == null) return false;
-                string name = null;
-                string rowid = null;
+                string wsid = null;
+                string wsdb = null;
 
-				name = WSParse.GetStringFromObjectsMAPIProperties(ci, 1); // "_WindowSearchKey");
-                if (name == null || name == string.Empty) return false;
+				wsid = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSID); // "_WindowSearchKey");
+                if (wsid == null || wsid == string.Empty) return false;
 
-                rowid = WSParse.GetStringFromObjectsMAPIProperties(ci, MAPIConstants.NATIVEPropIndex_WSDBID);//"_SourceDb");
-                if (rowid == null || rowid == string.Empty) return false;
+                wsdb = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSDB);//"_SourceDb");
+                if (wsdb == null || wsdb == string.Empty) return false;
 
 				return true;
 		    }
@@ -899,13 +899,13 @@ namespace PrineVio
                         SqlData.GetSingleInstDBWSRID(LoginData.ToString(), WSTables.TableName(WSTables.ePersons),
                                                      "ID = " + ciwsid, ref CWSDBRID);
 
-                    WSParse.SetStringInObjectsMAPIProperties(ci, ciwsid, 1);
-                    WSParse.SetStringInObjectsMAPIProperties(ci, "$PER$", MAPIConstants.NATIVEPropIndex_WSEMID);
-                    WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.DatabaseName, MAPIConstants.NATIVEPropIndex_WSDBID);
-                    WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.UserName, MAPIConstants.NATIVEPropIndex_WSSAVEDON);
-                    WSParse.SetStringInObjectsMAPIProperties(ci, CWSDBRID, MAPIConstants.NATIVEPropIndex_WSDBRID);
-                    WSParse.SetStringInObjectsMAPIProperties(ci, cirid, MAPIConstants.NATIVEPropIndex_WSPHONERIDS);
-                    WSParse.SetStringInObjectsMAPIProperties(ci, cirid2, MAPIConstants.NATIVEPropIndex_WSEMAILRIDS);
+                    WSParse.SetStringInObjectsMAPIProperties(ci, ciwsid, WSItemProps.WSID);
+                    WSParse.SetStringInObjectsMAPIProperties(ci, "$PER$", WSItemProps.WSEntType);
+                    WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.DatabaseName, WSItemProps.WSDB);
+                    WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.UserName, WSItemProps.WSSyncdAsUser);
+                    WSParse.SetStringInObjectsMAPIProperties(ci, CWSDBRID, WSItemProps.WSRIDPerson);
+                    WSParse.SetStringInObjectsMAPIProperties(ci, cirid, WSItemProps.WSRIDPhone);
+                    WSParse.SetStringInObjectsMAPIProperties(ci, cirid2, WSItemProps.WSRIDEmail);
 
                     WSParse.SetMemoOnlyDBIDUserProperty(ci, ciwsid);
 
@@ -1238,11 +1238,11 @@ namespace PrineVio
             {
                 if (ci == null) return;
 
-                string strData = WSParse.GetStringFromObjectsMAPIProperties(ci, MAPIConstants.NATIVEPropIndex_WSSAVEDDATE);
+                string strData = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSLastSyncUTC);
                 if (strData == null)
                     strData = String.Empty;
 
-                WSParse.SetStringInObjectsMAPIProperties(ci, strData, MAPIConstants.NATIVEPropIndex_WSSAVEDDATE);
+                WSParse.SetStringInObjectsMAPIProperties(ci, strData, WSItemProps.WSLastSyncUTC);
 
 				// The contact is saved twice. The first save sets LastModificationTime, that time
 				// is stored in UTC as the sync stamp, and the second save writes the stamp. The
@@ -1253,7 +1253,7 @@ namespace PrineVio
                 DateTime tlmu = tlm.ToUniversalTime();
                 string strTimeLast = tlmu.ToString();
                 WSParse.SetStringInObjectsMAPIProperties(ci, strTimeLast,
-                                                    MAPIConstants.NATIVEPropIndex_WSSAVEDDATE);
+                                                    WSItemProps.WSLastSyncUTC);
 
 				ci.Save();
             }
@@ -1288,7 +1288,7 @@ namespace PrineVio
 
 				DateTime ciLastModUTC = ci.LastModificationTime;
 
-				string strStampUTC = WSParse.GetStringFromObjectsMAPIProperties(ci, MAPIConstants.NATIVEPropIndex_WSSAVEDDATE);
+				string strStampUTC = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSLastSyncUTC);
 				// A contact without a stamp has never been saved by the sync, and it is treated as
 				// clean rather than as a local edit.
 				if (strStampUTC == null || strStampUTC == String.Empty)

@@ -82,17 +82,17 @@ namespace PrineVio
 					}
 					// For example "Smith, Ann (no email address)".
 					lbContactName.AppendFormat("{0} ({1})", ci.LastNameAndFirstName, primEmail);
-					string wsfirstname = null;
-					string wslastname = null;
-					wsfirstname = WSParse.GetStringFromObjectsMAPIProperties(ci, 1);
-					if (wsfirstname != null && wsfirstname != string.Empty)
+					string wsid = null;
+					string wsdb = null;
+					wsid = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSID);
+					if (wsid != null && wsid != string.Empty)
 					{
-						wslastname = WSParse.GetStringFromObjectsMAPIProperties(ci, 3);
+						wsdb = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSDB);
 					}
 					// The WS suffix is added only when both strings are non-empty.
-					if (wsfirstname != null && wsfirstname != string.Empty && wslastname != null && wslastname != string.Empty)
+					if (wsid != null && wsid != string.Empty && wsdb != null && wsdb != string.Empty)
 					{
-						lbContactName.AppendFormat(" WS: {0}, {1}", wsfirstname, wslastname);
+						lbContactName.AppendFormat(" WS: {0}, {1}", wsid, wsdb);
 					}
 					lbDupsList.Items.Add(lbContactName.ToString());
 					lbContactName = null;

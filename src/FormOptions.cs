@@ -1172,50 +1172,50 @@ namespace PrineVio
 				// Saving therefore writes those values rather than the previously stored ones.
 				if (WSSettings.GetBooleanValue("OLCALENDARSYNCHENABLED"))
 				{
-					cmbSyncOptionsAppts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.Actions.ASK));
-					cmbSyncOptionsAppts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.Actions.COMPUTER_WINS));
-					cmbSyncOptionsAppts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.Actions.USER_WINS));
-					cmbSyncOptionsAppts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.Actions.NONE));
+					cmbSyncOptionsAppts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.Synchronize));
+					cmbSyncOptionsAppts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.SyncToOutlook));
+					cmbSyncOptionsAppts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.SyncToDatabase));
+					cmbSyncOptionsAppts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.DoNothing));
 					cmbSyncOptionsAppts.Text = WSSyncActions.ValueToLabel(RegData.SyncActionAppts);
-					cmbConflictsAppts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.ASK));
-					cmbConflictsAppts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.CONFLICTS_COPY_USER));
-					cmbConflictsAppts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.CONFLICTS_COPY_REMOTE));
-					cmbConflictsAppts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.CONFLICTS_COPY_CONTINUE));
-					cmbConflictsAppts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.CONFLICTS_WIN_USER));
+					cmbConflictsAppts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.DoNothing));
+					cmbConflictsAppts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.MoveConflictsNoUpdate));
+					cmbConflictsAppts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.OverwriteOutlook));
+					cmbConflictsAppts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.CopyConflictsWithUpdate));
+					cmbConflictsAppts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.OverwriteDatabase));
 					cmbConflictsAppts.Text = WSSyncConflicts.ValueToLabel(RegData.ConflictActionAppts);
 				}
 				else
 				{
-					cmbSyncOptionsAppts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.Actions.NONE));
-					cmbSyncOptionsAppts.Text = WSSyncActions.ValueToLabel(WSSyncActions.Actions.NONE);
+					cmbSyncOptionsAppts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.DoNothing));
+					cmbSyncOptionsAppts.Text = WSSyncActions.ValueToLabel(WSSyncActions.DoNothing);
 					cmbSyncOptionsAppts.Enabled = false;
-					cmbConflictsAppts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.ASK));
-					cmbConflictsAppts.Text = WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.ASK);
+					cmbConflictsAppts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.DoNothing));
+					cmbConflictsAppts.Text = WSSyncConflicts.ValueToLabel(WSSyncConflicts.DoNothing);
 					cmbConflictsAppts.Enabled = false;
 				}
 
 				// This applies the same rule as the appointment combos, for contacts.
 				if (WSSettings.GetBooleanValue("OLCONTACTSYNCHENABLED"))
 				{
-					cmbSyncOptionsContacts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.Actions.ASK));
-					cmbSyncOptionsContacts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.Actions.COMPUTER_WINS));
-					cmbSyncOptionsContacts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.Actions.USER_WINS));
-					cmbSyncOptionsContacts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.Actions.NONE));
+					cmbSyncOptionsContacts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.Synchronize));
+					cmbSyncOptionsContacts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.SyncToOutlook));
+					cmbSyncOptionsContacts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.SyncToDatabase));
+					cmbSyncOptionsContacts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.DoNothing));
 					cmbSyncOptionsContacts.Text = WSSyncActions.ValueToLabel(RegData.SyncActionContacts);
-					cmbConflictsContacts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.ASK));
-					cmbConflictsContacts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.CONFLICTS_COPY_USER));
-					cmbConflictsContacts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.CONFLICTS_COPY_REMOTE));
-					cmbConflictsContacts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.CONFLICTS_COPY_CONTINUE));
-					cmbConflictsContacts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.CONFLICTS_WIN_USER));
+					cmbConflictsContacts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.DoNothing));
+					cmbConflictsContacts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.MoveConflictsNoUpdate));
+					cmbConflictsContacts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.OverwriteOutlook));
+					cmbConflictsContacts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.CopyConflictsWithUpdate));
+					cmbConflictsContacts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.OverwriteDatabase));
 					cmbConflictsContacts.Text = WSSyncConflicts.ValueToLabel(RegData.ConflictActionContacts);
 				}
 				else
 				{
-					cmbSyncOptionsContacts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.Actions.NONE));
-					cmbSyncOptionsContacts.Text = WSSyncActions.ValueToLabel(WSSyncActions.Actions.NONE);
+					cmbSyncOptionsContacts.Items.Add(WSSyncActions.ValueToLabel(WSSyncActions.DoNothing));
+					cmbSyncOptionsContacts.Text = WSSyncActions.ValueToLabel(WSSyncActions.DoNothing);
 					cmbSyncOptionsContacts.Enabled = false;
-					cmbConflictsContacts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.ASK));
-					cmbConflictsContacts.Text = WSSyncConflicts.ValueToLabel(WSSyncConflicts.Actions.ASK);
+					cmbConflictsContacts.Items.Add(WSSyncConflicts.ValueToLabel(WSSyncConflicts.DoNothing));
+					cmbConflictsContacts.Text = WSSyncConflicts.ValueToLabel(WSSyncConflicts.DoNothing);
 					cmbConflictsContacts.Enabled = false;
 				}
 

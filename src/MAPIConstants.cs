@@ -51,16 +51,6 @@ namespace PrineVio
 		public const int BusinessAddr_FieldSelector = 2;
 		public const int OtherAddr_FieldSelector = 3;
 
-		// Item property indexes (WSItemProps) of the values that the contact sync keeps on a contact.
-		public const int NATIVEPropIndex_WSEMID = 2;			// entity type
-		public const int NATIVEPropIndex_WSDBID = 3;			// database name
-		public const int NATIVEPropIndex_WSSAVEDDATE = 13;		// save stamp (UTC)
-		public const int NATIVEPropIndex_WSDBRID = 14;			// Persons row version
-		public const int NATIVEPropIndex_WSPHONERIDS = 15;		// phone number ids
-		public const int NATIVEPropIndex_WSEMAILRIDS = 16;		// email address ids
-		public const int NATIVEPropIndex_WSSAVEDON = 21;		// saved by user
-		public const int NATIVEPropIndex_WSCNAMEID = 23;		// original database of an imported item
-
 		public const int MaxWSRIDLength			  = 240;  	// For CDO: there appears to be a max of 255, so we are reducing it to insure breaking on character boundaries
 
 public static int[] PNumSelectorPriority = new int[] {MAPIConstants.Business_FieldSelector, MAPIConstants.BusinessFax_FieldSelector,

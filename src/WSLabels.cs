@@ -33,15 +33,6 @@ namespace PrineVio
 		public const int			SyncToOutlook = 2;
 		public const int			SyncToDatabase = 3;
 
-		/// <summary>The actions the Options dialog offers, by label index.</summary>
-		public class Actions
-		{
-			public const int		NONE = DoNothing;
-			public const int		ASK = Synchronize;
-			public const int		COMPUTER_WINS = SyncToOutlook;
-			public const int		USER_WINS = SyncToDatabase;
-		}
-
 		public static int LabelToValue( string label )
 		{
 			if( label == null || label == string.Empty )
@@ -83,16 +74,6 @@ namespace PrineVio
 		public const int			OverwriteDatabase = 2;
 		public const int			MoveConflictsNoUpdate = 3;
 		public const int			CopyConflictsWithUpdate = 4;
-
-		/// <summary>The conflict actions the Options dialog offers, by label index.</summary>
-		public class Actions
-		{
-			public const int		ASK = DoNothing;
-			public const int		CONFLICTS_COPY_REMOTE = OverwriteOutlook;
-			public const int		CONFLICTS_WIN_USER = OverwriteDatabase;
-			public const int		CONFLICTS_COPY_USER = MoveConflictsNoUpdate;
-			public const int		CONFLICTS_COPY_CONTINUE = CopyConflictsWithUpdate;
-		}
 
 		public static int LabelToValue( string label )
 		{
