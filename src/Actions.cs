@@ -432,7 +432,7 @@ namespace PrineVio
 					// Reaching here with subfolders > 0 means none of them hold items.
 					if (subfolders > 0 && totalItems <= 0)
 					{   // We have subfolders but they are all empty
-						message = "The selected folder \"" + fld.Name.ToString() + "\" and all " + subfolders.ToString() + " of it's sub-folders are empty!";
+						message = "The selected folder \"" + fld.Name + "\" and all " + subfolders.ToString() + " of it's sub-folders are empty!";
 						MessageBox.Show(message, "WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						return;
 					}
@@ -440,7 +440,7 @@ namespace PrineVio
 					{
 						if (fld.Items.Count <= 0)
 						{   // Empty selected folder
-							MessageBox.Show("The selected folder \"" + fld.Name.ToString() + "\" is empty!", "WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+							MessageBox.Show("The selected folder \"" + fld.Name + "\" is empty!", "WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 							return;
 						}
 					}
@@ -462,7 +462,7 @@ namespace PrineVio
 
 					if (DialogResult.OK != MessageBox.Show("CONFIRM:  Process any of the  " +
 						fld.Items.Count.ToString() + "  items that are email messages in the  \n\"" + 
-						fld.Name.ToString() + "\"  folder with the following " + mydefaults + ":\n" + confirm,
+						fld.Name + "\"  folder with the following " + mydefaults + ":\n" + confirm,
 						"WinSearch", MessageBoxButtons.OKCancel, MessageBoxIcon.Question,
 						MessageBoxDefaultButton.Button2))
 						return;
@@ -719,7 +719,7 @@ namespace PrineVio
 				}
 				if (!WSSettings.GetBooleanValue("OLCONTACTEXPORTENABLED"))
 				{
-					MessageBox.Show("Sorry, this function is not enabled.\n\nPlease contact your System Administrator.", "WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					MessageBox.Show(WSLiterals.FunctionNotEnabled, "WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 					return;
 				}
 				if (!WSParse.Open())
@@ -958,7 +958,7 @@ namespace PrineVio
 				WSLoginInfo tempLogin = (WSLoginInfo)SqlData.WSParseLoginInfo.Clone();
 				if (!WSSettings.GetBooleanValue("OLCONTACTSYNCHENABLED"))
 				{
-					MessageBox.Show("Sorry, this function is not enabled.\n\nPlease contact your System Administrator.", "WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					MessageBox.Show(WSLiterals.FunctionNotEnabled, "WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 					eReturn = DialogResult.Cancel;
 					return;
 				}
@@ -1172,7 +1172,7 @@ namespace PrineVio
 				WSLoginInfo tempLogin = (WSLoginInfo)SqlData.WSParseLoginInfo.Clone();
 				if (!WSSettings.GetBooleanValue("OLCONTACTSYNCHENABLED") && !WSSettings.GetBooleanValue("OLCALENDARSYNCHENABLED"))
 				{
-					MessageBox.Show("Sorry, this function is not enabled.\n\nPlease contact your System Administrator.", "WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					MessageBox.Show(WSLiterals.FunctionNotEnabled, "WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 					return;
 				}
 				// A valid activity code for new activities created from appointments is required
@@ -1292,7 +1292,7 @@ namespace PrineVio
 			{
 				// Cancelling in the progress bar throws an exception with this exact message; it
 				// is reported as a cancel and not logged as an error.
-				if (e.Message == "Processing Cancelled by User")
+				if (e.Message == WSLiterals.ProcessingCancelled)
 				{
 					ret = e.Message;
 				}
@@ -1313,8 +1313,8 @@ namespace PrineVio
 					if (DBActSynchInProgress)
 					{
 						if (ret == null)
-							ret = "Processing Completed Successfully";
-						else if (ret != "Processing Cancelled by User")
+							ret = WSLiterals.ProcessingSuccessful;
+						else if (ret != WSLiterals.ProcessingCancelled)
 							ret = "Synchronization Interrupted.  Please try again.\r\n";
 						
 						ret = ret + "\r\n\r\nContacts - " + WSSyncActions.ValueToLabel(RegData.SyncActionContacts) + "\r\n";
@@ -1452,7 +1452,7 @@ namespace PrineVio
 					foreach(ItemProperty ip in mi.ItemProperties)
 					{
 						// Body fields are skipped so the message box stays short.
-						if (ip.Name.ToString() != "Body" && ip.Name.ToString() != "HTMLBody")
+						if (ip.Name != "Body" && ip.Name != "HTMLBody")
 						{
 						sb.AppendFormat("{0}\t{1}\n", ip.Name, ip.Value);
 						}
@@ -2377,7 +2377,7 @@ namespace PrineVio
 				{
 					if (subfolders > 0 && totalItems <= 0)
 					{   // We have subfolders but they are all empty
-						string message = "The selected folder \"" + folder.Name.ToString() + "\" and all " + 
+						string message = "The selected folder \"" + folder.Name + "\" and all " + 
 							subfolders.ToString() + " of it's sub-folders are empty!";
 						MessageBox.Show(message, "WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						return;
@@ -2386,7 +2386,7 @@ namespace PrineVio
 					{
 						if (folder.Items.Count <= 0)
 						{   // Empty selected folder
-							MessageBox.Show("The selected folder \"" + folder.Name.ToString() + "\" is empty!", 
+							MessageBox.Show("The selected folder \"" + folder.Name + "\" is empty!", 
 								"WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 							return;
 						}
@@ -2394,7 +2394,7 @@ namespace PrineVio
 					// Nothing special, just this folder...warn and be sure
 					if (DialogResult.OK != MessageBox.Show("CONFIRM:   Process all  " +
 						folder.Items.Count.ToString() + "  items in the  \"" + 
-						folder.Name.ToString() + "\"  folder?", "WinSearch", 
+						folder.Name + "\"  folder?", "WinSearch", 
 						MessageBoxButtons.OKCancel, MessageBoxIcon.Question, 
 						MessageBoxDefaultButton.Button2))
 						return;
@@ -2409,13 +2409,13 @@ namespace PrineVio
 				{
 					WSProcWrapper.CloseProgressCtrl();
 					Application.DoEvents();
-					MessageBox.Show("Processing Cancelled by User", "WinSearch", 
+					MessageBox.Show(WSLiterals.ProcessingCancelled, "WinSearch", 
 						MessageBoxButtons.OK, MessageBoxIcon.Warning);
 					return;
 				}
 				WSProcWrapper.CloseProgressCtrl();
 				Application.DoEvents();
-				MessageBox.Show("Processing Completed Successfully", "WinSearch", 
+				MessageBox.Show(WSLiterals.ProcessingSuccessful, "WinSearch", 
 					MessageBoxButtons.OK, MessageBoxIcon.Information);
 			}
 			catch(System.Exception e)
@@ -2464,7 +2464,7 @@ namespace PrineVio
 					return;
 				}
 				if (DialogResult.OK != MessageBox.Show("CONFIRM:   Link check and flag  " +
-					itemsinselection + "  item(s) in the  \"" + folder.Name.ToString() + "\"  folder?", 
+					itemsinselection + "  item(s) in the  \"" + folder.Name + "\"  folder?", 
 					"WinSearch", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, 
 					MessageBoxDefaultButton.Button2))
 					return;
@@ -2479,7 +2479,7 @@ namespace PrineVio
 					{
 						WSProcWrapper.CloseProgressCtrl();
 						Application.DoEvents();
-						MessageBox.Show("Processing Cancelled by User", "WinSearch", 
+						MessageBox.Show(WSLiterals.ProcessingCancelled, "WinSearch", 
 							MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						return;
 					}
@@ -2492,7 +2492,7 @@ namespace PrineVio
 				}
 				WSProcWrapper.CloseProgressCtrl();
 				Application.DoEvents();
-				MessageBox.Show("Processing Completed Successfully", "WinSearch", 
+				MessageBox.Show(WSLiterals.ProcessingSuccessful, "WinSearch", 
 					MessageBoxButtons.OK, MessageBoxIcon.Information);
 			}
 			catch(System.Exception e)

@@ -39,7 +39,7 @@ namespace PrineVio
 			foreach (AppointmentItem ai in appts)
 			{
 				if (WSProcWrapper.StepProgressBar2("Appointment " + (++count).ToString() + " of " + appts.Count.ToString()) < 0)
-					throw new System.Exception("Processing Cancelled by User");
+					throw new System.Exception(WSLiterals.ProcessingCancelled);
 				string id = WSParse.GetStringFromObjectsMAPIProperties(ai, WSItemProps.WSID);
 				if (id == null || id.Length == 0)
 				{
@@ -156,7 +156,7 @@ namespace PrineVio
 			foreach (object[] row in rows)
 			{
 				if (WSProcWrapper.StepProgressBar2("Activity " + row[0].ToString()) < 0)
-					throw new System.Exception("Processing Cancelled by User");
+					throw new System.Exception(WSLiterals.ProcessingCancelled);
 				try
 				{
 					AppointmentItem ai = (AppointmentItem)calendar.Items.Add(OlItemType.olAppointmentItem);

@@ -160,7 +160,7 @@ namespace PrineVio
                 // A negative return from the progress bar means the user cancelled. The exception
                 // message is used to word the summary in the finally block.
                 if (WSProcWrapper.StepProgressBar2("Synchronizing Contacts") < 0)
-                    throw new Exception("Processing Cancelled by User");
+                    throw new Exception(WSLiterals.ProcessingCancelled);
 
 			    if (!(contactItemObj is Outlook.ContactItem))
                     continue;
@@ -372,7 +372,7 @@ namespace PrineVio
 			{
                 // strErr is set only here. A null value in the finally block means the loop
                 // completed.
-                strErr = e.Message == "Processing Cancelled by User" ? e.Message : e.ToString();
+                strErr = e.Message == WSLiterals.ProcessingCancelled ? e.Message : e.ToString();
                 throw e;
 			}
 			finally
@@ -385,8 +385,8 @@ namespace PrineVio
                 GC.Collect(); GC.WaitForPendingFinalizers();
 
                 if (strErr == null)
-                    strErr = "Processing Completed Successfully";
-                else if (strErr != "Processing Cancelled by User")
+                    strErr = WSLiterals.ProcessingSuccessful;
+                else if (strErr != WSLiterals.ProcessingCancelled)
                     strErr = "Processing Halted with Errors - Error reported:\r\n\r\n" + strErr;
 
                 strErr = "\r\nSynchronizing Existing Contacts "
@@ -609,7 +609,7 @@ namespace PrineVio
                 else if (nDupID == 0)
                 {
                     if (na.Last == null || na.Last == String.Empty)
-                        na.Last = "(unknown)";
+                        na.Last = WSLiterals.UnknownNullLastName;
 
                     nNewPerID = WSProcWrapper.AddNewPersonToDBSimple(ref na, ref apo,
                                                 actnote);
@@ -1505,7 +1505,7 @@ namespace PrineVio
                             // later decide HOMEPRIMARY when the contact does not name a mailing
                             // address.
                             addrlncnthome ++;
-                            if (strMain == "United States of America") strMain = "USA";
+                            if (strMain == WSLiterals.UnitedStatesofAmerica) strMain = WSLiterals.USAAbbreviation;
 							WSSqlFuncs.AppendParamToSqlUpdateCommand(ref cnDBMatchCmd, ref sb, colname, strMain);
                             break;
 
@@ -1518,7 +1518,7 @@ namespace PrineVio
                             if (strMain == null || strMain == String.Empty)
                                 break;
                             addrlncntbus ++;
-                            if (strMain == "United States of America") strMain = "USA";
+                            if (strMain == WSLiterals.UnitedStatesofAmerica) strMain = WSLiterals.USAAbbreviation;
 							WSSqlFuncs.AppendParamToSqlUpdateCommand(ref cnDBMatchCmd, ref sb, colname, strMain);
                             break;
 
@@ -1552,7 +1552,7 @@ namespace PrineVio
                         case "LASTNAME":
 					        GetContactFieldValue(ref ci, colname, ref strMain);
                             if (strMain == null || strMain == String.Empty)
-                                strMain = "(unknown)";
+                                strMain = WSLiterals.UnknownNullLastName;
 							WSSqlFuncs.AppendParamToSqlUpdateCommand(ref cnDBMatchCmd, ref sb, colname, strMain);
                             break;
 
