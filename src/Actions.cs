@@ -1038,7 +1038,7 @@ namespace PrineVio
 					string t = actimportcode + ": " + ProcessingStartMsg;
 					// The import activity is kept only if the insert produced a record ID;
 					// otherwise the run goes on without one.
-					AAKCurrentImport = new WSActivity(actimportcode, (int)WSActTypes.CodeIndices.IMPORT, t, (string)null, ref SqlData.WSParseLoginInfo);
+					AAKCurrentImport = new WSActivity(actimportcode, (int)WSActTypes.CodeIndices.IMPORT, t, null, ref SqlData.WSParseLoginInfo);
 					AAKCurrentImport.InsertDBRecord();
 					if (AAKCurrentImport.WSRID == null || AAKCurrentImport.WSRID == String.Empty)
 						AAKCurrentImport = null;
@@ -1193,8 +1193,8 @@ namespace PrineVio
 				}
 				// Blocks only when both syncs are enabled and both are set to do nothing; one
 				// disabled feature plus one do-nothing action passes and syncs nothing.
-				if ((RegData.SyncActionContacts == 0 && WSSettings.GetBooleanValue("OLCONTACTSYNCHENABLED")) && 
-					(RegData.SyncActionAppts == 0 && WSSettings.GetBooleanValue("OLCALENDARSYNCHENABLED")))
+				if ((RegData.SyncActionContacts == WSSyncActions.DoNothing && WSSettings.GetBooleanValue("OLCONTACTSYNCHENABLED")) && 
+					(RegData.SyncActionAppts == WSSyncActions.DoNothing && WSSettings.GetBooleanValue("OLCALENDARSYNCHENABLED")))
 				{
 					string strr = "The \"Actions for Database Synchronization\" settings are set" +
 						"\r\nto \"Do Not Synchronize\" for both contacts and appointments.\r\n" +
@@ -1244,7 +1244,7 @@ namespace PrineVio
 				if (actcode != null && actcode != String.Empty)
 				{
 					string t = actcode + ": " + sProcessingCompleteOrAborted;
-					AAKCurrentSync = new WSActivity(actcode, (int)WSActTypes.CodeIndices.SYNCHRONIZE, t, (string)null, ref SqlData.WSParseLoginInfo);
+					AAKCurrentSync = new WSActivity(actcode, (int)WSActTypes.CodeIndices.SYNCHRONIZE, t, null, ref SqlData.WSParseLoginInfo);
 					AAKCurrentSync.InsertDBRecord();
 					if (AAKCurrentSync.WSRID == null || AAKCurrentSync.WSRID == String.Empty)
 						AAKCurrentSync = null;
@@ -1252,14 +1252,14 @@ namespace PrineVio
 				// Startbar- not a progress report
 				WSProcWrapper.StepProgressBar1(null);
 				// Synchronize Contacts Section
-				if (RegData.SyncActionContacts != 0 && WSSettings.GetBooleanValue("OLCONTACTSYNCHENABLED"))
+				if (RegData.SyncActionContacts != WSSyncActions.DoNothing && WSSettings.GetBooleanValue("OLCONTACTSYNCHENABLED"))
 				{
 					WSErrLog.WriteMsgToLogFile(sSynchroSelectionStart + "\r\n");
 					ContactsSync.SyncContactsWithDatabase(tempLogin, ref NContactsUpd, ref NContactsUpdWithTask, ref ContactErrsConcurrencyContact);
 				}
 				if (WSSettings.GetBooleanValue("OLCALENDARSYNCHENABLED"))
 				{
-					if (RegData.SyncActionAppts == 0)
+					if (RegData.SyncActionAppts == WSSyncActions.DoNothing)
 					{
 						//Null(End for first calsyncbar)
 						WSProcWrapper.StepProgressBar1(null);

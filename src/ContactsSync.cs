@@ -105,7 +105,7 @@ namespace PrineVio
             //  ID level for numbers and email addresses.
             //  ContactItem LastModificationTime is UPATED,
             //
-            //  If the SyncAction setting is 0, then no action is taken.
+            //  If the SyncAction setting is DoNothing, then no action is taken.
 
             int aiAction = 0;
 
@@ -124,7 +124,7 @@ namespace PrineVio
 		    try
 		    {
             int nAction = RegData.SyncActionContacts;
-            if (nAction == 0)
+            if (nAction == WSSyncActions.DoNothing)
                 return true;
 
             int MSPHONES = PhoneFields.Count;
@@ -260,41 +260,42 @@ namespace PrineVio
 
                 sbStatLine.Length = 0;
                 // A conflict is a database-side change plus a local edit. The configured conflict
-                // action then chooses the outcome: 3 and 4 are handled by the first switch below,
-                // and any other value goes straight to the second switch.
+                // action then chooses the outcome: a move or copy to the conflicts folder is
+                // handled by the first switch below, and any other value goes straight to the
+                // second switch.
                 if (bSyncIsNeeded && bCItemIsNewer != false)
                 {
                     nConflicts ++;
 					sbStatLine.Append("Sync Concurrency Conflict; ");
 					aiAction = RegData.ConflictActionContacts;
                 }
-                else if (bSyncIsNeeded && RegData.SyncActionContacts != 3)
-                    aiAction = 1;
-                else if (bCItemIsNewer && RegData.SyncActionContacts != 2)
-                    aiAction = 2;
+                else if (bSyncIsNeeded && RegData.SyncActionContacts != WSSyncActions.SyncToDatabase)
+                    aiAction = WSSyncConflicts.OverwriteOutlook;
+                else if (bCItemIsNewer && RegData.SyncActionContacts != WSSyncActions.SyncToOutlook)
+                    aiAction = WSSyncConflicts.OverwriteDatabase;
                 else
                 {
-                    aiAction = 0;
+                    aiAction = WSSyncConflicts.DoNothing;
                     sbStatLine.Append("Previously Sync'd - No Action Required");
                     nAlreadySyncd ++;
                 }
 
-                // This switch runs before the posting switch because it may rewrite aiAction. Case
-                // 4 saves a copy in the conflicts folder and then becomes action 1, so the
-                // database wins. Case 3 only moves the contact, and the second switch has no case
-                // 3, so nothing is merged.
+                // This switch runs before the posting switch because it may rewrite aiAction. The
+                // copy action saves a copy in the conflicts folder and then becomes
+                // OverwriteOutlook, so the database wins. The move action only moves the contact,
+                // and the second switch has no case for it, so nothing is merged.
                 switch(aiAction)
                 {
-                    case 3:
+                    case WSSyncConflicts.MoveConflictsNoUpdate:
                         ci.Move(OfficeUI.WSConflictsContactsFolder);
                         sbStatLine.Append("Contact Moved; ");
                         break;
 
-                    case 4:
+                    case WSSyncConflicts.CopyConflictsWithUpdate:
                         Outlook.ContactItem ciwsq =
                                    (Outlook.ContactItem) ci.Copy();
                         ciwsq.Move(OfficeUI.WSConflictsContactsFolder);
-                        aiAction = 1;
+                        aiAction = WSSyncConflicts.OverwriteOutlook;
                         sbStatLine.Append("Contact Copied; ");
                         break;
                 }
@@ -302,7 +303,7 @@ namespace PrineVio
                 switch (aiAction)
                 {
                     //  Post ContactItem to the database records.
-                    case 2:
+                    case WSSyncConflicts.OverwriteDatabase:
                         // WSRID is passed as the row version for the conditional UPDATE.
                         string strDBWSRID = SqlData.GetValue(ref rdr, "WSRID");
                         MergeContactItemIntoAllDBTables(LoginData, ref ci,
@@ -313,7 +314,7 @@ namespace PrineVio
                         sbStatLine.Append("Database Record Updated; ");
                         break;
 
-                    case 1:
+                    case WSSyncConflicts.OverwriteOutlook:
                         //Merge database records into ContactItem via direct assignment of
                         //corresponding IxroDor and Outlook properties/fields, then save it.
                         if (bDBRecIsNewer)
