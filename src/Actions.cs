@@ -1676,12 +1676,12 @@ namespace PrineVio
 						try
 						{
 							int rvh = Connect.MAPIFuncs.GetIDsFromNames(msg.MAPIOBJECT, WSItemProps.XMapiGuid, 
-								10, false);
+								WSItemProps.SenderStatus, false);
 							if (rvh == 0)
 							{
 								return 0;
 							}
-							highorder = rvh | 0x0102;
+							highorder = rvh | MAPIConstants.PT_BINARY;
 							break;
 						}
 						catch(System.Exception)
@@ -1705,7 +1705,7 @@ namespace PrineVio
 					RestrictionAnd and = (RestrictionAnd)f.SetKind(RestrictionKind.RES_AND);
 					RestrictionProperty df = (RestrictionProperty)and.Add(RestrictionKind.RES_PROPERTY);
 					df.relop = PropsRelop.RELOP_GE;
-					df.ulPropTag = 0x0E060040; // PR_MESSAGE_DELIVERY_TIME
+					df.ulPropTag = MAPIConstants.PR_MESSAGE_DELIVERY_TIME;
 					df.lpProp = RegData.LastInboxStartupProcessingUTC.AddDays(-(i * 2));
 					RestrictionNot not = (RestrictionNot)and.Add(RestrictionKind.RES_NOT);
 					RestrictionExist e = (RestrictionExist)not.SetKind(RestrictionKind.RES_EXIST);
@@ -1794,7 +1794,7 @@ namespace PrineVio
 						try
 						{
 							int rvh = Connect.MAPIFuncs.GetIDsFromNames(msg.MAPIOBJECT, WSItemProps.XMapiGuid, 
-								10, false);
+								WSItemProps.SenderStatus, false);
 							if (rvh == 0)
 							{
 								WSErrLog.WriteStartupMsgToLogFile("Unable to Get SenderStatus field ID (highorder==0)");
@@ -1804,7 +1804,7 @@ namespace PrineVio
 							// ORs the property type 0x0102 (binary) into the named-property ID
 							// returned for the sender status field; the resulting tag is what
 							// RES_EXIST tests, so a wrong type half would match nothing.
-							highorder = rvh | 0x0102;
+							highorder = rvh | MAPIConstants.PT_BINARY;
 							break;
 						}
 						catch(System.Exception)
@@ -1827,7 +1827,7 @@ namespace PrineVio
 				RestrictionAnd and = (RestrictionAnd)f.SetKind(RestrictionKind.RES_AND);
 				RestrictionProperty df = (RestrictionProperty)and.Add(RestrictionKind.RES_PROPERTY);
 				df.relop = PropsRelop.RELOP_GE;
-				df.ulPropTag = 0x0E060040; // PR_MESSAGE_DELIVERY_TIME
+				df.ulPropTag = MAPIConstants.PR_MESSAGE_DELIVERY_TIME;
 				// Moves the stored cutoff back one hour before filtering and writes it back to
 				// RegData, so the overlap grows on every call; each pass re-checks at least the
 				// last hour of mail before the previous run's start time.
@@ -1885,7 +1885,7 @@ namespace PrineVio
 						return 0;
 					}
 				}
-				int[] hrg = {0x0FFF0102, 0x001A001E}; // PR_ENTRYID, PR_MESSAGE_CLASS
+				int[] hrg = {MAPIConstants.PR_ENTRYID, MAPIConstants.PR_MESSAGE_CLASS};
 				ots1 = new Redemption.MAPITableClass();
 				ots1.Item = InputFolder.Items;
 				if (RestrictToNewOnly == true)
@@ -1896,7 +1896,7 @@ namespace PrineVio
 				}
 				ots1.Columns = hrg;
 				// Sorted newest delivery first, so a cancel leaves the oldest messages unchecked.
-				ots1.Sort(0x0E060040, true); // PR_MESSAGE_DELIVERY_TIME
+				ots1.Sort(MAPIConstants.PR_MESSAGE_DELIVERY_TIME, true);
 				ots1.GoToFirst();
 
 				string createdforconstant;
@@ -2005,8 +2005,8 @@ namespace PrineVio
 						if (hiorder <= 0)
 						{
 							int rvh2 = Connect.MAPIFuncs.GetIDsFromNames(msg.MAPIOBJECT, WSItemProps.XMapiGuid, 
-								10, false);
-							hiorder = rvh2 | 0x0102;
+								WSItemProps.SenderStatus, false);
+							hiorder = rvh2 | MAPIConstants.PT_BINARY;
 						}
 						object of = Connect.MAPIFuncs.HrGetOneProp(msg.MAPIOBJECT, hiorder);
 
@@ -2569,7 +2569,7 @@ namespace PrineVio
 				int theprop = WSParse.GetMAPIPropertyTagForFirstKnownObjectInFolder(InputFolder, wsitemprop);
 				if (theprop != 0)
 				{
-					int[] hrg = {0x0FFF0102}; // PR_ENTRYID
+					int[] hrg = {MAPIConstants.PR_ENTRYID};
 					mapiDataTable = new Redemption.MAPITableClass();
 					mapiDataTable.Item = InputFolder.Items;
 					FilterMapiTableForWSOriginatingObjects(InputFolder, mapiDataTable, theprop);

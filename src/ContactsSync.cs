@@ -2330,9 +2330,9 @@ namespace PrineVio
 
                 // The tag of the named property is obtained through Redemption and then combined
                 // with the type value to form the full tag that is read and written below.
-                int propexist = sc.GetIDsFromNames("{00062004-0000-0000-C000-000000000046}",
-                                                32775);
-                propexist = propexist | 4099;
+                int propexist = sc.GetIDsFromNames(MAPIConstants.GUID_DisplaySelectors,
+                                                MAPIConstants.MNID_ID_DisplaySelectors);
+                propexist = propexist | MAPIConstants.PT_MV_LONG;
                 object mvstrarrobj = Connect.MAPIFuncs.HrGetOneProp(ci.MAPIOBJECT, propexist);
                 // If the contact has no selector array yet, a six-entry array is built, seeded
                 // with the mailing-address choice, and filled with non-empty phone fields in

@@ -471,25 +471,25 @@ namespace PrineVio
 			
 				switch (MAPISelector)
 				{
-					case 0x3a02: rval = CallbackPhoneIndex; break;
-					case 0x3a08: rval = BusinessPhoneIndex; break;
-					case 0x3a09: rval = HomePhoneIndex; break;
-					case 0x3a1a: rval = PrimaryPhoneIndex; break;
-					case 0x3a1b: rval = Business2PhoneIndex; break;
-					case 0x3a1c: rval = MobilePhoneIndex; break;
-					case 0x3a1d: rval = RadioPhoneIndex; break;
-					case 0x3a1e: rval = CarPhoneIndex; break;
-					case 0x3a1f: rval = OtherPhoneIndex; break;
-					case 0x3a21: rval = PagerPhoneIndex; break;
-					case 0x3a23: rval = OtherFaxPhoneIndex; break;
-					case 0x3a24: rval = BusinessFaxPhoneIndex; break;
-					case 0x3a25: rval = HomeFaxPhoneIndex; break;
-					case 0x3a2c: rval = TelexPhoneIndex; break;
-					case 0x3a2d: rval = ISDNPhoneIndex; break;
-					case 0x3a2e: rval = AssistantPhoneIndex; break;
-					case 0x3a2f: rval = Home2PhoneIndex; break;
-					case 0x3a4b: rval = TTYTTDPhoneIndex; break;
-					case 0x3a57: rval = CompanyMainPhoneIndex; break;
+					case MAPIConstants.Callback_FieldSelector: rval = CallbackPhoneIndex; break;
+					case MAPIConstants.Business_FieldSelector: rval = BusinessPhoneIndex; break;
+					case MAPIConstants.Home_FieldSelector: rval = HomePhoneIndex; break;
+					case MAPIConstants.Primary_FieldSelector: rval = PrimaryPhoneIndex; break;
+					case MAPIConstants.Business2_FieldSelector: rval = Business2PhoneIndex; break;
+					case MAPIConstants.Mobile_FieldSelector: rval = MobilePhoneIndex; break;
+					case MAPIConstants.Radio_FieldSelector: rval = RadioPhoneIndex; break;
+					case MAPIConstants.Car_FieldSelector: rval = CarPhoneIndex; break;
+					case MAPIConstants.Other_FieldSelector: rval = OtherPhoneIndex; break;
+					case MAPIConstants.Pager_FieldSelector: rval = PagerPhoneIndex; break;
+					case MAPIConstants.OtherFax_FieldSelector: rval = OtherFaxPhoneIndex; break;
+					case MAPIConstants.BusinessFax_FieldSelector: rval = BusinessFaxPhoneIndex; break;
+					case MAPIConstants.HomeFax_FieldSelector: rval = HomeFaxPhoneIndex; break;
+					case MAPIConstants.Telex_FieldSelector: rval = TelexPhoneIndex; break;
+					case MAPIConstants.ISDN_FieldSelector: rval = ISDNPhoneIndex; break;
+					case MAPIConstants.Assistant_FieldSelector: rval = AssistantPhoneIndex; break;
+					case MAPIConstants.Home2_FieldSelector: rval = Home2PhoneIndex; break;
+					case MAPIConstants.TTYTDD_FieldSelector: rval = TTYTTDPhoneIndex; break;
+					case MAPIConstants.Company_FieldSelector: rval = CompanyMainPhoneIndex; break;
 					// 0 is also Business2PhoneIndex, so an unknown selector reads the same as
 					// Business 2.
 					default: rval = 0; break;
