@@ -1899,22 +1899,22 @@ namespace PrineVio
 				ots1.Sort(MAPIConstants.PR_MESSAGE_DELIVERY_TIME, true);
 				ots1.GoToFirst();
 
-				string createdforconstant;
+				string numTotal;
 				// RowCount is read once; the loop bound does not follow rows added or removed
 				// while processing.
-				int wabbit = ots1.RowCount;
-				createdforconstant = wabbit.ToString();
-				WSProcWrapper.SetProgressTotalBar2(wabbit, "Initializing...");
-				WSErrLog.WriteMsgToLogFile("CheckFlagMsgs: starting proc loop, curpos=" + procCurrPos.ToString() + ", totalrows=" + wabbit.ToString(), false, true);
-				while (procCurrPos < wabbit)
+				int totalrows = ots1.RowCount;
+				numTotal = totalrows.ToString();
+				WSProcWrapper.SetProgressTotalBar2(totalrows, "Initializing...");
+				WSErrLog.WriteMsgToLogFile("CheckFlagMsgs: starting proc loop, curpos=" + procCurrPos.ToString() + ", totalrows=" + totalrows.ToString(), false, true);
+				while (procCurrPos < totalrows)
 				{
-					WSErrLog.WriteMsgToLogFile("CheckFlagMsgs: proc loop iteration, curpos=" + procCurrPos.ToString() + ", totalrows=" + wabbit.ToString(), false, true);
+					WSErrLog.WriteMsgToLogFile("CheckFlagMsgs: proc loop iteration, curpos=" + procCurrPos.ToString() + ", totalrows=" + totalrows.ToString(), false, true);
 					int readcount;		// TotalReadCount for this chunk iteration
 					// Determine size of chunk to read this iteration
-					if ((wabbit - procCurrPos) > _procBufferSize)
+					if ((totalrows - procCurrPos) > _procBufferSize)
 						readcount = _procBufferSize;
 					else
-						readcount = wabbit - procCurrPos;
+						readcount = totalrows - procCurrPos;
 
 					a5 = (Array)ots1.GetRows(readcount);
 					// readcount is taken from the remaining total rather than from a5's length, so
@@ -1954,7 +1954,7 @@ namespace PrineVio
 						// Post-increment shows the previous count, so the first item reads "Item 0
 						// of N".
 						int rc = WSProcWrapper.StepProgressBar2("Item " + (processed++).ToString() + " of " +
-										 createdforconstant);
+										 numTotal);
 						// A negative value from the progress bar means the user cancelled; it is
 						// returned as is, so callers must treat a negative result as cancel, not
 						// as a count.
@@ -2009,11 +2009,6 @@ namespace PrineVio
 							hiorder = rvh2 | MAPIConstants.PT_BINARY;
 						}
 						object of = Connect.MAPIFuncs.HrGetOneProp(msg.MAPIOBJECT, hiorder);
-
-						if (of == null)
-						{
-							DBStatus ws = (DBStatus)of;
-						}
 						count2++;
 					}
 				}
@@ -2536,8 +2531,8 @@ namespace PrineVio
 		}
 
 		/// <summary>
-		/// wsitemprop selects the action: 23 deletes items imported from the database, 1 clears
-		/// database links from items and keeps them. Any other value does nothing. Returns 0 when
+		/// wsitemprop selects the action: OriginalDB deletes items imported from the database, WSID
+		/// clears database links from items and keeps them. Any other value does nothing. Returns 0 when
 		/// done or when nothing matches, -1 on user cancel, 1 on error.
 		/// </summary>
 		public static int PurgeWSObjectsAndLinksFromMAPITable(MAPIFolder InputFolder, 
@@ -2561,7 +2556,7 @@ namespace PrineVio
 				{
 					return 0;
 				}
-				if (wsitemprop != 23 && wsitemprop != 1)
+				if (wsitemprop != WSItemProps.OriginalDB && wsitemprop != WSItemProps.WSID)
 					return 0;
 
 				// The tag is taken from the first item in the folder that carries the property; 0
@@ -2606,13 +2601,13 @@ namespace PrineVio
 							if (item is ContactItem)
 							{
 								ci = (ContactItem)item;
-								if (wsitemprop == 23)
+								if (wsitemprop == WSItemProps.OriginalDB)
 								{
 									// Only contacts and appointments are changed; other item types
 									// in the folder are skipped.
 									ci.Delete();
 								}
-								else if (wsitemprop == 1)
+								else if (wsitemprop == WSItemProps.WSID)
 								{
 									// Link removal clears every user property on the item, then
 									// saves it.
@@ -2624,11 +2619,11 @@ namespace PrineVio
 								if (item is AppointmentItem)
 							{
 								ai = (AppointmentItem)item;
-								if (wsitemprop == 23)
+								if (wsitemprop == WSItemProps.OriginalDB)
 								{
 									ai.Delete();
 								}
-								else if (wsitemprop == 1)
+								else if (wsitemprop == WSItemProps.WSID)
 								{
 									WSParse.NullOutAllUserPropertiesForObject(item);
 									ai.Save();
@@ -2680,7 +2675,7 @@ namespace PrineVio
 				// Order: delete imported contacts first, so the link pass then only clears links
 				// on contacts that came from Outlook; the same order is used for appointments.
 				r = PurgeWSObjectsAndLinksFromMAPITable(SourceFolderContacts, "Contacts", 
-					23);
+					WSItemProps.OriginalDB);
 				Application.DoEvents();
 				// A non-zero result (cancel or error) stops all later steps; the last step's
 				// result is not checked.
@@ -2688,19 +2683,19 @@ namespace PrineVio
 					return;
 				WSProcWrapper.StepProgressBar1("Exported Outlook Contact Links");
 				r = PurgeWSObjectsAndLinksFromMAPITable(SourceFolderContacts, "Contacts", 
-					1);
+					WSItemProps.WSID);
 				Application.DoEvents();
 				if (r != 0)
 					return;
 				WSProcWrapper.StepProgressBar1("Imported Database Calendar Records");
 				r = PurgeWSObjectsAndLinksFromMAPITable(SourceFolderAppts, "Appointments", 
-					23);
+					WSItemProps.OriginalDB);
 				Application.DoEvents();
 				if (r != 0)
 					return;
 				WSProcWrapper.StepProgressBar1("Synchronized Outlook Appointment Links");
 				r = PurgeWSObjectsAndLinksFromMAPITable(SourceFolderAppts, "Appointments", 
-					1);
+					WSItemProps.WSID);
 				WSProcWrapper.StepProgressBar1("Processing Complete");
 			}
 			catch(System.Exception e)
@@ -2732,12 +2727,12 @@ namespace PrineVio
 				WSProcWrapper.SetProgressTotalBar1(3, "");
 
 				WSProcWrapper.StepProgressBar1("Imported Database Contact Records");
-				int r = PurgeWSObjectsAndLinksFromMAPITable(SourceFolderContacts, desc, 23);
+				int r = PurgeWSObjectsAndLinksFromMAPITable(SourceFolderContacts, desc, WSItemProps.OriginalDB);
 				Application.DoEvents();
 				if (r != 0)
 					return;
 				WSProcWrapper.StepProgressBar1("Exported Outlook Contact Links");
-				r = PurgeWSObjectsAndLinksFromMAPITable(SourceFolderContacts, desc, 1);
+				r = PurgeWSObjectsAndLinksFromMAPITable(SourceFolderContacts, desc, WSItemProps.WSID);
 				WSProcWrapper.StepProgressBar1("Processing Complete");
 			}
 			catch(System.Exception e)
@@ -2767,12 +2762,12 @@ namespace PrineVio
 				// Bar 1 is sized 3: two purge steps and the completion step.
 				WSProcWrapper.SetProgressTotalBar1(3, "");
 				WSProcWrapper.StepProgressBar1("Imported Database Calendar Records");
-				int r = PurgeWSObjectsAndLinksFromMAPITable(SourceFolderAppts, desc, 23);
+				int r = PurgeWSObjectsAndLinksFromMAPITable(SourceFolderAppts, desc, WSItemProps.OriginalDB);
 				Application.DoEvents();
 				if (r != 0)
 					return;
 				WSProcWrapper.StepProgressBar1("Synchronized Outlook Appointment Links");
-				r = PurgeWSObjectsAndLinksFromMAPITable(SourceFolderAppts, desc, 1);
+				r = PurgeWSObjectsAndLinksFromMAPITable(SourceFolderAppts, desc, WSItemProps.WSID);
 				WSProcWrapper.StepProgressBar1("Processing Complete");
 			}
 			catch(System.Exception e)
