@@ -872,8 +872,8 @@ namespace PrineVio
 		        int errperson = -1;
 				int errphone = -1;
 				int erremail = -1;
-                string cirid = null;
-                string cirid2 = null;
+                string ciwsridphone = null;
+                string ciwsridemail = null;
 
 			    errperson = MergeContactItemIntoDBPersons(LoginData, ref ci,
                                                           ciwsid, ciwsridperson,
@@ -881,10 +881,10 @@ namespace PrineVio
 
                 errphone = MergeContactPhonesIntoDB(LoginData, ref ci, ref cipna,
                                                     ciwsid,
-                                                    ref cirid, linking);
+                                                    ref ciwsridphone, linking);
                 erremail = MergeContactEmailsIntoDB(LoginData, ref ci, ref ciema,
                                                     ciwsid,
-                                                    ref cirid2, linking);
+                                                    ref ciwsridemail, linking);
 
 				// The link properties are rewritten and the contact is saved if any of the three
 				// merges succeeded, so the contact keeps the WSRIDs of what was actually written.
@@ -905,8 +905,8 @@ namespace PrineVio
                     WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.DatabaseName, WSItemProps.WSDB);
                     WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.UserName, WSItemProps.WSSyncdAsUser);
                     WSParse.SetStringInObjectsMAPIProperties(ci, CWSDBRID, WSItemProps.WSRIDPerson);
-                    WSParse.SetStringInObjectsMAPIProperties(ci, cirid, WSItemProps.WSRIDPhone);
-                    WSParse.SetStringInObjectsMAPIProperties(ci, cirid2, WSItemProps.WSRIDEmail);
+                    WSParse.SetStringInObjectsMAPIProperties(ci, ciwsridphone, WSItemProps.WSRIDPhone);
+                    WSParse.SetStringInObjectsMAPIProperties(ci, ciwsridemail, WSItemProps.WSRIDEmail);
 
                     WSParse.SetMemoOnlyDBIDUserProperty(ci, ciwsid);
 
@@ -1454,7 +1454,7 @@ namespace PrineVio
                 WSSqlFuncs.SplitSqlColumnNames(SyncColumnsPersons, ref colnames);
 
                 Outlook.OlMailingAddress chosenaddr = Outlook.OlMailingAddress.olNone;
-                int scratchcnt;
+                int nHomePrimary;
                 int addrlncntbus = 0;
                 int addrlncnthome = 0;
                 string strMain = null;
@@ -1577,16 +1577,16 @@ namespace PrineVio
                 //IF Contact is marked for Business Address, or has more
                 //business address fields than home address fields, the
                 //business address is primary.
-                scratchcnt = 1;
+                nHomePrimary = 1;
                 if (chosenaddr == Outlook.OlMailingAddress.olBusiness)
                 {
-                    scratchcnt = 0;
+                    nHomePrimary = 0;
                 }
                 else if (addrlncnthome < addrlncntbus)
                 {
-                        scratchcnt = 0;
+                        nHomePrimary = 0;
                 }
-                WSSqlFuncs.AppendParamToSqlUpdateCommand(ref cnDBMatchCmd, ref sb, "HOMEPRIMARY", scratchcnt);
+                WSSqlFuncs.AppendParamToSqlUpdateCommand(ref cnDBMatchCmd, ref sb, "HOMEPRIMARY", nHomePrimary);
 
                 cnDBMatchCmd.CommandText = "UPDATE " + WSTables.TableName(WSTables.ePersons)
                     +  " SET " + sb.ToString()
@@ -2362,18 +2362,18 @@ namespace PrineVio
                     mappedphonearr = (Array) mvstrarrobj;
                 }
 
-                int lDado = 0;
+                int nPriority = 0;
                 // Empty selector entries are filled from PNumSelectorPriority in order, skipping
                 // any value already used in an earlier entry, until all four entries are set or
                 // the priority list runs out.
-                for (int i = 0; i < nNewPhoneSelectors.Length && lDado < MAPIConstants.PNumSelectorPriority.Length;)
+                for (int i = 0; i < nNewPhoneSelectors.Length && nPriority < MAPIConstants.PNumSelectorPriority.Length;)
                 {
                     if (nNewPhoneSelectors[i] > 0)
                     {
                         i ++;
                         continue;
                     }
-                    int tempselect = MAPIConstants.PNumSelectorPriority[lDado ++];
+                    int tempselect = MAPIConstants.PNumSelectorPriority[nPriority ++];
                     for (int j = 0; j < i; j ++)
                     {
                         if (nNewPhoneSelectors[j] == tempselect)
@@ -2474,7 +2474,7 @@ namespace PrineVio
                 int itempselect = 0;
                 string ciphonestr = null;
 
-                int lDado = 0;
+                int nSelectors = 0;
                 // The first four non-empty phone fields in priority order become the selectors.
                 // Entries stay 0 when fewer are filled.
                 for (int i = 0;
@@ -2490,9 +2490,9 @@ namespace PrineVio
                     if (ciphonestr == null || ciphonestr == String.Empty)
                         continue;
 
-                    nNewPhoneSelectors[lDado ++] = itempselect;
+                    nNewPhoneSelectors[nSelectors ++] = itempselect;
 
-                    if (lDado >= nNewPhoneSelectors.Length)
+                    if (nSelectors >= nNewPhoneSelectors.Length)
                         break;
                 }
             }

@@ -123,9 +123,9 @@ namespace PrineVio
 
          // These sentinel texts must match the comparisons in pbLookup_Click exactly, or the
          // filter is applied with the sentinel as its value.
-         cmbCategory.Items.Add("<Any Category>");
-         cmbUsers.Items.Add   ("<Any Staff Rep>");
-         cmbStatus.Items.Add  ("<Any Status>");
+         cmbCategory.Items.Add(WSLabels.AnyCategory);
+         cmbUsers.Items.Add   (WSLabels.AnyStaffRep);
+         cmbStatus.Items.Add  (WSLabels.AnyStatus);
 
          // These restore the values saved in the Closed handler. They select an item only if the
          // saved text matches one exactly.
@@ -705,7 +705,7 @@ namespace PrineVio
                this.dfH.Text = pfn.Honorific; this.dfF.Text = pfn.First; this.dfM.Text = pfn.Middle; this.dfL.Text = pfn.Last; this.dfFull.Text = pfn.FullName;
             }
 
-            if(cmbUsers.Text != "<Any Staff Rep>")
+            if(cmbUsers.Text != WSLabels.AnyStaffRep)
             {
                // Each optional filter opens with WHERE if nothing came before it, else with AND,
                // so the filters can be added or reordered independently.
@@ -721,7 +721,7 @@ namespace PrineVio
                sqlCommand.Parameters.AddWithValue("@StaffRep", cmbUsers.Text);
             }
 
-            if(cmbStatus.Text != "<Any Status>")
+            if(cmbStatus.Text != WSLabels.AnyStatus)
             {
                if(strbWhereClause.Length > 0)
                {
@@ -735,7 +735,7 @@ namespace PrineVio
                sqlCommand.Parameters.AddWithValue("@Status", cmbStatus.Text);
             }
 
-            if(cmbCategory.Text != "<Any Category>")
+            if(cmbCategory.Text != WSLabels.AnyCategory)
             {
                if(strbWhereClause.Length > 0)
                {

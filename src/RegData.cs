@@ -99,17 +99,17 @@ namespace PrineVio
         public static string DuplicateActionAuto     = "Never";
         public static string DuplicateActionManual   = "Prompt";
         
-        public static string ImportLookupCategory    = "<Any Category>";
-        public static string ImportLookupStatus      = "<Any Status>";
-        public static string ImportLookupStaffRep    = "<Any Staff Rep>";
+        public static string ImportLookupCategory    = WSLabels.AnyCategory;
+        public static string ImportLookupStatus      = WSLabels.AnyStatus;
+        public static string ImportLookupStaffRep    = WSLabels.AnyStaffRep;
 		public static bool ImportSavedListsAllLists  = false;
 		public static bool ImportSavedListsAllPublic = true;
 
-        public static int SyncActionAppts            = 1;
-        public static int SyncActionContacts         = 1;
+        public static int SyncActionAppts            = WSSyncActions.Synchronize;
+        public static int SyncActionContacts         = WSSyncActions.Synchronize;
 
-        public static int ConflictActionAppts        = 2;
-        public static int ConflictActionContacts     = 2;
+        public static int ConflictActionAppts        = WSSyncConflicts.OverwriteDatabase;
+        public static int ConflictActionContacts     = WSSyncConflicts.OverwriteDatabase;
 
         // OnStateChange Options
         public static bool OnLoginRunWSMain          = true;
@@ -637,12 +637,12 @@ namespace PrineVio
             // "/".
             FolderPath = path.Replace( "%2F", "/" );
                             
-            Status   = "<Use WS Default>";
-            Type     = "<None>";
-            Class    = "<None>";
-            Staff_Rep = "<Use Current Login>";
-            Source   = "<Use User Name/Folder Path>";
-            CategoryString = "<Use WS Default>";
+            Status   = WSLabels.UseWSDefault;
+            Type     = WSLabels.UseNone;
+            Class    = WSLabels.UseNone;
+            Staff_Rep = WSLabels.UseCurrentLogin;
+            Source   = WSLabels.UseUserNameEmailFolder;
+            CategoryString = WSLabels.UseWSDefault;
             AutoProcess = false;
         }
 
@@ -814,23 +814,23 @@ namespace PrineVio
 
             // A placeholder becomes an empty string so that the database side applies its own
             // default.
-            if (_status == "<Use WS Default>")
+            if (_status == WSLabels.UseWSDefault)
                 apo.Status = "";
             else
                 apo.Status = Status;
 
-            if (_class == "<None>")
+            if (_class == WSLabels.UseNone)
                 apo.Class = "";
             else
                 apo.Class = Class;
 
-            if (_type == "<None>")
+            if (_type == WSLabels.UseNone)
                 apo.Type = "";
             else
                 apo.Type = Type;
 
             // The staff rep falls back to the logged-in user name.
-            if (_staff_rep == "<Use Current Login>")
+            if (_staff_rep == WSLabels.UseCurrentLogin)
                 apo.StaffRep = SqlData.WSParseLoginInfo.UserName;
             else
                 apo.StaffRep = Staff_Rep;
@@ -838,18 +838,18 @@ namespace PrineVio
             // The source is built from the placeholder. For example, "<Use User Name/Folder Path>"
             // with user "ann" and folder "\\Mailbox\\Inbox" gives "ann.Mailbox.Inbox". Any other
             // text is used exactly as entered.
-            if (_source == "<None>")
+            if (_source == WSLabels.UseNone)
                 apo.Source = "";
-            else if (_source == "<Use User Name>")
+            else if (_source == WSLabels.UseUserName)
                 apo.Source = SqlData.WSParseLoginInfo.UserName;
-            else if (_source == "<Use Folder Path>")
+            else if (_source == WSLabels.UseEmailFolder)
                 apo.Source = BuildSubKeyName(fld.FolderPath);
-            else if (_source == "<Use User Name/Folder Path>")
+            else if (_source == WSLabels.UseUserNameEmailFolder)
                 apo.Source = SqlData.WSParseLoginInfo.UserName + "." + BuildSubKeyName(fld.FolderPath);
             else
                 apo.Source = Source;
 
-            if (_categorystring == "<Use WS Default>")
+            if (_categorystring == WSLabels.UseWSDefault)
                 apo.Category = (int) WSOffice.UtlDefine.CategoryConstants.WS_CATEG_EMAILALL;
             else
                 apo.Category = CategoryConstant;
