@@ -1630,7 +1630,7 @@ namespace PrineVio
 			SqlDataReader rdr = null;
 		    try
 		    {
-                StringBuilder sb = new StringBuilder(240);
+                StringBuilder sb = new StringBuilder(MAPIConstants.MaxWSRIDLength);
                 PhoneSyncStruct[] cipna = new PhoneSyncStruct[PhoneFields.Count];
                 string ciid = nID.ToString();
                 int rtnwspid = -1;
@@ -1653,7 +1653,7 @@ namespace PrineVio
                 {
 					//Import only the database numbers to be merged into the CI
                     int nCheckState = cipna[i].SyncState;
-                    if (nCheckState != 2)
+                    if (nCheckState != SyncStates.NewRecordInDatabase)
                         continue;
 
                     // The same "slot:WSRID:ReplicID" format is used here as in
@@ -1663,7 +1663,7 @@ namespace PrineVio
                     string strWSPID = i.ToString() + ":"
                                     + cipna[i].DBValues.WSRID + ":"
                                     + cipna[i].DBValues.ReplicID.ToString();
-                    if (strWSPID.Length + sb.Length + 1 > 240)
+                    if (strWSPID.Length + sb.Length + 1 > MAPIConstants.MaxWSRIDLength)
                     {
                         WSErrLog.WriteMsgToLogFile("  Unable to map phone number for import max capacity exceeded: ID: "
                                                    + ciid + " ReplicID: "
@@ -2001,14 +2001,14 @@ namespace PrineVio
                             && (cipna[cipnumindex].CIPhoneString == null
                             || cipna[cipnumindex].CIPhoneString == String.Empty))
                         {
-                            cipna[cipnumindex].SyncState = 0;
+                            cipna[cipnumindex].SyncState = SyncStates.NullState;
                         }
 
 						//ELSE-IF CIPhoneString == null - number deleted from DB
                         else if (cipna[cipnumindex].CIPhoneString == null
                             || cipna[cipnumindex].CIPhoneString == String.Empty)
                         {
-                            cipna[cipnumindex].SyncState = 7;
+                            cipna[cipnumindex].SyncState = SyncStates.SyncdDeletedBothPlaces;
                             bActionNeeded = true;
                         }
 
@@ -2016,13 +2016,13 @@ namespace PrineVio
                         else if (cipna[cipnumindex].CIReplicID == null
                             || cipna[cipnumindex].CIReplicID == String.Empty)
                         {
-                            cipna[cipnumindex].SyncState = 1;
+                            cipna[cipnumindex].SyncState = SyncStates.NewRecordInOutlook;
                         }
 
 						//ELSE - CI number with a ReplicID no longer in the DB
                         else
                         {
-                            cipna[cipnumindex].SyncState = 5;
+                            cipna[cipnumindex].SyncState = SyncStates.SyncdDeletedInDataBase;
                             bActionNeeded = true;
                         }
                     }
@@ -2036,7 +2036,7 @@ namespace PrineVio
                             && (cipna[cipnumindex].CIPhoneString == null
                             || cipna[cipnumindex].CIPhoneString == String.Empty))
                         {
-                            cipna[cipnumindex].SyncState = 2;
+                            cipna[cipnumindex].SyncState = SyncStates.NewRecordInDatabase;
                             bActionNeeded = true;
                         }
 
@@ -2044,7 +2044,7 @@ namespace PrineVio
                         else if (cipna[cipnumindex].CIPhoneString == null
                             || cipna[cipnumindex].CIPhoneString == String.Empty)
                         {
-                            cipna[cipnumindex].SyncState = 6;
+                            cipna[cipnumindex].SyncState = SyncStates.SyncdDeletedInOutlook;
                         }
 
 						//ELSE - Compare the CI and DB WSRIDs
@@ -2064,11 +2064,11 @@ namespace PrineVio
 
                             if (cipna[cipnumindex].CIWSRID == cipna[cipnumindex].DBValues.WSRID)
                             {
-                                cipna[cipnumindex].SyncState = 3;
+                                cipna[cipnumindex].SyncState = SyncStates.SyncdDBRecordClean;
                             }
                             else
                             {
-                                cipna[cipnumindex].SyncState = 4;
+                                cipna[cipnumindex].SyncState = SyncStates.SyncdDBRecordDirty;
                                 bActionNeeded = true;
                             }
                         }
@@ -2176,18 +2176,18 @@ namespace PrineVio
                         oldfirstbus = 7;
                 }
 
-	            StringBuilder sbTAGFld = new StringBuilder(240);
+	            StringBuilder sbTAGFld = new StringBuilder(MAPIConstants.MaxWSRIDLength);
                 for (i = 0; i < cipna.Length; i ++)
                 {
                     switch (cipna[i].SyncState)
                     {
                         //  No Action
-                        case 0:
-                        case 7:
+                        case SyncStates.NullState:
+                        case SyncStates.SyncdDeletedBothPlaces:
                             continue;
 
                         //  ADD Type
-                        case 1:
+                        case SyncStates.NewRecordInOutlook:
                             PhoneNumbers.ClearPhoneDBTableStruct(ref cipna[i].DBValues);
                             if (oldfirsthome == i)
                             {
@@ -2212,7 +2212,7 @@ namespace PrineVio
                                 cipna[i].CIReplicID = cipna[i].DBValues.ReplicID.ToString();
                                 cipna[i].CIWSRID = cipna[i].DBValues.WSRID;
                                 cipna[i].CIPhoneString = cipna[i].DBValues.PhoneNumber;
-                                cipna[i].SyncState = 3;     //No Change to CI Array.
+                                cipna[i].SyncState = SyncStates.SyncdDBRecordClean;     //No Change to CI Array.
                                 PhoneNumbers.InsertIntoCallerID(cipna[i].DBValues.ID,
                                                                 cipna[i].DBValues.EntityType,
                                                                 cipna[i].DBValues.AreaCode
@@ -2228,7 +2228,7 @@ namespace PrineVio
                             break;
 
                         //  UPDATE Type
-                        case 3:
+                        case SyncStates.SyncdDBRecordClean:
                             PhoneNumbers.ClearPhoneDBTableStruct(ref cipna[i].DBValues);
                             cipna[i].DBValues.ID = Convert.ToInt32(ciid);
                             cipna[i].DBValues.ReplicID = Convert.ToInt32(cipna[i].CIReplicID);
@@ -2247,7 +2247,7 @@ namespace PrineVio
                             break;
 
                         //  CLEAR Contents
-                        case 6:
+                        case SyncStates.SyncdDeletedInOutlook:
                             errphone = PhoneNumbers.DeleteFromDatabase(cipna[i].CIReplicID,
                                                                        cipna[i].CIWSRID,
                                                                        LoginData.ToString());
@@ -2258,8 +2258,8 @@ namespace PrineVio
                         // States 4 and 5 make no database write here. They only pass through the
                         // tag check below, so the existing slot link is kept if its fields are
                         // complete.
-                        case 4:
-                        case 5:
+                        case SyncStates.SyncdDBRecordDirty:
+                        case SyncStates.SyncdDeletedInDataBase:
                             break;
 
                         default:
@@ -2287,7 +2287,7 @@ namespace PrineVio
                             + cipna[i].CIWSRID + ":"
                             + cipna[i].CIReplicID;
 
-                    if (strWSPID.Length + sbTAGFld.Length + 1 >= 240)
+                    if (strWSPID.Length + sbTAGFld.Length + 1 >= MAPIConstants.MaxWSRIDLength)
                     {
                         WSErrLog.ExceptionHandler(new Exception("MergeContactPhonesIntoDB(): Maximum CIWSRIDPhone Capacity (" + sbTAGFld.Capacity.ToString() + ") exceeded!"
                             + "\r\n   For: " + cipna[i].CIPhoneString + " " + cipna[i].DBValues.Description
@@ -2515,7 +2515,7 @@ namespace PrineVio
 		    SqlDataReader rdr = null;
             const string PR_EMAIL_ADDRESS_TYPE = "SMTP";
 
-            StringBuilder sb = new StringBuilder(240);
+            StringBuilder sb = new StringBuilder(MAPIConstants.MaxWSRIDLength);
 
 		    try
 		    {
@@ -2547,7 +2547,7 @@ namespace PrineVio
 				        int nIndex = nRetVal;
 				        switch (nIndex)	//Put Unmatched in next available field
 				        {
-						    case 0:
+						    case EmailFields.Email1Index:
 						        // The null checks rely on NullOutCIEmailFields having cleared all
 						        // three fields at the start.
 						        if (ci.Email1Address == null)
@@ -2573,7 +2573,7 @@ namespace PrineVio
 
 						        break;
 
-						    case 1:
+						    case EmailFields.Email2Index:
 						        if (ci.Email2Address == null)
 						        {
 							        ci.Email2Address = scratchpcimdbts.EmailAddress;
@@ -2596,7 +2596,7 @@ namespace PrineVio
 						            nRetVal = -1;
 						    break;
 
-						    case 2:
+						    case EmailFields.Email3Index:
 						        if (ci.Email3Address == null)
 						        {
 							        ci.Email3Address = scratchpcimdbts.EmailAddress;
@@ -2632,7 +2632,7 @@ namespace PrineVio
                         // The same 240-character tag limit applies as for phone numbers. An entry
                         // that would overflow it is placed on the contact but not recorded as
                         // linked.
-                        if (strOut.Length + sb.Length + 1 < 240)
+                        if (strOut.Length + sb.Length + 1 < MAPIConstants.MaxWSRIDLength)
                         {
                             if (sb.Length > 0)
                                 sb.Append(" ");
@@ -2766,25 +2766,25 @@ namespace PrineVio
                             && (ciema[i].CIEmailString == null
                             || ciema[i].CIEmailString.Length == 0))
                         {
-                            ciema[i].SyncState = 0;
+                            ciema[i].SyncState = SyncStates.NullState;
                         }
                         //ELSE-IF CIEmailString == null - address deleted from DB
                         else if (ciema[i].CIEmailString == null
                             || ciema[i].CIEmailString.Length == 0)
                         {
-                            ciema[i].SyncState = 7;
+                            ciema[i].SyncState = SyncStates.SyncdDeletedBothPlaces;
                             iSyncNeeded = true;
                         }
                         //ELSE-IF CIReplicID == null - Sync CI Add to DB
                         else if (ciema[i].CIReplicID == null
                             || ciema[i].CIReplicID.Length == 0)
                         {
-                            ciema[i].SyncState = 1;
+                            ciema[i].SyncState = SyncStates.NewRecordInOutlook;
                         }
                         //ELSE - CI address with a ReplicID no longer in the DB
                         else
                         {
-                            ciema[i].SyncState = 5;
+                            ciema[i].SyncState = SyncStates.SyncdDeletedInDataBase;
                             iSyncNeeded = true;
                         }
                     }
@@ -2796,14 +2796,14 @@ namespace PrineVio
                             && (ciema[i].CIEmailString == null
                             || ciema[i].CIEmailString.Length == 0))
                         {
-                            ciema[i].SyncState = 2;
+                            ciema[i].SyncState = SyncStates.NewRecordInDatabase;
                             iSyncNeeded = true;
                         }
                         //ELSE-IF CIEmailString == null - Sync CI Delete to DB
                         else if (ciema[i].CIEmailString == null
                             || ciema[i].CIEmailString.Length == 0)
                         {
-                            ciema[i].SyncState = 6;
+                            ciema[i].SyncState = SyncStates.SyncdDeletedInOutlook;
                             continue;
                         }
                         //ELSE - Compare the CI and DB WSRIDs
@@ -2829,11 +2829,11 @@ namespace PrineVio
 
                             if (ciema[i].CIWSRID == ciema[i].DBValues.WSRID)
                             {
-                                ciema[i].SyncState = 3;
+                                ciema[i].SyncState = SyncStates.SyncdDBRecordClean;
                             }
                             else
                             {
-                                ciema[i].SyncState = 4;
+                                ciema[i].SyncState = SyncStates.SyncdDBRecordDirty;
                                 iSyncNeeded = true;
                             }
                         }
@@ -2867,7 +2867,7 @@ namespace PrineVio
 			int i;
             int oldfirstmail = -1;
             bool firstmailisempty = true;
-	        StringBuilder sbTAGFld = new StringBuilder(240);
+	        StringBuilder sbTAGFld = new StringBuilder(MAPIConstants.MaxWSRIDLength);
 
 		    try
             {
@@ -2917,12 +2917,12 @@ namespace PrineVio
                     switch (ciema[i].SyncState)
                     {
                         //  No Action
-                        case 0:
-                        case 7:
+                        case SyncStates.NullState:
+                        case SyncStates.SyncdDeletedBothPlaces:
                             continue;
 
                         //  ADD Type
-                        case 1:
+                        case SyncStates.NewRecordInOutlook:
                             EmailAddresses.ClearEmailDBTableStruct(ref ciema[i].DBValues);
                             // Descriptions are "Primary" for the first address, "Email N" by slot
                             // index, or "Email" for slot 0.
@@ -2951,7 +2951,7 @@ namespace PrineVio
 								ciema[i].CIReplicID = ciema[i].DBValues.ReplicID.ToString();
 								ciema[i].CIWSRID = ciema[i].DBValues.WSRID;
 								ciema[i].CIEmailString = ciema[i].DBValues.EmailAddress;
-								ciema[i].SyncState = 3;	//No Change to CI Array.
+								ciema[i].SyncState = SyncStates.SyncdDBRecordClean;	//No Change to CI Array.
                             }
                             else if (errpmail == 2601)
                             {
@@ -2961,7 +2961,7 @@ namespace PrineVio
                             break;
 
                         //  UPDATE Type
-                        case 3:
+                        case SyncStates.SyncdDBRecordClean:
                             EmailAddresses.ClearEmailDBTableStruct(ref ciema[i].DBValues);
                             ciema[i].DBValues.ID = Convert.ToInt32(ciid);
                             ciema[i].DBValues.ReplicID = Convert.ToInt32(ciema[i].CIReplicID);
@@ -2979,7 +2979,7 @@ namespace PrineVio
                             break;
 
                         //  CLEAR Contents
-                        case 6:
+                        case SyncStates.SyncdDeletedInOutlook:
                             errpmail =
                                 EmailAddresses.DeleteFromDatabase(ciema[i].CIReplicID,
                                                                   ciema[i].CIWSRID,
@@ -2988,8 +2988,8 @@ namespace PrineVio
                             EmailFields.ClearEmailSyncStruct(ref ciema[i]);
                             continue;
 
-                        case 4:
-                        case 5:
+                        case SyncStates.SyncdDBRecordDirty:
+                        case SyncStates.SyncdDeletedInDataBase:
                             break;
 
                         default:
@@ -3005,7 +3005,7 @@ namespace PrineVio
                         string strEmailChk = i.ToString() + ":" +
                             ciema[i].CIWSRID + ":" +
                             ciema[i].CIReplicID;
-                        if (strEmailChk.Length + sbTAGFld.Length + 1 < 240)
+                        if (strEmailChk.Length + sbTAGFld.Length + 1 < MAPIConstants.MaxWSRIDLength)
                         {
                             if (sbTAGFld.Length > 0)
                                 sbTAGFld.Append(" ");

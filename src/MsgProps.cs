@@ -262,7 +262,7 @@ namespace PrineVio
                     {
                         switch (i)
                         {
-                            case 0:
+                            case WSItemProps.LastAction:
                                 // A value that is not numeric throws here. The method-level catch
                                 // then leaves this row with fewer cells than there are columns.
                                 switch (Convert.ToInt32(sVal))
@@ -285,10 +285,10 @@ namespace PrineVio
                                         break;
                                 }
                                 break;
-                            case 2:
+                            case WSItemProps.WSEntType:
                                 sVal = WSOffice.WSEntityTypes.EntityTypeToLabel(sVal);
                                 break;
-                            case 8:
+                            case WSItemProps.SenderEntType:
                                 sVal = WSOffice.WSEntityTypes.EntityTypeToLabel(sVal);
                                 break;
                             default:
@@ -336,10 +336,10 @@ namespace PrineVio
                     {
                         switch (i)
                         {
-                            case 2:
+                            case WSItemProps.WSEntType:
                                 sVal = WSOffice.WSEntityTypes.EntityTypeToLabel(sVal);
                                 break;
-                            case 8:
+                            case WSItemProps.SenderEntType:
                                 sVal = WSOffice.WSEntityTypes.EntityTypeToLabel(sVal);
                                 break;
                             default:
@@ -383,10 +383,10 @@ namespace PrineVio
                     {
                         switch (i)
                         {
-                            case 2:
+                            case WSItemProps.WSEntType:
                                 sVal = WSOffice.WSEntityTypes.EntityTypeToLabel(sVal);
                                 break;
-                            case 8:
+                            case WSItemProps.SenderEntType:
                                 sVal = WSOffice.WSEntityTypes.EntityTypeToLabel(sVal);
                                 break;
                             default:

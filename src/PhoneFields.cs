@@ -676,7 +676,7 @@ namespace PrineVio
 				cipna.CIReplicID = null; 
 				cipna.CIWSRID = null; 
 				cipna.CIPhoneString = null; 
-				cipna.SyncState = 0; 
+				cipna.SyncState = SyncStates.NullState; 
 				PhoneNumbers.ClearPhoneDBTableStruct(ref cipna.DBValues); 
 			}
 			catch(System.Exception e)
