@@ -5,15 +5,11 @@ namespace WSOffice
 {
 	public enum WSTableID { Person = 0 }
 
-	/// <summary>The main program's tables by id: the Persons table has three names in the callers.</summary>
+	/// <summary>The main program's tables by id.</summary>
 	public class WSTables
 	{
-		public enum Enums { PERSON = 0 }
-		public const int ePersons = 0;
 		private static readonly string[] names = { "PERSONS" };
 
-		public static string TableName(int id) { return names[id]; }
-		public static string TableName(Enums id) { return names[(int)id]; }
 		public static string TableName(WSTableID id) { return names[(int)id]; }
 	}
 

@@ -633,7 +633,7 @@ namespace PrineVio
                 string strEmailBuf = null;
                 string ciwsridlastmod = null;
 
-                SqlData.GetSingleInstDBWSRID(LoginData.ToString(), WSTables.TableName(WSTables.ePersons),
+                SqlData.GetSingleInstDBWSRID(LoginData.ToString(), WSTables.TableName(WSTableID.Person),
                                      "ID = " + IDVal, ref strWSDBRID);
 
                 PhoneSyncStruct[] CIPNA = new PhoneSyncStruct[PhoneFields.Count];
@@ -772,7 +772,7 @@ namespace PrineVio
                 cmd = new SqlCommand("SELECT " + StaticColumnsPersons
                                               + ","
                                               + SyncColumnsPersons
-                +    " FROM " + WSTables.TableName(WSTables.ePersons)
+                +    " FROM " + WSTables.TableName(WSTableID.Person)
                 +   " WHERE ID = @ID", cn);
 				cmd.Parameters.Add(nIDParam);
 
@@ -897,7 +897,7 @@ namespace PrineVio
                     // pull the contact's own edit back over it. A failed UPDATE keeps the row
                     // version the merge started from.
                     if (errperson == 0)
-                        SqlData.GetSingleInstDBWSRID(LoginData.ToString(), WSTables.TableName(WSTables.ePersons),
+                        SqlData.GetSingleInstDBWSRID(LoginData.ToString(), WSTables.TableName(WSTableID.Person),
                                                      "ID = " + ciwsid, ref CWSDBRID);
 
                     WSParse.SetStringInObjectsMAPIProperties(ci, ciwsid, WSItemProps.WSID);
@@ -918,7 +918,7 @@ namespace PrineVio
                         ci.Save();
 
                     // Other parts of the program are told that this Persons record changed.
-                    WSParse.SendDBRecordChanged(WSTables.ePersons,
+                    WSParse.SendDBRecordChanged(WSTableID.Person,
                                                 2,
                                                 ciwsid);
 				}
@@ -1588,7 +1588,7 @@ namespace PrineVio
                 }
                 WSSqlFuncs.AppendParamToSqlUpdateCommand(ref cnDBMatchCmd, ref sb, "HOMEPRIMARY", nHomePrimary);
 
-                cnDBMatchCmd.CommandText = "UPDATE " + WSTables.TableName(WSTables.ePersons)
+                cnDBMatchCmd.CommandText = "UPDATE " + WSTables.TableName(WSTableID.Person)
                     +  " SET " + sb.ToString()
                     +  " WHERE WSROWID=@WSROWIDKEY";
                 // WSROWID is the row version read as WSRID by InitSqlDataReaderPersonsMaster.

@@ -79,7 +79,7 @@ namespace PrineVio
 			
 					string fname = string.Empty;
 					string lname = string.Empty;
-					sql = "SELECT CATEGORY,FIRSTNAME,LASTNAME FROM " + WSTables.TableName(WSTables.Enums.PERSON) + " WHERE ID = " + id.ToString();
+					sql = "SELECT CATEGORY,FIRSTNAME,LASTNAME FROM " + WSTables.TableName(WSTableID.Person) + " WHERE ID = " + id.ToString();
 				
 					rdr2 = SqlHelper.ExecuteReader(WSParseLoginInfo.ToString(), CommandType.Text, sql);
 					if( rdr2.Read() )
@@ -139,7 +139,7 @@ namespace PrineVio
 
 				if( enttype == "$PER$" )
 				{
-					sql.AppendFormat("SELECT LASTNAME + ', ' + FIRSTNAME FROM " + WSTables.TableName(WSTables.Enums.PERSON) + " WHERE ID = {0}",id);
+					sql.AppendFormat("SELECT LASTNAME + ', ' + FIRSTNAME FROM " + WSTables.TableName(WSTableID.Person) + " WHERE ID = {0}",id);
 				}
 				else if( enttype == "$COM$" )
 				{
@@ -181,7 +181,7 @@ namespace PrineVio
 
 				StringBuilder	sql = new StringBuilder(256);
 
-				sql.AppendFormat("SELECT LASTNAME + ', ' + FIRSTNAME, COMID, COMNAME, CATEGORY FROM " + WSTables.TableName(WSTables.Enums.PERSON) + " WHERE ID = {0}",id);
+				sql.AppendFormat("SELECT LASTNAME + ', ' + FIRSTNAME, COMID, COMNAME, CATEGORY FROM " + WSTables.TableName(WSTableID.Person) + " WHERE ID = {0}",id);
 
 				using( SqlDataReader rdr = SqlHelper.ExecuteReader(WSParseLoginInfo.ToString(), CommandType.Text, sql.ToString() ) )
 				{

@@ -607,7 +607,7 @@ namespace PrineVio
 		}
 
 		/// <summary>Tells a running main program that a record changed (change 2: updated).</summary>
-		public static void SendDBRecordChanged(int table, int change, string id)
+		public static void SendDBRecordChanged(WSTableID table, int change, string id)
 		{
 			SendToWSMain("CHANGED " + WSTables.TableName(table) + " " + id + " " + change.ToString(), false);
 		}
