@@ -177,8 +177,8 @@ namespace PrineVio
 
                 strWSSyncDBID = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSID);
                 strWSSyncDBName = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSDB);
-                // Property index 1 holds the Persons ID and WSDBID holds the database name. A
-                // contact is linked only when both are present.
+                // WSID holds the Persons ID and WSDB holds the database name. A contact is linked
+                // only when both are present.
                 if (strWSSyncDBID == null || strWSSyncDBID == String.Empty
                     || strWSSyncDBName == null || strWSSyncDBName == String.Empty)
                 {
@@ -578,8 +578,8 @@ namespace PrineVio
                 ImpDoc impdoc = new ImpDoc();
                 WSProcWrapper.GetWinRunDefaults(ref impdoc);
 
-                // DupAction 2 skips the duplicate check and always creates a new person.
-                if (apo.DupAction == 2)
+                // AP_AUTO_INSERT skips the duplicate check and always creates a new person.
+                if (apo.DupAction == (int)UtlDefine.AP_DUP_ACTION.AP_AUTO_INSERT)
                 {
                     nDupID = 0;
                 }
@@ -631,7 +631,7 @@ namespace PrineVio
                 string IDVal = nNewPerID.ToString();
                 string strWSDBRID = null;
                 string strEmailBuf = null;
-                string ciwsridlastmod = null;
+                string strPhoneBuf = null;
 
                 SqlData.GetSingleInstDBWSRID(LoginData.ToString(), WSTables.TableName(WSTableID.Person),
                                      "ID = " + IDVal, ref strWSDBRID);
@@ -639,12 +639,12 @@ namespace PrineVio
                 PhoneSyncStruct[] CIPNA = new PhoneSyncStruct[PhoneFields.Count];
                 EmailSyncStruct[] CIEMA = new EmailSyncStruct[EmailFields.Count];
 
-                ciwsridlastmod = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSRIDPhone);
+                strPhoneBuf = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSRIDPhone);
                 strEmailBuf = WSParse.GetStringFromObjectsMAPIProperties(ci, WSItemProps.WSRIDEmail);
                 // No reader is passed, so every phone number and address on the contact is treated
                 // as absent from the new record and classified for insertion.
                 LoadPhoneNumArrayAndSyncCheck(ref rdr, ref ci, ref CIPNA,
-                                              IDVal, ciwsridlastmod);
+                                              IDVal, strPhoneBuf);
                 LoadEmailArrayAndSyncCheck(ref rdr, ref ci, ref CIEMA,
                                            IDVal, strEmailBuf);
 
@@ -705,7 +705,7 @@ namespace PrineVio
                 WSParse.SetStringInObjectsMAPIProperties(ci, "$PER$", WSItemProps.WSEntType);
                 WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.DatabaseName, WSItemProps.WSDB);
                 WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.UserName, WSItemProps.WSSyncdAsUser);
-                // The WSCNAMEID property is written only for contacts created by the import.
+                // The OriginalDB property is written only for contacts created by the import.
                 if (isnewci)
                     WSParse.SetStringInObjectsMAPIProperties(ci, LoginData.DatabaseName, WSItemProps.OriginalDB);
 
