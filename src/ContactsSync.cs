@@ -940,13 +940,13 @@ namespace PrineVio
 		{
 		    try
 		    {
-				string clrName = null;
+				string colName = null;
 				string strVal = null;
 
                 for (int i = 0; i < rdr.FieldCount; i++)
                 {
                     SqlData.GetDBReaderColumnAsString(ref rdr, i,
-                                                 ref clrName, ref strVal);
+                                                 ref colName, ref strVal);
 
                     // Null columns are skipped, so a value removed in the database is not cleared
                     // on the contact. Callers clear the addresses beforehand for that reason.
@@ -955,10 +955,10 @@ namespace PrineVio
 
                     // WSRID is not a contact field. It is handed back for storage on the contact
                     // as the row version of this record.
-                    if (clrName == "WSRID")
+                    if (colName == "WSRID")
                         wsrowid = strVal;
                     else
-                        SetContactFieldValue(ref ci, clrName, strVal);
+                        SetContactFieldValue(ref ci, colName, strVal);
                 }
 
                 return true;
@@ -1635,8 +1635,8 @@ namespace PrineVio
                 string ciid = nID.ToString();
                 int rtnwspid = -1;
                 // The contact's phone fields are cleared and the tag string is set to empty before
-                // loading. Every database record is then seen as new to the contact (state 2) and
-                // imported fresh.
+                // loading. Every database record is then seen as new to the contact
+                // (NewRecordInDatabase) and imported fresh.
                 PhoneFields.NullOutCIPhoneFields(ref ci);
                 ciwsridphone = String.Empty;
 				PhoneNumbers.InitSqlDataReader(ref rdr, nID, enttype, -1, LoginData.ToString());
@@ -1985,11 +1985,14 @@ namespace PrineVio
 
 	        try
             {
-                // Meaning of SyncState: 0 nothing to do, 1 add the contact's number to the
-                // database, 2 copy the database number into the contact, 3 unchanged, 4 database
-                // row changed, 5 the contact holds a ReplicID no longer in the database, 6 the
-                // contact's number was cleared so the row is deleted, 7 only a stale ID is left.
-                // States 2, 4, 5 and 7 report that action is needed.
+                // Meaning of SyncState: NullState nothing to do, NewRecordInOutlook add the
+                // contact's number to the database, NewRecordInDatabase copy the database number
+                // into the contact, SyncdDBRecordClean unchanged, SyncdDBRecordDirty database row
+                // changed, SyncdDeletedInDataBase the contact holds a ReplicID no longer in the
+                // database, SyncdDeletedInOutlook the contact's number was cleared so the row is
+                // deleted, SyncdDeletedBothPlaces only a stale ID is left. NewRecordInDatabase,
+                // SyncdDBRecordDirty, SyncdDeletedInDataBase and SyncdDeletedBothPlaces report
+                // that action is needed.
                 for (cipnumindex = 0; cipnumindex < cipna.Length; cipnumindex ++)
                 {
                     //IF No DB Value
@@ -2050,7 +2053,7 @@ namespace PrineVio
 						//ELSE - Compare the CI and DB WSRIDs
                         else
                         {
-                            // State 3 or 4 needs a WSRID on both sides to compare. A ReplicID with
+                            // Clean or dirty needs a WSRID on both sides to compare. A ReplicID with
                             // a number but no stored WSRID cannot be told apart as changed or
                             // unchanged, so it stops the sync with an exception.
                             if (cipna[cipnumindex].CIWSRID == null || cipna[cipnumindex].CIWSRID == String.Empty)
@@ -2255,9 +2258,9 @@ namespace PrineVio
                             PhoneFields.ClearPhoneSyncStruct(ref cipna[i]);
                             continue;
 
-                        // States 4 and 5 make no database write here. They only pass through the
-                        // tag check below, so the existing slot link is kept if its fields are
-                        // complete.
+                        // Dirty and deleted-in-database states make no database write here. They
+                        // only pass through the tag check below, so the existing slot link is kept
+                        // if its fields are complete.
                         case SyncStates.SyncdDBRecordDirty:
                         case SyncStates.SyncdDeletedInDataBase:
                             break;
