@@ -2150,33 +2150,34 @@ namespace PrineVio
                 }
 
                 // When no home-type number is known from the database, the first filled slot in
-                // this order becomes the home number on insert: 15, 2, 3, 8, 6, 11. These index
-                // PhoneFields slots, so the array must hold at least 16 entries.
+                // this order becomes the home number on insert: Primary, Business, Company, Mobile,
+                // Home, Car.
                 if (firsthomeisempty == true && oldfirsthome == -1)
                 {
-                    if (cipna[15].CIPhoneString != null)
-                        oldfirsthome = 15;
-                    else if (cipna[2].CIPhoneString != null)
-                        oldfirsthome = 2;
-                    else if (cipna[3].CIPhoneString != null)
-                        oldfirsthome = 3;
-                    else if (cipna[8].CIPhoneString != null)
-                        oldfirsthome = 8;
-                    else if (cipna[6].CIPhoneString != null)
-                        oldfirsthome = 6;
-                    else if (cipna[11].CIPhoneString != null)
-                        oldfirsthome = 11;
+                    if (cipna[PhoneFields.PrimaryPhoneIndex].CIPhoneString != null)
+                        oldfirsthome = PhoneFields.PrimaryPhoneIndex;
+                    else if (cipna[PhoneFields.BusinessPhoneIndex].CIPhoneString != null)
+                        oldfirsthome = PhoneFields.BusinessPhoneIndex;
+                    else if (cipna[PhoneFields.CompanyMainPhoneIndex].CIPhoneString != null)
+                        oldfirsthome = PhoneFields.CompanyMainPhoneIndex;
+                    else if (cipna[PhoneFields.MobilePhoneIndex].CIPhoneString != null)
+                        oldfirsthome = PhoneFields.MobilePhoneIndex;
+                    else if (cipna[PhoneFields.HomePhoneIndex].CIPhoneString != null)
+                        oldfirsthome = PhoneFields.HomePhoneIndex;
+                    else if (cipna[PhoneFields.CarPhoneIndex].CIPhoneString != null)
+                        oldfirsthome = PhoneFields.CarPhoneIndex;
                 }
 
-                // The business fallback works the same way, using slots 1, 4 and 7 in that order.
+                // The business fallback works the same way, using the Business Fax, Home Fax and
+                // Other Fax slots in that order.
                 if (firstbusisempty == true && oldfirstbus == -1)
                 {
-                    if (cipna[1].CIPhoneString != null)
-                        oldfirstbus = 1;
-                    else if (cipna[4].CIPhoneString != null)
-                        oldfirstbus = 4;
-                    else if (cipna[7].CIPhoneString != null)
-                        oldfirstbus = 7;
+                    if (cipna[PhoneFields.BusinessFaxPhoneIndex].CIPhoneString != null)
+                        oldfirstbus = PhoneFields.BusinessFaxPhoneIndex;
+                    else if (cipna[PhoneFields.HomeFaxPhoneIndex].CIPhoneString != null)
+                        oldfirstbus = PhoneFields.HomeFaxPhoneIndex;
+                    else if (cipna[PhoneFields.OtherFaxPhoneIndex].CIPhoneString != null)
+                        oldfirstbus = PhoneFields.OtherFaxPhoneIndex;
                 }
 
 	            StringBuilder sbTAGFld = new StringBuilder(MAPIConstants.MaxWSRIDLength);
