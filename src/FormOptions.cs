@@ -1099,7 +1099,7 @@ namespace PrineVio
 				cbFlagEmailFoundInDB.Checked = RegData.FlagEmailFoundInDB;
 				cbSyncOnlyLinkedContacts.Checked = RegData.SyncOnlyLinkedContacts;
 				// The checkbox reads "Don't ask", so it holds the inverse of OnStartUpAskForLogin.
-				// The save at 1310 inverts it back.
+				// The save in pbOk_Click inverts it back.
 				cbOnStartUpAskForLogin.Checked = !RegData.OnStartUpAskForLogin;
 				cbOnLoginRunWSMain.Checked = RegData.OnLoginRunWSMain;
 
@@ -1138,7 +1138,7 @@ namespace PrineVio
 
 				// The selection is set while every label is still present, and only the last label
 				// is removed afterwards. The remaining indices therefore still line up with
-				// Flags.Labels, which is what the save at 1319 relies on. A stored colour not
+				// Flags.Labels, which is what the save in pbOk_Click relies on. A stored colour not
 				// found in Flags.Labels gives -1 and leaves nothing selected; the save keeps it.
 				cmbFlagContacts.SelectedIndex = System.Array.IndexOf(Flags.Labels, RegData.ContactFlagColor);
 				cmbFlagApplicants.SelectedIndex = System.Array.IndexOf(Flags.Labels, RegData.ApplicantFlagColor);
@@ -1168,7 +1168,7 @@ namespace PrineVio
 				cmbDupActionManual.Items.Add("Prompt");
 				cmbDupActionManual.Text = RegData.DuplicateActionManual;
 
-				// When calendar sync is off, each combo holds a single disabled item, NONE or ASK.
+				// When calendar sync is off, each combo holds a single disabled item, DoNothing.
 				// Saving therefore writes those values rather than the previously stored ones.
 				if (WSSettings.GetBooleanValue("OLCALENDARSYNCHENABLED"))
 				{
@@ -1221,7 +1221,7 @@ namespace PrineVio
 
 				SqlData.PopLOVComboBox(this.cmbApptActCode, "ACTCODES", "VAL");
 				// If the stored code is not in the list, FindStringExact returns -1 and nothing is
-				// selected. The save at 1292 then writes the combo's empty text.
+				// selected. The save in pbOk_Click then writes the combo's empty text.
 				int actcode = this.cmbApptActCode.FindStringExact(WSSettings.GetStringValue("OLDFLTAPPTACTCODE"));
 				this.cmbApptActCode.SelectedIndex = actcode;
 
@@ -1258,7 +1258,7 @@ namespace PrineVio
 				//Set the PhoneNumber Mapping radio buttons
 				int mappingType = WSSettings.GetIntegerValue("OLPNUMMAPPINGTYPE");
 				// The stored codes do not follow the on-screen order: 3 is BlackBerry and 4–6
-				// follow it. An unknown code leaves no button checked, and the save at 1303 then
+				// follow it. An unknown code leaves no button checked, and the save in pbOk_Click then
 				// writes nothing.
 				switch(mappingType)
 				{
@@ -1272,7 +1272,7 @@ namespace PrineVio
 				}
 
 				// This disables every control on every tab page, then re-enables only the database
-				// text box. OK stays disabled until the text changes (see 1656).
+				// text box. OK stays disabled until the text changes (see tbPrimaryDataBase_TextChanged).
 				if (this.EditPrimaryDataBaseOnly)
 				{
 					foreach(System.Windows.Forms.Control ctrl in this.Controls)
@@ -1303,7 +1303,7 @@ namespace PrineVio
 			}
 			finally
 			{
-				// This is set in finally so that assigning the text at 1060 during setup does not
+				// This is set in finally so that assigning the database name during setup does not
 				// enable OK. It still becomes true if setup threw.
 				this.InitComplete = true;
 			}
@@ -1323,7 +1323,7 @@ namespace PrineVio
 				}
 
 				// These indices must match the tabtoselect cases in the constructor, since the
-				// stored value is presumably passed back in.
+				// stored value is passed back in by WinSearchOptionsClicked.
 				if (tabControl1.SelectedTab == tabFolders)
 					RegData.FormOptionsLastTab = 0;
 				else if (tabControl1.SelectedTab == tabMisc)
@@ -1343,7 +1343,7 @@ namespace PrineVio
 
 				//Save the PhoneNumber Mapping radio buttons
 				int mappingType = -1;
-				// These codes must match the load switch at 1221.
+				// These codes must match the load switch in the constructor.
 				if (rbPNumMapOutlook.Checked) { mappingType = 0; }
 				else if (rbPNumMapGoodlink.Checked) { mappingType = 1; }
 				else if (rdPNumMapActiveSync.Checked) { mappingType = 2; }
@@ -1462,7 +1462,7 @@ namespace PrineVio
 		private void pbMonitoredFolderRemove_Click(object sender, System.EventArgs e)
 		{
 			// SelectedItem is non-null here only because the Remove button is disabled whenever
-			// nothing is selected (see 1501).
+			// nothing is selected (see SetStateForMonitoredFoldersControls).
 			string path = lbMonitoredFolders.SelectedItem.ToString();
 			int index = this.GetCreateDataDefaultsIndexForFolder(path);
 			if (index >= 0)
@@ -1633,7 +1633,7 @@ namespace PrineVio
 				if (fldr == null)
 					return;
 				// The slot is created if missing, so the dialog always edits an entry that the
-				// save at 1344 will keep.
+				// save in pbOk_Click will keep.
 				int index = this.GetCreateDataDefaultsIndexForFolder(path);
 				if (index >= 0)
 				{
@@ -1698,7 +1698,7 @@ namespace PrineVio
 		private void pbStdDefaults_Click(object sender, System.EventArgs e)
 		{
 			// A null folder makes the dialog edit the standard defaults. They are stored back only
-			// by the save at 1368.
+			// by the save in pbOk_Click.
 			FolderDefaults fd = new FolderDefaults(_tempStandardDataDefaults, null);
 			fd.ShowDialog();
 			fd.Dispose();
