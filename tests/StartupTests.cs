@@ -76,13 +76,7 @@ namespace PrineVio.Tests
 			using (Harness h = new Harness(settings: key => key.CreateSubKey("PrineVio").SetValue("MultipleFlagColor", "None")))
 			{
 				// Cancel drops an edit of the standard defaults.
-				h.Answers.Enqueue(f =>
-				{
-					if (f.GetType().Name != "FormOptions")
-						return false;
-					Harness.Push(f, "Inbox  Contact Defaults");
-					return true;
-				});
+				h.Answers.Enqueue(Harness.Press("Processing Options", "Inbox  Contact Defaults"));
 				h.Answers.Enqueue(f =>
 				{
 					if (!(f is FolderDefaults))
@@ -91,24 +85,12 @@ namespace PrineVio.Tests
 					Harness.Push(f, "OK");
 					return true;
 				});
-				h.Answers.Enqueue(f =>
-				{
-					if (f.GetType().Name != "FormOptions")
-						return false;
-					Harness.Push(f, "Cancel");
-					return true;
-				});
+				h.Answers.Enqueue(Harness.Press("Processing Options", "Cancel"));
 				h.Click(OfficeUI.sOptionsCaption);
 				Assert.Empty(h.Answers);
 				Assert.Equal("<None>", RegData.StandardDataDefaults.Type);
 
-				h.Answers.Enqueue(f =>
-				{
-					if (f.GetType().Name != "FormOptions")
-						return false;
-					Harness.Push(f, "Select/Add Folder");
-					return true;
-				});
+				h.Answers.Enqueue(Harness.Press("Processing Options", "Select/Add Folder"));
 				h.Answers.Enqueue(f =>
 				{
 					if (f.Text != "Select Folder")
@@ -118,13 +100,7 @@ namespace PrineVio.Tests
 					Harness.Push(f, "OK");
 					return true;
 				});
-				h.Answers.Enqueue(f =>
-				{
-					if (f.GetType().Name != "FormOptions")
-						return false;
-					Harness.Push(f, "Folder Options");
-					return true;
-				});
+				h.Answers.Enqueue(Harness.Press("Processing Options", "Folder Options"));
 				h.Answers.Enqueue(f =>
 				{
 					if (!(f is FolderDefaults))
@@ -134,13 +110,7 @@ namespace PrineVio.Tests
 					Harness.Push(f, "OK");
 					return true;
 				});
-				h.Answers.Enqueue(f =>
-				{
-					if (f.GetType().Name != "FormOptions")
-						return false;
-					Harness.Push(f, "OK");
-					return true;
-				});
+				h.Answers.Enqueue(Harness.Press("Processing Options", "OK"));
 				h.Click(OfficeUI.sOptionsCaption);
 				Assert.Empty(h.Answers);
 			}
