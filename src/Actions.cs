@@ -2008,7 +2008,7 @@ namespace PrineVio
 								WSItemProps.SenderStatus, false);
 							hiorder = rvh2 | MAPIConstants.PT_BINARY;
 						}
-						object of = Connect.MAPIFuncs.HrGetOneProp(msg.MAPIOBJECT, hiorder);
+						Connect.MAPIFuncs.HrGetOneProp(msg.MAPIOBJECT, hiorder);
 						count2++;
 					}
 				}
