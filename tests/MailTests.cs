@@ -103,6 +103,23 @@ namespace PrineVio.Tests
 				h.Run(() => Actions.CheckFlagNewMsgsOnStartUpUsingMAPITable());
 				Assert.Equal("1002", WSParse.GetStringFromObjectsMAPIProperties(m, WSItemProps.SenderID));
 				Assert.True(RegData.LastInboxStartupProcessingUTC > DateTime.UtcNow.AddMinutes(-5));
+
+				// Past one chunk of 200: each waiting mail is checked, though those tagged leave the filter.
+				h.Run(() =>
+				{
+					for (int i = 0; i < 201; i++)
+					{
+						Outlook.MailItem b = (Outlook.MailItem)h.Folder(Outlook.OlDefaultFolders.olFolderInbox).Items.Add();
+						b.SenderEmailAddress = "who@nowhere.example";
+						b.ReceivedTime = DateTime.Now;
+						b.Save();
+					}
+				});
+				h.Answers.Enqueue(Harness.Press("WARNING: 201 out of", "Yes"));
+				h.Run(() => Actions.CheckFlagNewMsgsOnStartUpUsingMAPITable());
+				Assert.Empty(h.Answers);
+				Assert.All(h.Folder(Outlook.OlDefaultFolders.olFolderInbox).Items.Cast<Outlook.MailItem>(),
+					x => Assert.NotNull(WSParse.GetStringFromObjectsMAPIProperties(x, WSItemProps.SenderStatus)));
 			}
 		}
 

@@ -247,18 +247,19 @@ namespace Redemption
 		private int sortTag;
 		private bool sortDescending;
 		private int cursor;
+		private List<OutlookItem> positioned; // the rows as GoToFirst found them; rows that leave later keep their place
 		public object Columns { get; set; }
 
-		public object Item { get { return items; } set { items = (Items)value; cursor = 0; } }
+		public object Item { get { return items; } set { items = (Items)value; cursor = 0; positioned = null; } }
 		public TableFilter Filter { get { return filter; } }
 		public int RowCount { get { return Rows().Count; } }
 		public void Sort(object Property, bool Descending) { sortTag = Convert.ToInt32(Property); sortDescending = Descending; }
-		public void GoToFirst() { cursor = 0; }
+		public void GoToFirst() { cursor = 0; positioned = Rows(); }
 
 		/// <summary>Up to Count rows from the cursor on, each an array of the Columns' values.</summary>
 		public object GetRows(int Count)
 		{
-			List<OutlookItem> rows = Rows();
+			List<OutlookItem> rows = positioned ?? Rows();
 			int[] cols = (int[])Columns;
 			int n = Math.Max(0, Math.Min(Count, rows.Count - cursor));
 			object[] result = new object[n];
