@@ -289,8 +289,10 @@ namespace PrineVio
 					dynamic doc = i.HTMLEditor;
 					text = doc.selection.createRange().text;
 				}
+			string addressPattern = @"[\w.+-]+@[\w-]+(\.[\w-]+)+";
 			string name = null;
-			foreach (string line in text.Split('\n'))
+			// The name is the selected text less the address and the <> or quotes around it.
+			foreach (string line in Regex.Replace(text, "[<\"']*" + addressPattern + "[>\"']*", "").Split('\n'))
 				if (name == null && line.Trim().Length > 0 && line.IndexOf('@') < 0)
 					name = line.Trim();
 			if (name == null)
@@ -299,7 +301,7 @@ namespace PrineVio
 					"WinSearch", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return 1;
 			}
-			Match address = Regex.Match(text, @"[\w.+-]+@[\w-]+(\.[\w-]+)+");
+			Match address = Regex.Match(text, addressPattern);
 			return ProcessPerson(msg, name, address.Value, false, options, itemcount);
 		}
 

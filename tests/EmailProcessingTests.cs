@@ -116,27 +116,32 @@ namespace PrineVio.Tests
 		{
 			using (Harness h = new Harness(Rows))
 			{
-				Outlook.MailItem m = h.SelectNewMail("Recruiter <jobs@agency.example>", "Candidate", resume);
-				h.Run(() =>
+				// Name and address on two lines, then on one line.
+				foreach (string selected in new[] { "Eve Stone\neve@example.com", "Mary Jane Watson <mj.watson@example.org>" })
 				{
-					m.Body = "Please meet\nEve Stone\neve@example.com\nThanks";
-					m.Display();
-					TextBox body = Application.OpenForms.Cast<Form>()
-						.SelectMany(f => Harness.ControlsOf<TextBox>(f)).Single(t => t.Text.Contains("Eve Stone"));
-					int from = body.Text.IndexOf("Eve Stone");
-					body.Select(from, body.Text.IndexOf(".com") + 4 - from);
-				});
-				h.Answers.Enqueue(Harness.Press("Open it now?", "No"));
-				h.Click(OfficeUI.sProcessSelectedTextCaption);
-				Assert.Empty(h.Answers);
-				h.Run(() => h.App.ActiveInspector().Close(Outlook.OlInspectorClose.olDiscard));
-				Assert.Equal(new[] { "Eve|Stone|eve@example.com" }, h.Rows("SELECT P.FIRSTNAME, P.LASTNAME, E.EMAILADDRESS FROM PERSONS P, EMAILADDRESSES E WHERE E.ID = P.ID AND P.ID > 50"));
+					h.Run(() => h.App.ActiveExplorer().ClearSelection());
+					Outlook.MailItem m = h.SelectNewMail("Recruiter <jobs@agency.example>", "Candidate", resume);
+					h.Run(() =>
+					{
+						m.Body = "Please meet\n" + selected + "\nThanks";
+						m.Display();
+						TextBox body = Application.OpenForms.Cast<Form>()
+							.SelectMany(f => Harness.ControlsOf<TextBox>(f)).Single(t => t.Text.Contains(selected));
+						body.Select(body.Text.IndexOf(selected), selected.Length);
+					});
+					h.Answers.Enqueue(Harness.Press("Open it now?", "No"));
+					h.Click(OfficeUI.sProcessSelectedTextCaption);
+					Assert.Empty(h.Answers);
+					h.Run(() => h.App.ActiveInspector().Close(Outlook.OlInspectorClose.olDiscard));
+				}
+				Assert.Equal(new[] { "Eve|Stone|eve@example.com", "Mary|Watson|mj.watson@example.org" },
+					h.Rows("SELECT P.FIRSTNAME, P.LASTNAME, E.EMAILADDRESS FROM PERSONS P, EMAILADDRESSES E WHERE E.ID = P.ID AND P.ID > 50 ORDER BY P.ID"));
 
 				h.SelectNewMail("x@example.com", "Other");
 				h.Answers.Enqueue(Harness.Press("one email can be processed at a time", "OK"));
 				h.Click(OfficeUI.sProcessSelectedTextCaption);
 				Assert.Empty(h.Answers);
-				Assert.Equal(2, h.Rows("SELECT ID FROM PERSONS").Count);
+				Assert.Equal(3, h.Rows("SELECT ID FROM PERSONS").Count);
 			}
 		}
 
