@@ -96,7 +96,7 @@ namespace PrineVio
 						{
 							ai.Subject = rdr["TITLE"] as string;
 							ai.Body = rdr["NOTES"] as string;
-							ai.Start = Convert.ToDateTime(rdr["STARTDATE"]);
+							ai.Start = rdr["STARTDATE"] is DBNull ? ai.Start : Convert.ToDateTime(rdr["STARTDATE"]);
 							ai.End = rdr["ENDDATE"] is DBNull ? ai.Start.AddMinutes(30) : Convert.ToDateTime(rdr["ENDDATE"]);
 							ai.Location = rdr["LOCATION"] as string;
 							downloaded++;

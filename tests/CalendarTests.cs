@@ -68,9 +68,11 @@ namespace PrineVio.Tests
 				h.Synchronize();
 				Outlook.AppointmentItem a = Appointment(h, "Interview");
 
-				h.Rows("UPDATE ACTIVITY SET LOCATION = 'Room 1' WHERE ID = 80");
+				// An activity that lost its start date leaves the appointment's start; its other changes come over.
+				h.Rows("UPDATE ACTIVITY SET LOCATION = 'Room 1', STARTDATE = NULL WHERE ID = 80");
 				h.Synchronize();
 				Assert.Equal("Room 1", a.Location);
+				Assert.Equal(DateTime.Today.AddDays(1).AddHours(9), a.Start);
 
 				EditLater(h, a, "Room 2");
 				h.Synchronize();
